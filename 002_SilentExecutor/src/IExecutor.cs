@@ -1,0 +1,7 @@
+namespace SilentExecutor
+{
+    public interface IExecutor
+    {
+        int Execute();
+    }
+}

@@ -1,0 +1,10 @@
+namespace ControlCenter30
+{
+    public class Global
+    {
+        public Global()
+        {
+        }
+        public static SupportBit SupportBIT = new SupportBit();
+    }
+}
