@@ -50,7 +50,7 @@ namespace SilentExecutor
             IExecutor silentExecutor = new SilentExecutor(argumentsProcessor, logger, traceLogger);
             try
             {
-                silentExecutor.Execute();
+                Environment.ExitCode = silentExecutor.Execute();
             }
             catch (Exception ex)
             {

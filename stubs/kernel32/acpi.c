@@ -2,6 +2,8 @@
    events (a device: not rebuilt). The device is the file $ACPI_NOTIFY, else acpi_notify in the
    current folder, a FIFO or a plain file: each line written to it is one notify value. A wait on
    the device's event reads the next line, waiting until one is written. */
+#define _GNU_SOURCE
+#include <dlfcn.h>
 #include <fcntl.h>
 #include <stdlib.h>
 #include <unistd.h>
@@ -10,6 +12,7 @@
 #define IOCTL_ACPIBIOS_GET_NOTIFY_VALUE 0x322408
 #define WAIT_OBJECT_0 0
 #define WAIT_TIMEOUT 0x102
+#define WAIT_ABANDONED 0x80
 #define INFINITE 0xffffffffu
 
 typedef struct { int fd; long long value; } device_t;
@@ -52,6 +55,8 @@ unsigned WaitForSingleObject(event_t *event, unsigned milliseconds)
 	char line[64];
 	unsigned n = 0, waited = 0;
 	char c;
+	/* Mono stops the process only once no thread is waiting in native code: let the wait end then */
+	int (*shutting_down)(void) = (int (*)(void))dlsym(RTLD_DEFAULT, "mono_runtime_is_shutting_down");
 	if (!event || !event->device) return WAIT_TIMEOUT;
 	for (;;) {
 		ssize_t got = read(event->device->fd, &c, 1);
@@ -64,6 +69,7 @@ unsigned WaitForSingleObject(event_t *event, unsigned milliseconds)
 			return WAIT_OBJECT_0;
 		} else {
 			if (milliseconds != INFINITE && waited >= milliseconds) return WAIT_TIMEOUT;
+			if (shutting_down && shutting_down()) return WAIT_ABANDONED;
 			usleep(100000);
 			waited += 100;
 		}

@@ -1,0 +1,44 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace DCHUService.Tests
+{
+	public class DCHUServiceTests
+	{
+		static readonly string dir = Path.Combine(Path.GetTempPath(), "dchuservice-" + Guid.NewGuid().ToString("N"));
+
+		static DCHUServiceTests()
+		{
+			Directory.CreateDirectory(dir);
+			Environment.SetEnvironmentVariable("MONO_EVENTLOG_TYPE", "local:" + dir);
+			EventLog.CreateEventSource("PowerBIOSServer_Out", "OutLog");
+			EventLog.CreateEventSource("PowerBIOSServer", "PowerBiosServerLog");
+		}
+
+		static bool WaitFor(Func<bool> done)
+		{
+			for (int i = 0; i < 100 && !done(); i++) Thread.Sleep(100);
+			return done();
+		}
+
+		static bool Logged(string text) => new EventLog("OutLog").Entries.Cast<EventLogEntry>().Any(e => e.Message == text);
+
+		[Fact]
+		public void WithoutTheAcpiDeviceTheWorkerStopsBeforeTheFlagIsSet()
+		{
+			Environment.SetEnvironmentVariable("INSYDEDCHU_STORE", Path.Combine(dir, "nodevice.bin"));
+			Environment.SetEnvironmentVariable("ACPI_NOTIFY", Path.Combine(dir, "missing", "acpi_notify"));
+			var dchu = new DCHU();
+
+			Assert.True(WaitFor(() => !dchu.backgroundWorker1.IsBusy));
+			Assert.Equal(0, DCHU.ReadAppSettings(1, 12, 1)[0]);
+		}
+	}
+}
