@@ -15,11 +15,19 @@ static char *narrow(const wchar *s)
 	while (s[n]) n++;
 	out = malloc(n * 3 + 1);
 	for (; *s; s++) {
-		if (*s < 0x80) out[i++] = *s == '\\' ? '/' : (char)*s;
+		if (*s < 0x80) out[i++] = (char)*s;
 		else if (*s < 0x800) { out[i++] = 0xC0 | (*s >> 6); out[i++] = 0x80 | (*s & 0x3F); }
 		else { out[i++] = 0xE0 | (*s >> 12); out[i++] = 0x80 | ((*s >> 6) & 0x3F); out[i++] = 0x80 | (*s & 0x3F); }
 	}
 	out[i] = 0;
+	return out;
+}
+
+/* a Windows path: its backslashes become slashes */
+static char *narrow_path(const wchar *s)
+{
+	char *out = narrow(s), *c;
+	for (c = out; c && *c; c++) if (*c == '\\') *c = '/';
 	return out;
 }
 
@@ -68,7 +76,7 @@ static int is_key(char *line, const char *key, char **value)
 int GetPrivateProfileString(const wchar *wsection, const wchar *wkey, const wchar *wdefault,
 	wchar *result, int size, const wchar *wpath)
 {
-	char *section = narrow(wsection), *key = narrow(wkey), *path = narrow(wpath), *def = narrow(wdefault);
+	char *section = narrow(wsection), *key = narrow(wkey), *path = narrow_path(wpath), *def = narrow(wdefault);
 	char line[1024], copy[1024], *value = NULL;
 	int in_section = 0, n;
 	FILE *f = path ? fopen(path, "r") : NULL;
@@ -87,7 +95,7 @@ int GetPrivateProfileString(const wchar *wsection, const wchar *wkey, const wcha
    a null key deletes the whole section. */
 long WritePrivateProfileString(const wchar *wsection, const wchar *wkey, const wchar *wvalue, const wchar *wpath)
 {
-	char *section = narrow(wsection), *key = narrow(wkey), *value = narrow(wvalue), *path = narrow(wpath);
+	char *section = narrow(wsection), *key = narrow(wkey), *value = narrow(wvalue), *path = narrow_path(wpath);
 	char line[1024], copy[1024], *old, *text = NULL;
 	size_t len = 0;
 	int in_section = 0, seen_section = 0, done = 0;
