@@ -31,6 +31,26 @@ namespace DCHUService.Tests
 		static bool Logged(string text) => new EventLog("OutLog").Entries.Cast<EventLogEntry>().Any(e => e.Message == text);
 
 		[Fact]
+		public void TheServiceStartsSetsItsFlagAndLogsEachNotifyValue()
+		{
+			string store = Path.Combine(dir, "service.bin"), notify = Path.Combine(dir, "acpi_notify");
+			File.WriteAllText(notify, "");
+			var start = new ProcessStartInfo("mono-service", "--no-daemon -l:" + Path.Combine(dir, "service.lock") + " DCHUService.exe") { UseShellExecute = false };
+			start.EnvironmentVariables["INSYDEDCHU_STORE"] = store;
+			start.EnvironmentVariables["ACPI_NOTIFY"] = notify;
+			using (var service = Process.Start(start))
+				try
+				{
+					Environment.SetEnvironmentVariable("INSYDEDCHU_STORE", store);
+					Assert.True(WaitFor(() => DCHU.ReadAppSettings(1, 12, 1)[0] == 1));
+					Assert.True(WaitFor(() => Logged("dchu^110")));
+					File.AppendAllText(notify, "5\n");
+					Assert.True(WaitFor(() => Logged("Arg001^5")));
+				}
+				finally { service.Kill(); }
+		}
+
+		[Fact]
 		public void WithoutTheAcpiDeviceTheWorkerStopsBeforeTheFlagIsSet()
 		{
 			Environment.SetEnvironmentVariable("INSYDEDCHU_STORE", Path.Combine(dir, "nodevice.bin"));
