@@ -28,7 +28,12 @@ namespace DCHUService.Tests
 			return done();
 		}
 
-		static bool Logged(string text) => new EventLog("OutLog").Entries.Cast<EventLogEntry>().Any(e => e.Message == text);
+		// the service may be writing an entry while it is read: a half-written one counts as not yet logged
+		static bool Logged(string text)
+		{
+			try { return new EventLog("OutLog").Entries.Cast<EventLogEntry>().Any(e => e.Message == text); }
+			catch (NullReferenceException) { return false; }
+		}
 
 		[Fact]
 		public void TheServiceStartsSetsItsFlagAndLogsEachNotifyValue()
