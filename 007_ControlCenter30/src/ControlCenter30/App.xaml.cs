@@ -29,6 +29,9 @@ namespace ControlCenter30
         {
             CheckAppExistOrNot();
 
+            CC.loading load = new CC.loading();
+            load.Show();
+
             CheckFA30Installed(); //付費版FA是否安裝，
 
             GetWMIFlag(70, DCHU.GetWMI(70));
@@ -43,13 +46,15 @@ namespace ControlCenter30
 
             SetAppVersion();
 
+            load.Close();
+
             if (AppCount == 0)
             {
                 MessageBox.Show("OSD Only");
             }
             else
             {
-                Window1 win = new Window1();
+                Page1 win = new Page1();
                 win.Show();
                 win.Topmost = false;
 

@@ -2,6 +2,7 @@ using System;
 using System.Data;
 using System.Runtime.InteropServices;
 using System.Text;
+using CPUOC_Background;
 
 namespace ControlCenter30
 {
