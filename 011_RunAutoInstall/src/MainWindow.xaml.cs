@@ -138,7 +138,7 @@ namespace RunAutoInstall
             else
                 SupportArray.Add(0);
 
-            byte data = Convert.ToByte(WMI_Data);
+            byte data = (byte)WMI_Data;
             DCHU.WriteAppSettings(0, 0xfc, 1, ref data);
         }
 
