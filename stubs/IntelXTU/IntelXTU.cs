@@ -15,7 +15,7 @@ namespace Intel.Overclocking.SDK.Tuning
         public decimal ActiveValue { get; set; }
         public decimal ProposedValue { get; set; }
         public bool RequiresReboot { get; set; }
-        public decimal MaxPossibleValue;
+        internal decimal MaxPossibleValue;
 
         public decimal GetMaxPossibleValue()
         {
