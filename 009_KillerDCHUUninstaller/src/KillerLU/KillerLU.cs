@@ -101,6 +101,7 @@ namespace KillerLU
                 }
             };
             process.Start();
+            process.WaitForExit();
         }
 
         private static void deleteRFE()

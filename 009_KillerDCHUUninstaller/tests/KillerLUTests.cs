@@ -1,0 +1,130 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using Microsoft.Win32;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace KillerLU.Tests
+{
+	// KillerLU.exe run as a user would: mono, with $WINDIR a folder whose system32 holds the sc.exe and
+	// MsiExec.exe stand-ins (the current folder) and the KillerNetworkService.exe stand-in under drivers\CalviVel\Killer.
+	public class KillerLUTests
+	{
+		const string Uninstall = @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall";
+		const string Services = @"SYSTEM\CurrentControlSet\Services";
+		const string OldKiller = "{0A1B2C3D-0000-4000-8000-000000000001}";
+		static readonly string dir = Path.Combine(Path.GetTempPath(), "killerlu-" + Guid.NewGuid().ToString("N"));
+		static readonly string system32 = Path.Combine(dir, "Windows", "system32");
+
+		static KillerLUTests()
+		{
+			Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", Path.Combine(dir, "registry"));
+			string killer = Path.Combine(system32, "drivers", "CalviVel", "Killer");
+			Directory.CreateDirectory(killer);
+			File.Copy("sc.exe", Path.Combine(system32, "sc.exe"));
+			File.Copy("MsiExec.exe", Path.Combine(system32, "MsiExec.exe"));
+			File.Copy("KillerNetworkService.exe", Path.Combine(killer, "KillerNetworkService.exe"));
+		}
+
+		public KillerLUTests()
+		{
+			Registry.LocalMachine.DeleteSubKeyTree(Uninstall, false);
+			Registry.LocalMachine.DeleteSubKeyTree(Services, false);
+			Install(OldKiller, "Killer Network Manager", "1.1.56.1120");
+			Install("{0A1B2C3D-0000-4000-8000-000000000002}", "Killer Performance Suite", "2.1.1");
+			Install("{0A1B2C3D-0000-4000-8000-000000000003}", "Other Network Manager", "1.0.0");
+			using (RegistryKey rfe = Registry.LocalMachine.CreateSubKey(Services + @"\rfecosvc"))
+				rfe.SetValue("State", "Running");
+		}
+
+		static void Install(string product, string name, string version)
+		{
+			using (RegistryKey key = Registry.LocalMachine.CreateSubKey(Uninstall + @"\" + product))
+			{
+				key.SetValue("DisplayName", name);
+				key.SetValue("DisplayVersion", version);
+				key.SetValue("UninstallString", "MsiExec.exe /I" + product);
+			}
+		}
+
+		static bool Exists(string key)
+		{
+			using (RegistryKey k = Registry.LocalMachine.OpenSubKey(key))
+				return k != null;
+		}
+
+		static int Run(string args, out string output)
+		{
+			var start = new ProcessStartInfo("mono", Path.GetFullPath("KillerLU.exe") + " " + args)
+			{ UseShellExecute = false, RedirectStandardOutput = true, WorkingDirectory = system32 };
+			start.EnvironmentVariables["WINDIR"] = Path.Combine(dir, "Windows");
+			using (Process p = Process.Start(start))
+			{
+				output = p.StandardOutput.ReadToEnd();
+				p.WaitForExit();
+				return p.ExitCode;
+			}
+		}
+
+		static void AssertNetworkServiceStarted()
+		{
+			using (RegistryKey kns = Registry.LocalMachine.OpenSubKey(Services + @"\Killer Network Service"))
+			{
+				Assert.EndsWith("/drivers/CalviVel/Killer/KillerNetworkService.exe", ((string)kns.GetValue("ImagePath")).Replace('\\', '/'));
+				Assert.Equal(2, kns.GetValue("Start"));
+				Assert.Equal("Running", kns.GetValue("State"));
+			}
+		}
+
+		[Fact]
+		public void ScanListsOnlyKillerInstallsOlderThan170WithTheirUninstallArguments()
+		{
+			Assert.Equal(0, Run("-s", out string output));
+			Assert.Equal("Installs Present: \n Killer Network Manager\nUninstall Arg:  /qn /X" + OldKiller + " /norestart\n", output);
+			Assert.True(Exists(Uninstall + @"\" + OldKiller));
+		}
+
+		[Fact]
+		public void UninstallRemovesTheRfeServiceAndTheOldInstallThenStartsTheNetworkService()
+		{
+			Assert.Equal(0, Run("-u", out string output));
+			Assert.Contains("Detected \"Killer Network Manager\" is installed. Cleanup will be performed", output);
+			Assert.False(Exists(Services + @"\rfecosvc"));
+			Assert.False(Exists(Uninstall + @"\" + OldKiller));
+			Assert.True(Exists(Uninstall + @"\{0A1B2C3D-0000-4000-8000-000000000002}"));
+			AssertNetworkServiceStarted();
+		}
+
+		[Fact]
+		public void UninstallWithNothingOldLeavesTheNetworkServiceUnregistered()
+		{
+			Registry.LocalMachine.DeleteSubKeyTree(Uninstall + @"\" + OldKiller);
+			Assert.Equal(0, Run("-u", out string output));
+			Assert.False(Exists(Services + @"\rfecosvc"));
+			Assert.False(Exists(Services + @"\Killer Network Service"));
+		}
+
+		[Fact]
+		public void FixRegistersAndStartsTheNetworkServiceOnly()
+		{
+			Assert.Equal(0, Run("-f", out string output));
+			AssertNetworkServiceStarted();
+			Assert.True(Exists(Services + @"\rfecosvc"));
+			Assert.True(Exists(Uninstall + @"\" + OldKiller));
+		}
+
+		[Theory]
+		[InlineData("")]
+		[InlineData("-x")]
+		[InlineData("-s -u")]
+		public void AMissingWrongOrSecondArgumentExitsWith1AndDoesNothing(string args)
+		{
+			Assert.Equal(1, Run(args, out string output));
+			Assert.Equal("", output);
+			Assert.True(Exists(Services + @"\rfecosvc"));
+			Assert.False(Exists(Services + @"\Killer Network Service"));
+		}
+	}
+}
