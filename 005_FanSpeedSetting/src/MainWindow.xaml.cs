@@ -17,6 +17,8 @@ using System.Windows.Documents;
 using System.Windows.Resources;
 using System.Threading;
 using FanSpeedSetting.UControl;
+using FanSpeedSetting.Common;
+using CPUOC_Background;
 using Microsoft.Win32.SafeHandles;
 
 namespace FanSpeedSetting

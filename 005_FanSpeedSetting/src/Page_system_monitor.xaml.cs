@@ -1,4 +1,5 @@
 using FanSpeedSetting.Common;
+using CPUOC_Background;
 using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
