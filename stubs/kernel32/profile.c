@@ -69,8 +69,9 @@ static int is_key(char *line, const char *key, char **value)
 	char *eq = strchr(line, '=');
 	if (!eq) return 0;
 	*eq = 0;
+	if (strcasecmp(trim(line), key)) return 0;
 	*value = trim(eq + 1);
-	return strcasecmp(trim(line), key) == 0;
+	return 1;
 }
 
 int GetPrivateProfileString(const wchar *wsection, const wchar *wkey, const wchar *wdefault,
