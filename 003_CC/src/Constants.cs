@@ -9,17 +9,6 @@ namespace CC
 {
 	public partial class Page_LED_Device : UserControl, IComponentConnector, IStyleConnector
 	{
-		[DebuggerNonUserCode]
-		[GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-		[EditorBrowsable(EditorBrowsableState.Never)]
-		void IStyleConnector.Connect(int connectionId, object target)
-		{
-			if (connectionId == 2)
-			{
-				((Grid)target).PreviewMouseLeftButtonDown += templateRoot_PreviewMouseLeftButtonDown;
-			}
-		}
-
 		private struct KeyBoardLocation
 		{
 			public string Name { get; set; }

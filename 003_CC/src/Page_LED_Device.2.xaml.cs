@@ -10,7 +10,6 @@
  * is hidden or the process exits.
  */
 using CC.Device;
-using SyriTro;
 using System;
 using System.Collections.Generic;
 using System.Windows;
@@ -33,7 +32,7 @@ namespace CC
         /// Single device-access object shared by every method here; Init_UI subscribes to its
         /// UpdateBrightness, UpdateUILanguage and CloseUI events.
         /// </summary>
-        KBModule KB = new KBModule();
+        static KBModule KB = new KBModule();
         /// <summary>
         /// Only initialised in Init_UI, and only when KB reports X170 light-bar support; if its
         /// Init fails, the X170 mode panel is removed.

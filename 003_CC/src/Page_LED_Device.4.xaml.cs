@@ -10,7 +10,6 @@
  * into KB and the borders.
  */
 using CC.other_Class;
-using LedKeyboardSetting;
 using Microsoft.Win32;
 using System;
 using System.Windows;

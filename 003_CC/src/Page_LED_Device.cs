@@ -7,11 +7,6 @@
  * when custom colours are on. Many paths then reapply the sleep timer, either through
  * SetSleepTimer or by re-arming KB's trigger directly.
  */
-using A_15SW_Setting;
-using CC.Controller;
-using CC.Language;
-using CC.Utility;
-using LedKeyboardSetting.Model;
 using System;
 using System.CodeDom.Compiler;
 using System.Collections.Generic;
@@ -909,7 +904,7 @@ namespace CC
 			// Math.Round with zero digits rounds to a whole number, and a midpoint goes to the
 			// even neighbour, so blue 128 gives 100.39, which rounds to 100.
 			byte newBlue = (byte)Math.Round(200.0 / Convert.ToDouble(byte.MaxValue) * (double)blue, 0);
-			this.SetLEDStatus(1, key, red, green, newBlue);
+			SetLEDStatus(1, key, red, green, newBlue);
 		}
 
 		private void Perkey_SetRippon()

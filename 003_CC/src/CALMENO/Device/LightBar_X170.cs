@@ -9,7 +9,7 @@
  */
 using System.Runtime.InteropServices;
 
-namespace CALMENO.Device
+namespace CC.Device
 {
     public class LightBar_X170
     {
