@@ -142,12 +142,20 @@ namespace CC30Workaround.Tests
 				try
 				{
 					Assert.StartsWith("ccwk, ", p.StandardOutput.ReadLine());
-					Thread.Sleep(200);
-					Assert.StartsWith("ccwk, SetCPULoading, ", File.ReadAllText(Path.Combine(folder, "words.txt")));
-					Assert.StartsWith("ccwk, MyBackgroundTask1, ", File.ReadAllText(Path.Combine(folder, "words1.txt")));
+					Assert.StartsWith("ccwk, SetCPULoading, ", Written(Path.Combine(folder, "words.txt")));
+					Assert.StartsWith("ccwk, MyBackgroundTask1, ", Written(Path.Combine(folder, "words1.txt")));
 					Assert.False(p.HasExited);
 				}
 				finally { p.Kill(); }
+		}
+
+		// the text of a file the program rewrites over and over: read again while caught between its truncating and writing
+		static string Written(string file)
+		{
+			string text = "";
+			for (int i = 0; i < 100 && text == ""; i++, Thread.Sleep(20))
+				try { text = File.ReadAllText(file); } catch (IOException) { }
+			return text;
 		}
 
 		[Theory]
