@@ -56,8 +56,11 @@ namespace System.Management
             }
         }
 
+        // A registry write starts Mono's save timer; a program that ends while the timer's thread is still
+        // sorting its list crashes (a Mono runtime race), so the timer is given a moment to settle first.
         public void Dispose()
         {
+            System.Threading.Thread.Sleep(50);
         }
     }
 }
