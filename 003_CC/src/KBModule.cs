@@ -238,15 +238,15 @@ namespace CC
         public void SetPerkeyRippleColorMode(Color c) { Effect(RIPPLE, 1, c); }
         public void SetPerkeyFIAORandomMode() { Effect(RIPPLE, 2); }
         public void SetPerkeyFIAOColorMode(Color c) { Effect(RIPPLE, 3, c); }
-        public void SetPerkeyWaveMode() { Effect(WAVE, rec[WAVE]); }
+        public void SetPerkeyWaveMode() { Save(); }
         public void SetPerkeyWaveDefaultMode(int dir) { Effect(WAVE, dir); }
         public void SetPerkeyWaveColorMode(int dir) { Effect(WAVE, dir); }
         public void SetPerkeyWaveColorMode(int dir, Color c) { Effect(WAVE, dir, c); }
-        public void SetPerkeySnakeMode() { Effect(SNAKE, rec[SNAKE]); }
+        public void SetPerkeySnakeMode() { Save(); }
         public void SetPerkeySnakeRandomMode(int dir) { Effect(SNAKE, dir); }
         public void SetPerkeySnakeColorMode(int dir) { Effect(SNAKE, dir); }
         public void SetPerkeySnakeColorMode(int dir, Color c) { Effect(SNAKE, dir, c); }
-        public void SetPerkeyScanMode() { Effect(SCAN, rec[SCAN]); }
+        public void SetPerkeyScanMode() { Save(); }
         public void SetPerkeyScanRandomMode() { Effect(SCAN, 0); }
         public void SetPerkeyScanColorMode() { Effect(SCAN, 1); }
 
@@ -256,7 +256,7 @@ namespace CC
             Effect(SCAN, 1, c1);
         }
 
-        public void SetPerkeyRandomMode() { Effect(RANDOM, rec[RANDOM]); }
+        public void SetPerkeyRandomMode() { Save(); }
         public void SetPerkeyRandomRandomMode() { Effect(RANDOM, 0); }
         public void SetPerkeyRandomColorMode() { Effect(RANDOM, 1); }
         public void SetPerkeyRandomColorMode(Color c) { Effect(RANDOM, 1, c); }
@@ -270,10 +270,13 @@ namespace CC
 
         public Color GetPerkeyStaticColor(int row, int column)
         {
-            object c = Registry.CurrentUser.OpenSubKey(PKB)?.GetValue(((row << 5) | column).ToString("x2"));
-            if (c == null) return PerkeyCustomDefaultStaticColor();
-            int rgb = (int)c;
-            return Color.FromRgb((byte)(rgb >> 16), (byte)(rgb >> 8), (byte)rgb);
+            using (RegistryKey pkb = Registry.CurrentUser.OpenSubKey(PKB))
+            {
+                object c = pkb?.GetValue(((row << 5) | column).ToString("x2"));
+                if (c == null) return PerkeyCustomDefaultStaticColor();
+                int rgb = (int)c;
+                return Color.FromRgb((byte)(rgb >> 16), (byte)(rgb >> 8), (byte)rgb);
+            }
         }
 
         public void SetPerkeyStaticColor(byte key, Color c) { SetLEDStatus(1, key, c.R, c.G, c.B); }
@@ -299,7 +302,6 @@ namespace CC
         public void PerkeyStaticDefault()
         {
             Registry.CurrentUser.DeleteSubKeyTree(PKB, false);
-            Registry.CurrentUser.CreateSubKey(PKB).Dispose();
             Color c = PerkeyCustomDefaultStaticColor();
             for (int key = 0; key < 256; key++) SetPerkeyStaticColor((byte)key, c);
         }
