@@ -18,8 +18,9 @@ namespace DCHUService.Tests
 		{
 			Directory.CreateDirectory(dir);
 			Environment.SetEnvironmentVariable("MONO_EVENTLOG_TYPE", "local:" + dir);
-			EventLog.CreateEventSource("PowerBIOSServer_Out", "OutLog");
-			EventLog.CreateEventSource("PowerBIOSServer", "PowerBiosServerLog");
+			// the event logs and their sources, made as the README's start makes them
+			foreach (string source in new[] { "OutLog/PowerBIOSServer_Out", "PowerBiosServerLog/PowerBIOSServerSource", "PowerBiosServerLog/PowerBIOSServer" })
+				Directory.CreateDirectory(Path.Combine(dir, source));
 		}
 
 		static bool WaitFor(Func<bool> done)

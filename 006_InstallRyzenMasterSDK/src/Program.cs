@@ -14,7 +14,7 @@ namespace InstallRyzenMasterSDK
         public static extern int GetProductID_PCI();
 
         private static string strCurrentPath = Path.GetDirectoryName(System.Windows.Forms.Application.ExecutablePath);
-        private static string targetDirectory = Environment.GetEnvironmentVariable("CONTROLCENTER_DCHU_DIR") ?? @"C:\Program Files (x86)\ControlCenter\DCHU\";
+        private static string targetDirectory = @"C:\Program Files (x86)\ControlCenter\DCHU\";
         private static string[] fileEntries = null;
 
         const int SW_HIDE = 0;

@@ -16,21 +16,16 @@ namespace InstallRyzenMasterSDK.Tests
 
 		public InstallRyzenMasterSDKTests()
 		{
-			// the program with the SDK files beside it, as the installer lays them
 			Directory.CreateDirectory(dir);
-			foreach (string file in Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory, "InstallRyzenMasterSDK.exe*").Concat(Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory, "lib*.so")))
-				File.Copy(file, Path.Combine(dir, Path.GetFileName(file)));
-			foreach (string file in sdkFiles)
-				File.WriteAllText(Path.Combine(dir, file), "new " + file);
 			Environment.SetEnvironmentVariable("MONO_EVENTLOG_TYPE", "local:" + Path.Combine(dir, "log"));
 			Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", Path.Combine(dir, "registry"));
 			Environment.SetEnvironmentVariable("INSYDEDCHU_STORE", Path.Combine(dir, "InsydeDCHU.bin"));
-			Environment.SetEnvironmentVariable("CONTROLCENTER_DCHU_DIR", Target(""));
 		}
 
+		// the program where it is built, with the SDK files beside it, run as the README starts it in a working folder
 		string Run(string productId)
 		{
-			var start = new ProcessStartInfo("mono", Path.Combine(dir, "InstallRyzenMasterSDK.exe")) { UseShellExecute = false };
+			var start = new ProcessStartInfo("mono", Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "InstallRyzenMasterSDK.exe")) { UseShellExecute = false, WorkingDirectory = dir };
 			start.EnvironmentVariables["PRODUCT_ID_PCI"] = productId;
 			using (var run = Process.Start(start))
 			{
@@ -40,7 +35,8 @@ namespace InstallRyzenMasterSDK.Tests
 			return string.Join("\n", new EventLog("OutLog").Entries.Cast<EventLogEntry>().Select(e => e.Message));
 		}
 
-		string Target(string file) => Path.Combine(dir, "DCHU", file);
+		// the program's target folder, C:\Program Files (x86)\ControlCenter\DCHU\, is a folder of that name in the working folder
+		string Target(string file) => Path.Combine(dir, @"C:\Program Files (x86)\ControlCenter\DCHU\", file);
 
 		static string Version() => string.Join(".", DCHU.ReadAppSettings(0, 40, 4));
 
@@ -54,7 +50,7 @@ namespace InstallRyzenMasterSDK.Tests
 
 			Assert.Equal("kept", File.ReadAllText(Target("Device.dll")));
 			foreach (string file in sdkFiles.Where(f => f != "Device.dll"))
-				Assert.Equal("new " + file, File.ReadAllText(Target(file)));
+				Assert.Equal(File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, file)), File.ReadAllText(Target(file)));
 			Assert.Equal("1.6.0.0", Version());
 			Assert.Contains("InstallRyzenMasterSDK, install AMD Ryzen Master Driver done, Version:1.6.0.0", log);
 		}
