@@ -8,8 +8,8 @@ using Xunit;
 
 namespace KillerLU.Tests
 {
-	// KillerLU.exe run as a user would: mono, with $WINDIR a folder whose system32 holds the sc.exe and
-	// MsiExec.exe stand-ins (the current folder) and the KillerNetworkService.exe stand-in under drivers\CalviVel\Killer.
+	// KillerLU.exe run as the README starts it: mono, with $WINDIR a folder whose system32 holds the sc.exe and
+	// MsiExec.exe stand-ins and is on the PATH, and the KillerNetworkService.exe stand-in under drivers\CalviVel\Killer.
 	public class KillerLUTests
 	{
 		const string Uninstall = @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall";
@@ -58,8 +58,9 @@ namespace KillerLU.Tests
 		static int Run(string args, out string output)
 		{
 			var start = new ProcessStartInfo("mono", Path.GetFullPath("KillerLU.exe") + " " + args)
-			{ UseShellExecute = false, RedirectStandardOutput = true, WorkingDirectory = system32 };
+			{ UseShellExecute = false, RedirectStandardOutput = true, WorkingDirectory = dir };
 			start.EnvironmentVariables["WINDIR"] = Path.Combine(dir, "Windows");
+			start.EnvironmentVariables["PATH"] = system32 + ":" + Environment.GetEnvironmentVariable("PATH");
 			using (Process p = Process.Start(start))
 			{
 				output = p.StandardOutput.ReadToEnd();
