@@ -642,6 +642,7 @@ namespace FanSpeedSetting
                     CB_Week.IsChecked = false;
                 else
                 {
+                    CB_Week.IsChecked = true;
                     if ((Global.fan.AntiDust_S_Day & 1) == 1)
                         CB_0.IsChecked = true;
                     else

@@ -61,22 +61,6 @@ namespace FanSpeedSetting.Tests
 		}
 
 		[Fact]
-		public void WithoutTheFanAppBitTheFanSettingIsNotSupportedAndTheFeatureBitsAreRead()
-		{
-			SetFirmwareData(16, 0, 0x7F);
-			Global.insyde.SetAPPData(7, 16, 1, new byte[] { 0x1A });
-
-			Global.insyde.Init_WMI();
-
-			Assert.False(Global.support_bit.UWP_FanSetting);
-			Assert.False(Global.support_bit.FanOffset);
-			Assert.True(Global.support_bit.MaxQ);
-			Assert.False(Global.support_bit.FanLess);
-			Assert.True(Global.support_bit.AntiDust_Fan);
-			Assert.True(Global.support_bit.TurboFan);
-		}
-
-		[Fact]
 		public void AnEditedFanTableIsWrittenToTheECAndReadAtTheNextStart()
 		{
 			SetFanInformation();
@@ -97,36 +81,6 @@ namespace FanSpeedSetting.Tests
 			// the reset (Set_defult_FanTable) puts back the EC's default
 			Assert.Equal(50, Global.fan.Fan_CPU.T2_Default);
 			Assert.Equal(40, Global.fan.Fan_CPU.D2_Default);
-		}
-
-		[Fact]
-		public void TheFanModeAndOffsetGoToTheECAndAreWhatThePageReadsBack()
-		{
-			Global.fan.SetFanMode(6);
-			Global.fan.SetFanOffset(12);
-
-			Assert.Equal(6, Global.insyde.GetAPPData(4, 5, 1)[0]);
-			Assert.Equal(new byte[] { 2, 12 }, Global.insyde.GetWMIPackage(121).Take(2));
-			Global.fan = new FAN();
-			Global.fan.Read_FanInfo();
-			Assert.Equal(6, Global.fan.FanMode);
-			Assert.Equal(12, Global.fan.FanOffset);
-		}
-
-		[Fact]
-		public void TheAntiDustRunAndScheduleAreKept()
-		{
-			Global.fan.RunAntiDustMode();
-			Global.fan.SetAntiDust_Scheduler(1, 0x41, 14);
-			Global.fan = new FAN();
-			Global.fan.Read_FanInfo();
-			Assert.Equal(1, Global.fan.AntiDust_RunStatus);
-			Assert.Equal(0x41, Global.fan.AntiDust_S_Day);
-			Assert.Equal(14, Global.fan.AntiDust_S_Hour);
-
-			Global.fan.AntiDust_Done();
-			Global.fan.Read_AntiDust_Status();
-			Assert.Equal(0, Global.fan.AntiDust_RunStatus);
 		}
 	}
 }

@@ -51,20 +51,34 @@ namespace FanSpeedSetting.Common
 
         static void ReadTable(byte[] buf, int at, ref Global.FanArgs fan)
         {
-            fan.T1 = buf[at]; fan.T2 = buf[at + 1]; fan.T3 = buf[at + 2]; fan.T4 = buf[at + 3];
-            fan.D1 = buf[at + 4]; fan.D2 = buf[at + 5]; fan.D3 = buf[at + 6]; fan.D4 = buf[at + 7];
+            fan.T1 = buf[at];
+            fan.T2 = buf[at + 1];
+            fan.T3 = buf[at + 2];
+            fan.T4 = buf[at + 3];
+            fan.D1 = buf[at + 4];
+            fan.D2 = buf[at + 5];
+            fan.D3 = buf[at + 6];
+            fan.D4 = buf[at + 7];
         }
 
         static void WriteTable(byte[] buf, int at, Global.FanArgs fan)
         {
-            buf[at] = fan.T1; buf[at + 1] = fan.T2; buf[at + 2] = fan.T3; buf[at + 3] = fan.T4;
-            buf[at + 4] = fan.D1; buf[at + 5] = fan.D2; buf[at + 6] = fan.D3; buf[at + 7] = fan.D4;
+            buf[at] = fan.T1;
+            buf[at + 1] = fan.T2;
+            buf[at + 2] = fan.T3;
+            buf[at + 3] = fan.T4;
+            buf[at + 4] = fan.D1;
+            buf[at + 5] = fan.D2;
+            buf[at + 6] = fan.D3;
+            buf[at + 7] = fan.D4;
         }
 
         static void ReadDefault(byte[] buf, int at, ref Global.FanArgs fan)
         {
-            fan.T2_Default = buf[at + 1]; fan.T3_Default = buf[at + 2];
-            fan.D2_Default = buf[at + 5]; fan.D3_Default = buf[at + 6];
+            fan.T2_Default = buf[at + 1];
+            fan.T3_Default = buf[at + 2];
+            fan.D2_Default = buf[at + 5];
+            fan.D3_Default = buf[at + 6];
         }
 
         // the EC's default tables: the points a reset puts back
