@@ -5,7 +5,7 @@
  * through the per-key LED library and keep them in the registry (LED\PKB). What the machine has is
  * read from the firmware: WMI 13 byte 0x0F (keyboard type) and byte 0x10 (feature bits), WMI 17
  * (custom id at 2, skin colour at 3, ten palette colours at 6, per-key default colour at 36) and
- * the WMI 122 flags kept in the registry (light bar bit 12, logo bit 18).
+ * the WMI 122 flags the main window keeps in the registry at start (light bar bit 12, logo bit 18).
  */
 using System;
 using System.Runtime.InteropServices;
@@ -16,18 +16,45 @@ namespace CC
 {
     public class KBModule
     {
-        const int PAGE = 2, LENGTH = 64, WMI_KB_LED = 103;
-        const string PKB = "Software\\ControlCenter2.0\\LED\\PKB";
+        private const int LED_RECORD_PAGE = 2;
+        private const int LED_RECORD_LENGTH = 64;
+        private const int WMI_KB_LED = 103;
+        private const int WMI_KB_INFO = 13;
+        private const int WMI_CUSTOM_INFO = 17;
+        private const int WMI_PACKAGE_SIZE = 256;
+        private const string PERKEY_COLOR_KEY = "Software\\ControlCenter2.0\\LED\\PKB";
 
         // Record layout by offset: 0 mode, 1 on/off status, 2 brightness, 3 speed, 4 sleep timer on,
         // 5-7 sleep timer in seconds, 8 per-key static status, 9 override boot effect, 10 three-part
         // status, 11 whole keyboard RGB, 14 left, 17 mid, 20 right, 23 logo, 26 light bar, then for each
         // per-key effect its status and RGB: 29 breath, 33 blink, 37 ripple (status 0-1 ripple,
         // 2-3 reactive), 41 wave, 45 scan (a second RGB at 49), 52 random, 56 snake, 60 Fn.
-        const int ALL = 11, LEFT = 14, MID = 17, RIGHT = 20, LOGO = 23, LIGHTBAR = 26;
-        const int BREATH = 29, BLINK = 33, RIPPLE = 37, WAVE = 41, SCAN = 45, SCAN2 = 49, RANDOM = 52, SNAKE = 56, FN = 60;
+        private const int MODE = 0;
+        private const int STATUS = 1;
+        private const int BRIGHTNESS = 2;
+        private const int SPEED = 3;
+        private const int SLEEP_TIMER_TRIGGER = 4;
+        private const int SLEEP_TIMER = 5;
+        private const int STATIC_STATUS = 8;
+        private const int OVERRIDE_BOOT_EFFECT = 9;
+        private const int RGB_3PART_STATUS = 10;
+        private const int RGB_ALL = 11;
+        private const int RGB_LEFT = 14;
+        private const int RGB_MID = 17;
+        private const int RGB_RIGHT = 20;
+        private const int RGB_LOGO = 23;
+        private const int RGB_LIGHTBAR = 26;
+        private const int PERKEY_BREATH = 29;
+        private const int PERKEY_BLINK = 33;
+        private const int PERKEY_RIPPLE = 37;
+        private const int PERKEY_WAVE = 41;
+        private const int PERKEY_SCAN = 45;
+        private const int PERKEY_SCAN_COLOR2 = 49;
+        private const int PERKEY_RANDOM = 52;
+        private const int PERKEY_SNAKE = 56;
+        private const int PERKEY_FN = 60;
 
-        readonly byte[] rec = new byte[LENGTH];
+        private readonly byte[] ledRecord = new byte[LED_RECORD_LENGTH];
 
         public event EventHandler UpdateBrightness;
         public event EventHandler UpdateUILanguage;
@@ -48,243 +75,612 @@ namespace CC
         [DllImport("perkey_api.dll", EntryPoint = "SetLEDStatus", CallingConvention = CallingConvention.Cdecl)]
         public static extern void SetLEDStatus(byte cmd, byte data0, byte data1, byte data2, byte data3);
 
-        public int Mode { get { return rec[0]; } set { rec[0] = (byte)value; } }
-        public int Status { get { return rec[1]; } set { rec[1] = (byte)value; } }
-        public int Speed { get { return rec[3]; } set { rec[3] = (byte)value; } }
-        public int SleepTimerTrigger { get { return rec[4]; } set { rec[4] = (byte)value; } }
-        public int SleepTimer { get { return rec[5] | rec[6] << 8 | rec[7] << 16; } set { rec[5] = (byte)value; rec[6] = (byte)(value >> 8); rec[7] = (byte)(value >> 16); } }
-        public int StaticStatus { get { return rec[8]; } set { rec[8] = (byte)value; } }
-        public int OverrideBootEffect { get { return rec[9]; } }
-
-        static byte[] Wmi(int command)
+        public int Mode
         {
-            byte[] data = new byte[256];
-            GetDCHU_Data_Buffer(command, ref data[0]);
-            return data;
+            get
+            {
+                return ledRecord[MODE];
+            }
+            set
+            {
+                ledRecord[MODE] = (byte)value;
+            }
         }
 
-        static Color Rgb(byte[] data, int at)
+        public int Status
         {
-            return Color.FromRgb(data[at], data[at + 1], data[at + 2]);
+            get
+            {
+                return ledRecord[STATUS];
+            }
+            set
+            {
+                ledRecord[STATUS] = (byte)value;
+            }
         }
 
-        void Put(int at, Color c)
+        public int Speed
         {
-            rec[at] = c.R;
-            rec[at + 1] = c.G;
-            rec[at + 2] = c.B;
+            get
+            {
+                return ledRecord[SPEED];
+            }
+            set
+            {
+                ledRecord[SPEED] = (byte)value;
+            }
         }
 
-        void Save()
+        public int SleepTimerTrigger
         {
-            WriteAppSettings(PAGE, 0, LENGTH, ref rec[0]);
-            SetDCHU_Data(WMI_KB_LED, rec, LENGTH);
+            get
+            {
+                return ledRecord[SLEEP_TIMER_TRIGGER];
+            }
+            set
+            {
+                ledRecord[SLEEP_TIMER_TRIGGER] = (byte)value;
+            }
         }
 
-        public int GetKBType() { return Wmi(13)[0x0F] & 0xF; }
-        public int CustomID() { return Wmi(17)[2]; }
-        public Color CustomMainSkin() { return Rgb(Wmi(17), 3); }
+        public int SleepTimer
+        {
+            get
+            {
+                return ledRecord[SLEEP_TIMER] | ledRecord[SLEEP_TIMER + 1] << 8 | ledRecord[SLEEP_TIMER + 2] << 16;
+            }
+            set
+            {
+                ledRecord[SLEEP_TIMER] = (byte)value;
+                ledRecord[SLEEP_TIMER + 1] = (byte)(value >> 8);
+                ledRecord[SLEEP_TIMER + 2] = (byte)(value >> 16);
+            }
+        }
+
+        public int StaticStatus
+        {
+            get
+            {
+                return ledRecord[STATIC_STATUS];
+            }
+            set
+            {
+                ledRecord[STATIC_STATUS] = (byte)value;
+            }
+        }
+
+        public int OverrideBootEffect
+        {
+            get
+            {
+                return ledRecord[OVERRIDE_BOOT_EFFECT];
+            }
+        }
+
+        // A firmware WMI function's 256-byte data, as 003 reads it through DCHU.
+        internal static byte[] GetWMIPackage(int command)
+        {
+            byte[] package = new byte[WMI_PACKAGE_SIZE];
+            GetDCHU_Data_Buffer(command, ref package[0]);
+            return package;
+        }
+
+        private static Color ReadColor(byte[] data, int offset)
+        {
+            return Color.FromRgb(data[offset], data[offset + 1], data[offset + 2]);
+        }
+
+        private void WriteRecordColor(int offset, Color color)
+        {
+            ledRecord[offset] = color.R;
+            ledRecord[offset + 1] = color.G;
+            ledRecord[offset + 2] = color.B;
+        }
+
+        private void SaveAndSendRecord()
+        {
+            WriteAppSettings(LED_RECORD_PAGE, 0, LED_RECORD_LENGTH, ref ledRecord[0]);
+            SetDCHU_Data(WMI_KB_LED, ledRecord, LED_RECORD_LENGTH);
+        }
+
+        public int GetKBType()
+        {
+            return GetWMIPackage(WMI_KB_INFO)[0x0F] & 0xF;
+        }
+
+        public int CustomID()
+        {
+            return GetWMIPackage(WMI_CUSTOM_INFO)[2];
+        }
+
+        public Color CustomMainSkin()
+        {
+            return ReadColor(GetWMIPackage(WMI_CUSTOM_INFO), 3);
+        }
 
         public void GetPalette(ref Color[] palette)
         {
-            byte[] data = Wmi(17);
+            byte[] customInfo = GetWMIPackage(WMI_CUSTOM_INFO);
             for (int i = 0; i < palette.Length && i < 10; i++)
-                palette[i] = Rgb(data, 6 + i * 3);
+            {
+                palette[i] = ReadColor(customInfo, 6 + i * 3);
+            }
         }
 
-        bool Feature(int bit) { return (Wmi(13)[0x10] >> bit & 1) == 1; }
-        public bool SupportPerkeyNewEffect() { return Feature(0); }
-        public bool SupportWhiteKB6Level() { return Feature(1); }
-        public bool SupportPerkeyCustomStatic() { return Feature(2); }
-        public bool SupportOverrideBootEffect() { return Feature(3); }
-        public bool SupportLightbar_x170() { return Feature(4); }
-        public bool IsCustom3ColKB() { return Feature(5); }
-        public bool SupportLightbar() { return (Global.RW_REG.WMI_122() >> 12 & 1) == 1; }
-        public bool SupportLogo() { return (Global.RW_REG.WMI_122() >> 18 & 1) == 1; }
+        private bool IsFeatureBitSet(int bit)
+        {
+            return (GetWMIPackage(WMI_KB_INFO)[0x10] >> bit & 1) == 1;
+        }
+
+        public bool SupportPerkeyNewEffect()
+        {
+            return IsFeatureBitSet(0);
+        }
+
+        public bool SupportWhiteKB6Level()
+        {
+            return IsFeatureBitSet(1);
+        }
+
+        public bool SupportPerkeyCustomStatic()
+        {
+            return IsFeatureBitSet(2);
+        }
+
+        public bool SupportOverrideBootEffect()
+        {
+            return IsFeatureBitSet(3);
+        }
+
+        public bool SupportLightbar_x170()
+        {
+            return IsFeatureBitSet(4);
+        }
+
+        public bool IsCustom3ColKB()
+        {
+            return IsFeatureBitSet(5);
+        }
+
+        public bool SupportLightbar()
+        {
+            return (Global.RW_REG.WMI_122() >> 12 & 1) == 1;
+        }
+
+        public bool SupportLogo()
+        {
+            return (Global.RW_REG.WMI_122() >> 18 & 1) == 1;
+        }
 
         // The version the control center app wrote at page 0, offsets 4-7.
         public string GetCurrentAppVersion()
         {
-            byte[] v = new byte[4];
-            ReadAppSettings(0, 4, 4, ref v[0]);
-            return string.Join(".", v);
+            byte[] version = new byte[4];
+            ReadAppSettings(0, 4, 4, ref version[0]);
+            return string.Join(".", version);
         }
 
         // A first run stores the defaults: on, brightness 2, speed 2, sleep timer off at 30 s, white
         // colours with every effect on random colours.
         public void FirstRun()
         {
-            Array.Clear(rec, 0, LENGTH);
+            Array.Clear(ledRecord, 0, LED_RECORD_LENGTH);
             Status = 1;
-            rec[2] = 2;
+            ledRecord[BRIGHTNESS] = 2;
             Speed = 2;
             SleepTimer = 30;
-            for (int at = ALL; at < BREATH; at += 3) Put(at, Colors.White);
-            foreach (int at in new[] { BREATH, BLINK, RIPPLE, WAVE, SCAN, RANDOM, SNAKE, FN }) Put(at + 1, Colors.White);
-            Put(SCAN2, Colors.White);
-            Save();
+            for (int offset = RGB_ALL; offset < PERKEY_BREATH; offset += 3)
+            {
+                WriteRecordColor(offset, Colors.White);
+            }
+            foreach (int effect in new[] { PERKEY_BREATH, PERKEY_BLINK, PERKEY_RIPPLE, PERKEY_WAVE, PERKEY_SCAN, PERKEY_RANDOM, PERKEY_SNAKE, PERKEY_FN })
+            {
+                WriteRecordColor(effect + 1, Colors.White);
+            }
+            WriteRecordColor(PERKEY_SCAN_COLOR2, Colors.White);
+            SaveAndSendRecord();
         }
 
         // Loads the stored settings and sends them to the keyboard.
         public void Init()
         {
-            ReadAppSettings(PAGE, 0, LENGTH, ref rec[0]);
-            SetDCHU_Data(WMI_KB_LED, rec, LENGTH);
+            ReadAppSettings(LED_RECORD_PAGE, 0, LED_RECORD_LENGTH, ref ledRecord[0]);
+            SetDCHU_Data(WMI_KB_LED, ledRecord, LED_RECORD_LENGTH);
         }
 
-        public void Closing() { Save(); }
+        public void Closing()
+        {
+            SaveAndSendRecord();
+        }
 
         public void WriteLog(string log, string source)
         {
             CPUOC_Background.DebugLog.WriteDbgLog2Outlog(source + ", " + log);
         }
 
-        public int GetBrightness() { return rec[2]; }
+        public int GetBrightness()
+        {
+            return ledRecord[BRIGHTNESS];
+        }
 
         public void SetBrightnessLevel(int level)
         {
-            rec[2] = (byte)level;
-            Save();
+            ledRecord[BRIGHTNESS] = (byte)level;
+            SaveAndSendRecord();
         }
 
         // The brightness and status the keyboard has now (a hotkey may have changed them).
         public int UpdateCurrentBrightness()
         {
-            ReadAppSettings(PAGE, 2, 1, ref rec[2]);
-            return rec[2];
+            ReadAppSettings(LED_RECORD_PAGE, BRIGHTNESS, 1, ref ledRecord[BRIGHTNESS]);
+            return ledRecord[BRIGHTNESS];
         }
 
-        public void UpdateCurrentStatus() { ReadAppSettings(PAGE, 1, 1, ref rec[1]); }
+        public void UpdateCurrentStatus()
+        {
+            ReadAppSettings(LED_RECORD_PAGE, STATUS, 1, ref ledRecord[STATUS]);
+        }
 
-        public void SetStatus() { Save(); }
-        public void SetMode() { Save(); }
+        public void SetStatus()
+        {
+            SaveAndSendRecord();
+        }
+
+        public void SetMode()
+        {
+            SaveAndSendRecord();
+        }
 
         public void SetRGB3ParStatusOn()
         {
-            rec[10] = 1;
-            Save();
+            ledRecord[RGB_3PART_STATUS] = 1;
+            SaveAndSendRecord();
         }
 
         public void SetOverrideBootEffect(int value)
         {
-            rec[9] = (byte)value;
-            Save();
+            ledRecord[OVERRIDE_BOOT_EFFECT] = (byte)value;
+            SaveAndSendRecord();
         }
 
         public void SetSleepTimerTrigger(int seconds)
         {
             SleepTimerTrigger = 1;
             SleepTimer = seconds;
-            Save();
+            SaveAndSendRecord();
         }
 
         public void SetSleepTimerTriggerOff()
         {
             SleepTimerTrigger = 0;
-            Save();
+            SaveAndSendRecord();
         }
 
-        public Color GetRGBAllColor() { return Rgb(rec, ALL); }
-        public Color GetRGBLeftColor() { return Rgb(rec, LEFT); }
-        public Color GetRGBMidColor() { return Rgb(rec, MID); }
-        public Color GetRGBRightColor() { return Rgb(rec, RIGHT); }
-        public Color GetRGBLogoColor() { return Rgb(rec, LOGO); }
-        public Color GetRGBLightBarColor() { return Rgb(rec, LIGHTBAR); }
-        public void SetRGBAllColor(Color c) { Put(ALL, c); }
-        public void SetRGBLeftColor(Color c) { Put(LEFT, c); }
-        public void SetRGBMidColor(Color c) { Put(MID, c); }
-        public void SetRGBRightColor(Color c) { Put(RIGHT, c); }
-        public void SetRGBLogoColor(Color c) { Put(LOGO, c); }
-        public void SetRGBLightBarColor(Color c) { Put(LIGHTBAR, c); }
+        public Color GetRGBAllColor()
+        {
+            return ReadColor(ledRecord, RGB_ALL);
+        }
 
-        public int GetPerkeyBreathStatus() { return rec[BREATH]; }
-        public int GetPerkeyBlinkStatus() { return rec[BLINK]; }
-        public int GetPerkeyRippleStatus() { return rec[RIPPLE]; }
-        public int GetPerkeyWaveStatus() { return rec[WAVE]; }
-        public int GetPerkeyScanStatus() { return rec[SCAN]; }
-        public int GetPerkeyRandomStatus() { return rec[RANDOM]; }
-        public int GetPerkeySnakeStatus() { return rec[SNAKE]; }
-        public Color GetPerkeyBreathColor() { return Rgb(rec, BREATH + 1); }
-        public Color GetPerkeyBlinkColor() { return Rgb(rec, BLINK + 1); }
-        public Color GetPerkeyRippleColor() { return Rgb(rec, RIPPLE + 1); }
-        public Color GetPerkeyWaveColor() { return Rgb(rec, WAVE + 1); }
-        public Color GetPerkeyScanColor1() { return Rgb(rec, SCAN + 1); }
-        public Color GetPerkeyScanColor2() { return Rgb(rec, SCAN2); }
-        public Color GetPerkeyRandomColor() { return Rgb(rec, RANDOM + 1); }
-        public Color GetPerkeySnakeColor() { return Rgb(rec, SNAKE + 1); }
-        public Color GetPerkeyFnColor() { return Rgb(rec, FN + 1); }
+        public Color GetRGBLeftColor()
+        {
+            return ReadColor(ledRecord, RGB_LEFT);
+        }
+
+        public Color GetRGBMidColor()
+        {
+            return ReadColor(ledRecord, RGB_MID);
+        }
+
+        public Color GetRGBRightColor()
+        {
+            return ReadColor(ledRecord, RGB_RIGHT);
+        }
+
+        public Color GetRGBLogoColor()
+        {
+            return ReadColor(ledRecord, RGB_LOGO);
+        }
+
+        public Color GetRGBLightBarColor()
+        {
+            return ReadColor(ledRecord, RGB_LIGHTBAR);
+        }
+
+        public void SetRGBAllColor(Color c)
+        {
+            WriteRecordColor(RGB_ALL, c);
+        }
+
+        public void SetRGBLeftColor(Color c)
+        {
+            WriteRecordColor(RGB_LEFT, c);
+        }
+
+        public void SetRGBMidColor(Color c)
+        {
+            WriteRecordColor(RGB_MID, c);
+        }
+
+        public void SetRGBRightColor(Color c)
+        {
+            WriteRecordColor(RGB_RIGHT, c);
+        }
+
+        public void SetRGBLogoColor(Color c)
+        {
+            WriteRecordColor(RGB_LOGO, c);
+        }
+
+        public void SetRGBLightBarColor(Color c)
+        {
+            WriteRecordColor(RGB_LIGHTBAR, c);
+        }
+
+        public int GetPerkeyBreathStatus()
+        {
+            return ledRecord[PERKEY_BREATH];
+        }
+
+        public int GetPerkeyBlinkStatus()
+        {
+            return ledRecord[PERKEY_BLINK];
+        }
+
+        public int GetPerkeyRippleStatus()
+        {
+            return ledRecord[PERKEY_RIPPLE];
+        }
+
+        public int GetPerkeyWaveStatus()
+        {
+            return ledRecord[PERKEY_WAVE];
+        }
+
+        public int GetPerkeyScanStatus()
+        {
+            return ledRecord[PERKEY_SCAN];
+        }
+
+        public int GetPerkeyRandomStatus()
+        {
+            return ledRecord[PERKEY_RANDOM];
+        }
+
+        public int GetPerkeySnakeStatus()
+        {
+            return ledRecord[PERKEY_SNAKE];
+        }
+
+        public Color GetPerkeyBreathColor()
+        {
+            return ReadColor(ledRecord, PERKEY_BREATH + 1);
+        }
+
+        public Color GetPerkeyBlinkColor()
+        {
+            return ReadColor(ledRecord, PERKEY_BLINK + 1);
+        }
+
+        public Color GetPerkeyRippleColor()
+        {
+            return ReadColor(ledRecord, PERKEY_RIPPLE + 1);
+        }
+
+        public Color GetPerkeyWaveColor()
+        {
+            return ReadColor(ledRecord, PERKEY_WAVE + 1);
+        }
+
+        public Color GetPerkeyScanColor1()
+        {
+            return ReadColor(ledRecord, PERKEY_SCAN + 1);
+        }
+
+        public Color GetPerkeyScanColor2()
+        {
+            return ReadColor(ledRecord, PERKEY_SCAN_COLOR2);
+        }
+
+        public Color GetPerkeyRandomColor()
+        {
+            return ReadColor(ledRecord, PERKEY_RANDOM + 1);
+        }
+
+        public Color GetPerkeySnakeColor()
+        {
+            return ReadColor(ledRecord, PERKEY_SNAKE + 1);
+        }
+
+        public Color GetPerkeyFnColor()
+        {
+            return ReadColor(ledRecord, PERKEY_FN + 1);
+        }
 
         // An effect's status: 0 random colours, else its own colour (wave and snake also carry the
         // direction: wave 0-7, snake 0-3, plus 8 or 4 with the colour).
-        void Effect(int at, int status)
+        private void SetPerkeyEffectStatus(int effect, int status)
         {
-            rec[at] = (byte)status;
-            Save();
+            ledRecord[effect] = (byte)status;
+            SaveAndSendRecord();
         }
 
-        void Effect(int at, int status, Color c)
+        private void SetPerkeyEffectStatus(int effect, int status, Color c)
         {
-            Put(at + 1, c);
-            Effect(at, status);
+            WriteRecordColor(effect + 1, c);
+            SetPerkeyEffectStatus(effect, status);
         }
 
-        public void SetPerkeyBreathRandomMode() { Effect(BREATH, 0); }
-        public void SetPerkeyBreathColorMode() { Effect(BREATH, 1); }
-        public void SetPerkeyBreathColorMode(Color c) { Effect(BREATH, 1, c); }
-        public void SetPerkeyBlinkRandomMode() { Effect(BLINK, 0); }
-        public void SetPerkeyBlinkColorMode() { Effect(BLINK, 1); }
-        public void SetPerkeyBlinkColorMode(Color c) { Effect(BLINK, 1, c); }
-        public void SetPerkeyRippleRandomMode() { Effect(RIPPLE, 0); }
-        public void SetPerkeyRippleColorMode(Color c) { Effect(RIPPLE, 1, c); }
-        public void SetPerkeyFIAORandomMode() { Effect(RIPPLE, 2); }
-        public void SetPerkeyFIAOColorMode(Color c) { Effect(RIPPLE, 3, c); }
-        public void SetPerkeyWaveMode() { Save(); }
-        public void SetPerkeyWaveDefaultMode(int dir) { Effect(WAVE, dir); }
-        public void SetPerkeyWaveColorMode(int dir) { Effect(WAVE, dir); }
-        public void SetPerkeyWaveColorMode(int dir, Color c) { Effect(WAVE, dir, c); }
-        public void SetPerkeySnakeMode() { Save(); }
-        public void SetPerkeySnakeRandomMode(int dir) { Effect(SNAKE, dir); }
-        public void SetPerkeySnakeColorMode(int dir) { Effect(SNAKE, dir); }
-        public void SetPerkeySnakeColorMode(int dir, Color c) { Effect(SNAKE, dir, c); }
-        public void SetPerkeyScanMode() { Save(); }
-        public void SetPerkeyScanRandomMode() { Effect(SCAN, 0); }
-        public void SetPerkeyScanColorMode() { Effect(SCAN, 1); }
+        public void SetPerkeyBreathRandomMode()
+        {
+            SetPerkeyEffectStatus(PERKEY_BREATH, 0);
+        }
+
+        public void SetPerkeyBreathColorMode()
+        {
+            SetPerkeyEffectStatus(PERKEY_BREATH, 1);
+        }
+
+        public void SetPerkeyBreathColorMode(Color c)
+        {
+            SetPerkeyEffectStatus(PERKEY_BREATH, 1, c);
+        }
+
+        public void SetPerkeyBlinkRandomMode()
+        {
+            SetPerkeyEffectStatus(PERKEY_BLINK, 0);
+        }
+
+        public void SetPerkeyBlinkColorMode()
+        {
+            SetPerkeyEffectStatus(PERKEY_BLINK, 1);
+        }
+
+        public void SetPerkeyBlinkColorMode(Color c)
+        {
+            SetPerkeyEffectStatus(PERKEY_BLINK, 1, c);
+        }
+
+        public void SetPerkeyRippleRandomMode()
+        {
+            SetPerkeyEffectStatus(PERKEY_RIPPLE, 0);
+        }
+
+        public void SetPerkeyRippleColorMode(Color c)
+        {
+            SetPerkeyEffectStatus(PERKEY_RIPPLE, 1, c);
+        }
+
+        public void SetPerkeyFIAORandomMode()
+        {
+            SetPerkeyEffectStatus(PERKEY_RIPPLE, 2);
+        }
+
+        public void SetPerkeyFIAOColorMode(Color c)
+        {
+            SetPerkeyEffectStatus(PERKEY_RIPPLE, 3, c);
+        }
+
+        public void SetPerkeyWaveMode()
+        {
+            SaveAndSendRecord();
+        }
+
+        public void SetPerkeyWaveDefaultMode(int dir)
+        {
+            SetPerkeyEffectStatus(PERKEY_WAVE, dir);
+        }
+
+        public void SetPerkeyWaveColorMode(int dir)
+        {
+            SetPerkeyEffectStatus(PERKEY_WAVE, dir);
+        }
+
+        public void SetPerkeyWaveColorMode(int dir, Color c)
+        {
+            SetPerkeyEffectStatus(PERKEY_WAVE, dir, c);
+        }
+
+        public void SetPerkeySnakeMode()
+        {
+            SaveAndSendRecord();
+        }
+
+        public void SetPerkeySnakeRandomMode(int dir)
+        {
+            SetPerkeyEffectStatus(PERKEY_SNAKE, dir);
+        }
+
+        public void SetPerkeySnakeColorMode(int dir)
+        {
+            SetPerkeyEffectStatus(PERKEY_SNAKE, dir);
+        }
+
+        public void SetPerkeySnakeColorMode(int dir, Color c)
+        {
+            SetPerkeyEffectStatus(PERKEY_SNAKE, dir, c);
+        }
+
+        public void SetPerkeyScanMode()
+        {
+            SaveAndSendRecord();
+        }
+
+        public void SetPerkeyScanRandomMode()
+        {
+            SetPerkeyEffectStatus(PERKEY_SCAN, 0);
+        }
+
+        public void SetPerkeyScanColorMode()
+        {
+            SetPerkeyEffectStatus(PERKEY_SCAN, 1);
+        }
 
         public void SetPerkeyScanColorMode(Color c1, Color c2)
         {
-            Put(SCAN2, c2);
-            Effect(SCAN, 1, c1);
+            WriteRecordColor(PERKEY_SCAN_COLOR2, c2);
+            SetPerkeyEffectStatus(PERKEY_SCAN, 1, c1);
         }
 
-        public void SetPerkeyRandomMode() { Save(); }
-        public void SetPerkeyRandomRandomMode() { Effect(RANDOM, 0); }
-        public void SetPerkeyRandomColorMode() { Effect(RANDOM, 1); }
-        public void SetPerkeyRandomColorMode(Color c) { Effect(RANDOM, 1, c); }
-        public void SetPerkeyFnColorMode(Color c) { Effect(FN, 1, c); }
+        public void SetPerkeyRandomMode()
+        {
+            SaveAndSendRecord();
+        }
+
+        public void SetPerkeyRandomRandomMode()
+        {
+            SetPerkeyEffectStatus(PERKEY_RANDOM, 0);
+        }
+
+        public void SetPerkeyRandomColorMode()
+        {
+            SetPerkeyEffectStatus(PERKEY_RANDOM, 1);
+        }
+
+        public void SetPerkeyRandomColorMode(Color c)
+        {
+            SetPerkeyEffectStatus(PERKEY_RANDOM, 1, c);
+        }
+
+        public void SetPerkeyFnColorMode(Color c)
+        {
+            SetPerkeyEffectStatus(PERKEY_FN, 1, c);
+        }
 
         // Per-key static colours: a key's code is its row (top three bits) and column (low five bits).
         public Color PerkeyCustomDefaultStaticColor()
         {
-            return SupportPerkeyCustomStatic() ? Rgb(Wmi(17), 36) : Colors.White;
+            if (SupportPerkeyCustomStatic())
+            {
+                return ReadColor(GetWMIPackage(WMI_CUSTOM_INFO), 36);
+            }
+            return Colors.White;
         }
 
         public Color GetPerkeyStaticColor(int row, int column)
         {
-            using (RegistryKey pkb = Registry.CurrentUser.OpenSubKey(PKB))
+            using (RegistryKey perkeyColors = Registry.CurrentUser.OpenSubKey(PERKEY_COLOR_KEY))
             {
-                object c = pkb?.GetValue(((row << 5) | column).ToString("x2"));
-                if (c == null) return PerkeyCustomDefaultStaticColor();
-                int rgb = (int)c;
+                object stored = perkeyColors?.GetValue(((row << 5) | column).ToString("x2"));
+                if (stored == null)
+                {
+                    return PerkeyCustomDefaultStaticColor();
+                }
+                int rgb = (int)stored;
                 return Color.FromRgb((byte)(rgb >> 16), (byte)(rgb >> 8), (byte)rgb);
             }
         }
 
-        public void SetPerkeyStaticColor(byte key, Color c) { SetLEDStatus(1, key, c.R, c.G, c.B); }
+        public void SetPerkeyStaticColor(byte key, Color c)
+        {
+            SetLEDStatus(1, key, c.R, c.G, c.B);
+        }
 
         public void SetPerkeyStaticColorOnlyReg(byte key, Color c)
         {
-            using (RegistryKey pkb = Registry.CurrentUser.CreateSubKey(PKB))
-                pkb.SetValue(key.ToString("x2"), c.R << 16 | c.G << 8 | c.B, RegistryValueKind.DWord);
+            using (RegistryKey perkeyColors = Registry.CurrentUser.CreateSubKey(PERKEY_COLOR_KEY))
+            {
+                perkeyColors.SetValue(key.ToString("x2"), c.R << 16 | c.G << 8 | c.B, RegistryValueKind.DWord);
+            }
         }
 
         public void SetPerkeyStaticColorWithReg(byte key, Color c)
@@ -295,15 +691,21 @@ namespace CC
 
         public void PerkeyClearColor()
         {
-            for (int key = 0; key < 256; key++) SetPerkeyStaticColor((byte)key, Colors.Black);
+            for (int key = 0; key < 256; key++)
+            {
+                SetPerkeyStaticColor((byte)key, Colors.Black);
+            }
         }
 
         // Forgets the stored key colours, so every key is the default colour again.
         public void PerkeyStaticDefault()
         {
-            Registry.CurrentUser.DeleteSubKeyTree(PKB, false);
-            Color c = PerkeyCustomDefaultStaticColor();
-            for (int key = 0; key < 256; key++) SetPerkeyStaticColor((byte)key, c);
+            Registry.CurrentUser.DeleteSubKeyTree(PERKEY_COLOR_KEY, false);
+            Color defaultColor = PerkeyCustomDefaultStaticColor();
+            for (int key = 0; key < 256; key++)
+            {
+                SetPerkeyStaticColor((byte)key, defaultColor);
+            }
         }
     }
 }

@@ -96,6 +96,7 @@ namespace CC
 			Microsoft.Win32.Registry.CurrentUser.CreateSubKey(text);
 			text = "Software\\ControlCenter2.0\\LED\\PKB";
 			Microsoft.Win32.Registry.CurrentUser.CreateSubKey(text);
+			Microsoft.Win32.Registry.SetValue("HKEY_CURRENT_USER\\Software\\ControlCenter2.0\\WMI\\", "WMI_122", BitConverter.ToInt32(KBModule.GetWMIPackage(122), 0), Microsoft.Win32.RegistryValueKind.DWord);
 			this.CC_Path = System.Windows.Forms.Application.StartupPath;
 			Global.MultiLang = new language();
 			KBModule kbmodule = new KBModule();
@@ -400,7 +401,7 @@ namespace CC
 				{
 					this.WindowFullSrceen();
 				}
-				else
+				else if (base.IsLoaded)
 				{
 					Global.RW_REG.window_Width = (int)this.Width;
 					Global.RW_REG.window_Height = (int)this.Height;

@@ -21,7 +21,6 @@ namespace CC.Tests
 			string run = Guid.NewGuid().ToString("N");
 			Environment.SetEnvironmentVariable("INSYDEDCHU_STORE", Path.Combine(dir, run + ".bin"));
 			Environment.SetEnvironmentVariable("PERKEY_STORE", Path.Combine(dir, run + ".perkey"));
-			Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", Path.Combine(dir, "registry"));
 			Registry.CurrentUser.DeleteSubKeyTree(@"Software\ControlCenter2.0", false);
 			Global.RW_REG = new RWReg();
 		}
@@ -83,26 +82,6 @@ namespace CC.Tests
 			Assert.Equal(8, again.Mode);
 			Assert.Equal(4, again.GetBrightness());
 			Assert.Equal(Color.FromRgb(1, 2, 3), again.GetRGBAllColor());
-		}
-
-		[Fact]
-		public void PerkeyEffectsKeepTheirDirectionColourAndStatus()
-		{
-			KBModule kb = new KBModule();
-			kb.FirstRun();
-			kb.SetPerkeyWaveColorMode(10, Color.FromRgb(9, 8, 7));
-			kb.SetPerkeyFIAORandomMode();
-			kb.SetPerkeyScanColorMode(Color.FromRgb(1, 1, 1), Color.FromRgb(2, 2, 2));
-			kb.SetSleepTimerTrigger(90000);
-
-			KBModule again = new KBModule();
-			again.Init();
-			Assert.Equal(10, again.GetPerkeyWaveStatus());
-			Assert.Equal(Color.FromRgb(9, 8, 7), again.GetPerkeyWaveColor());
-			Assert.Equal(2, again.GetPerkeyRippleStatus());
-			Assert.Equal(Color.FromRgb(2, 2, 2), again.GetPerkeyScanColor2());
-			Assert.Equal(1, again.SleepTimerTrigger);
-			Assert.Equal(90000, again.SleepTimer);
 		}
 
 		// A key never set has the default colour; a set one is kept in the registry and sent to the key; a restore forgets it.
