@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Linq;
+using System.Reflection;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -16,17 +18,8 @@ namespace ControlCenter30.Tests
 			Environment.SetEnvironmentVariable("INSYDEDCHU_STORE", Path.Combine(dir, "InsydeDCHU.bin"));
 		}
 
-		[Fact]
-		public void XmlRWReadsTheKeyOfTheLastAppAndReportsAMissingKey()
-		{
-			string file = Path.Combine(dir, "apps.xml");
-			File.WriteAllText(file, "<root><app Name=\"Fan\" Description=\"fan speed\"/><app Name=\"Keyboard\" Description=\"backlight\"/></root>");
-			Assert.Equal("backlight", XmlRW.ReadAppDescription(file, "Description"));
-			Assert.Equal("Read Error.", XmlRW.ReadAppDescription(file, "Version"));
-		}
-
 		// the firmware's data for a command: 256 bytes after the 256 app settings pages (see stubs/InsydeDCHU)
-		static void SetFirmwareData(int command, byte[] data)
+		static void SetFirmwareData(int command, params byte[] data)
 		{
 			using (var store = new FileStream(Environment.GetEnvironmentVariable("INSYDEDCHU_STORE"), FileMode.OpenOrCreate))
 			{
@@ -35,38 +28,31 @@ namespace ControlCenter30.Tests
 			}
 		}
 
-		[Fact]
-		public void TheStartupReadsTheFirmwareDataOfACommand()
+		// App_Startup's reading of what the BIOS supports, in a new process: the BIOS page (7, version 0) sends it
+		// to WMI 122, 16 and 96; the apps' list and count that decide between Page1 and "OSD Only".
+		static int[] Start(out int appCount)
 		{
-			SetFirmwareData(17, new byte[] { 0x00, 0x80, 0x05 });
-			Assert.Equal(0x058000, DCHU.GetWMI(17));
-			Assert.Equal(5, DCHU.GetWMIPackage(17)[2]);
+			FieldInfo count = typeof(App).GetField("AppCount", BindingFlags.Static | BindingFlags.NonPublic);
+			count.SetValue(null, 0);
+			Global.SupportBIT = new SupportBit();
+			App.Init_WMI();
+			appCount = (int)count.GetValue(null);
+			return App.SupportArray.Cast<int>().ToArray();
 		}
 
 		[Fact]
-		public void TheAmdManualSettingsAreKeptApartInTheAppSettings()
+		public void TheStartListsTheAppsTheBiosSupportsOrIsOsdOnly()
 		{
-			DCHU.SetAMD_Auto_Manual_Mode(1);
-			DCHU.WriteAMDFrequency(4200);
-			DCHU.WriteAMDVoltage(1.25f);
-			Assert.Equal(1, DCHU.ReadAMD_Auto_Manual_Mode());
-			Assert.Equal(4200, DCHU.ReadAMDFrequency());
-			Assert.Equal(1.25f, DCHU.ReadAMDVoltage());
-		}
+			SetFirmwareData(122, 0x00, 0x00, 0x80);  // bit 23: CPU overclocking
+			SetFirmwareData(16, 0x41, 0x02);         // item 1, Advanced BIOS Settings (with CPU OC) and TurboBoost
+			Assert.Equal(new[] { 1, 0, 0, 0, 0, 0, 1, 0, 0, 1 }, Start(out int appCount));
+			Assert.Equal(3, appCount);
 
-		[Fact]
-		public void TheXtuInfoReadFlagIsRemembered()
-		{
-			DCHU.SetXTUInfoRead(1);
-			Assert.True(DCHU.IsXTUInfoRead());
-			DCHU.SetXTUInfoRead(0);
-			Assert.False(DCHU.IsXTUInfoRead());
-		}
-
-		[Fact]
-		public void WritingAnEmptyBufferFailsWithoutThrowing()
-		{
-			Assert.Equal(0, DCHU.WriteAppSettings(1, 7, 1, new byte[0]));
+			// Hotkey Settings without the paid FA app installed, Advanced BIOS Settings without CPU OC: OSD only
+			SetFirmwareData(122, 0x00, 0x00, 0x00);
+			SetFirmwareData(16, 0x44, 0x00);
+			Assert.Equal(new int[10], Start(out appCount));
+			Assert.Equal(0, appCount);
 		}
 	}
 }

@@ -29,9 +29,6 @@ namespace ControlCenter30
         {
             CheckAppExistOrNot();
 
-            CC.loading load = new CC.loading();
-            load.Show();
-
             CheckFA30Installed(); //付費版FA是否安裝，
 
             GetWMIFlag(70, DCHU.GetWMI(70));
@@ -45,8 +42,6 @@ namespace ControlCenter30
             Init_WMI();
 
             SetAppVersion();
-
-            load.Close();
 
             if (AppCount == 0)
             {
