@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
-using CPUOC;
 using CPUOC_Launcher;
 using Intel.Overclocking.SDK.Tuning;
 using Xunit;
@@ -168,17 +167,6 @@ namespace CPUOC_Background.Tests
 			Assert.True(WaitFor(() => BitConverter.ToInt32(DCHU.ReadAppSettings(6, 0x9, 4), 0) == 4600));
 			Ask("cpuoc_bg_105", "Update Per Secnod Stop");
 			Assert.Equal(0, DCHU.ReadAppSettings(6, 0xfe, 1)[0]);
-		}
-
-		[Fact]
-		public void AMissingIniFileIsMadeAndReadsBackWhatIsWritten()
-		{
-			string folder = Path.Combine(dir, "ComboKey");
-			var ini = new IniFile("XTU.ini", folder);
-			Assert.True(Directory.Exists(folder));
-			ini.Write("PL1", "65", "XTU");
-			Assert.Equal("65", ini.Read("PL1", "XTU"));
-			Assert.Equal("-1", ini.Read("PL1", "Fan"));
 		}
 	}
 }

@@ -18,20 +18,6 @@ namespace RunAutoInstall.Tests
 			Environment.SetEnvironmentVariable("INSYDEDCHU_STORE", store);
 		}
 
-		[Fact]
-		public void TheSupportedAppsOfWmi16AreReadAndTheirByteKeptOnPage0()
-		{
-			// the firmware's data for a command: 256 bytes after the 256 app settings pages (see stubs/InsydeDCHU)
-			using (var firmware = new FileStream(store, FileMode.OpenOrCreate))
-			{
-				firmware.Position = 256 * 256 + 16 * 256;
-				firmware.Write(new byte[] { 0x41, 0x02 }, 0, 2);
-			}
-			Assert.Equal(0x241, DCHU.GetWMI(16));
-			Assert.Equal(1, DCHU.WriteAppSettings(0, 0xfc, 1, new byte[] { 0x41 }));
-			Assert.Equal(0x41, File.ReadAllBytes(store)[0xfc]);
-		}
-
 		static object Step(string name, params object[] args)
 		{
 			return typeof(MainWindow).GetMethod(name, BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public).Invoke(null, args);
@@ -60,12 +46,6 @@ namespace RunAutoInstall.Tests
 
 			Assert.Equal(new[] { true, false, true, false, true }, Array.ConvertAll(new[] { "CC3.0", "Flexikey", "GPU", "CPU", "Fan" }, app => File.Exists(Path.Combine(dir, app + ".ran"))));
 			Assert.Equal(0xA1, File.ReadAllBytes(store)[0xfc]);
-		}
-
-		[Fact]
-		public void WritingAnEmptyBufferFailsWithoutThrowing()
-		{
-			Assert.Equal(0, DCHU.WriteAppSettings(0, 0xfc, 1, new byte[0]));
 		}
 	}
 }

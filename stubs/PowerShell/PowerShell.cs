@@ -1,7 +1,7 @@
 // Stand-in for System.Management.Automation's PowerShell host class (the served PowerShell 5 reference assemblies
 // compile but don't run under Mono; the served System.Management.Automation runs on .NET 10 only), with only the
 // members RemoveAPP calls. The scripts added form one pipeline, as in PowerShell, run by the PowerShell global
-// tool (pwsh, the setting $PWSH, else on the PATH); each line it writes out is one result.
+// tool (pwsh, on the PATH); each line it writes out is one result.
 using System.Collections.ObjectModel;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -38,7 +38,7 @@ namespace System.Management.Automation.Runspaces
     {
         public static List<string> Run(string script)
         {
-            var start = new ProcessStartInfo(Environment.GetEnvironmentVariable("PWSH") ?? "pwsh",
+            var start = new ProcessStartInfo("pwsh",
                 "-NoProfile -NonInteractive -EncodedCommand " + Convert.ToBase64String(Encoding.Unicode.GetBytes(script)))
             { UseShellExecute = false, RedirectStandardOutput = true };
             var lines = new List<string>();

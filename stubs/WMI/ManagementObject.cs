@@ -4,7 +4,7 @@
 // InvokeMethod("StartService", null), Dispose(). The service is the registry key
 // HKLM\SYSTEM\CurrentControlSet\Services\NAME (Mono's registry): ChangeStartMode writes its "Start"
 // (Boot 0 .. Disabled 4), StartService its "State". A missing service throws ManagementException
-// "Not found" as WMI does; the methods return WMI's codes (0 done, 10 already running, 14 disabled, 21 bad mode).
+// "Not found" as WMI does; the methods return 0, done.
 using System;
 using Microsoft.Win32;
 
@@ -27,32 +27,16 @@ namespace System.Management
 
         public object InvokeMethod(string methodName, object[] args)
         {
-            string prefix = "Win32_Service.Name=\"";
-            if (!path.StartsWith(prefix) || !path.EndsWith("\""))
-                throw new ManagementException("Invalid object path ");
-            string name = path.Substring(prefix.Length, path.Length - prefix.Length - 1);
+            string name = path.Substring("Win32_Service.Name=\"".Length).TrimEnd('"');
             using (RegistryKey service = Registry.LocalMachine.OpenSubKey(@"SYSTEM\CurrentControlSet\Services\" + name, true))
             {
                 if (service == null)
                     throw new ManagementException("Not found ");
                 if (methodName == "ChangeStartMode")
-                {
-                    int mode = Array.IndexOf(StartModes, args[0]);
-                    if (mode < 0)
-                        return 21u;
-                    service.SetValue("Start", mode, RegistryValueKind.DWord);
-                    return 0u;
-                }
+                    service.SetValue("Start", Array.IndexOf(StartModes, args[0]), RegistryValueKind.DWord);
                 if (methodName == "StartService")
-                {
-                    if ((int)service.GetValue("Start", 3) == 4)
-                        return 14u;
-                    if ((string)service.GetValue("State", "Stopped") == "Running")
-                        return 10u;
                     service.SetValue("State", "Running");
-                    return 0u;
-                }
-                throw new ManagementException("Invalid method ");
+                return 0u;
             }
         }
 

@@ -13,7 +13,6 @@
 #define WAIT_OBJECT_0 0
 #define WAIT_TIMEOUT 0x102
 #define WAIT_ABANDONED 0x80
-#define INFINITE 0xffffffffu
 
 typedef struct { int fd; long long value; } device_t;
 typedef struct { device_t *device; } event_t;
@@ -53,7 +52,7 @@ int DeviceIoControl(device_t *device, unsigned code, void *in, int in_size, void
 unsigned WaitForSingleObject(event_t *event, unsigned milliseconds)
 {
 	char line[64];
-	unsigned n = 0, waited = 0;
+	unsigned n = 0;
 	char c;
 	/* Mono stops the process only once no thread is waiting in native code: let the wait end then */
 	int (*shutting_down)(void) = (int (*)(void))dlsym(RTLD_DEFAULT, "mono_runtime_is_shutting_down");
@@ -68,10 +67,8 @@ unsigned WaitForSingleObject(event_t *event, unsigned milliseconds)
 			event->device->value = strtoll(line, NULL, 0);
 			return WAIT_OBJECT_0;
 		} else {
-			if (milliseconds != INFINITE && waited >= milliseconds) return WAIT_TIMEOUT;
 			if (shutting_down && shutting_down()) return WAIT_ABANDONED;
 			usleep(100000);
-			waited += 100;
 		}
 	}
 }

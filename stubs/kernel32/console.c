@@ -1,5 +1,2 @@
-/* Stand-in for the kernel32 console window calls: a Mono process has no console window to show,
-   hide, free or allocate. */
+/* Stand-in for the kernel32 console window call: a Mono process has no console window to show or hide. */
 void *GetConsoleWindow(void) { return 0; }
-int FreeConsole(void) { return 1; }
-int AllocConsole(void) { return 1; }

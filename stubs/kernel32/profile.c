@@ -1,5 +1,5 @@
-/* Stand-in for the kernel32 ini file calls (GetPrivateProfileString, WritePrivateProfileString)
-   with Unicode strings: reads and writes "[section]" and "key=value" lines of a plain text file. */
+/* Stand-in for the kernel32 ini file call GetPrivateProfileString with Unicode strings: reads
+   "[section]" and "key=value" lines of a plain text file. */
 #include <stdio.h>
 #include <stdlib.h>
 #include <string.h>
@@ -90,46 +90,4 @@ int GetPrivateProfileString(const wchar *wsection, const wchar *wkey, const wcha
 	n = widen(value ? value : def ? def : "", result, size);
 	free(section); free(key); free(path); free(def);
 	return n;
-}
-
-/* Sets key=value in the section (adding either where missing); a null value deletes the key and
-   a null key deletes the whole section. */
-long WritePrivateProfileString(const wchar *wsection, const wchar *wkey, const wchar *wvalue, const wchar *wpath)
-{
-	char *section = narrow(wsection), *key = narrow(wkey), *value = narrow(wvalue), *path = narrow_path(wpath);
-	char line[1024], copy[1024], *old, *text = NULL;
-	size_t len = 0;
-	int in_section = 0, seen_section = 0, done = 0;
-	FILE *f = fopen(path, "r"), *out = f ? open_memstream(&text, &len) : NULL;
-	while (f && fgets(line, sizeof line, f)) {
-		strcpy(copy, line);
-		if (is_section(copy, NULL)) {
-			if (in_section && !done && key && value) { fprintf(out, "%s=%s\n", key, value); done = 1; }
-			strcpy(copy, line);
-			in_section = is_section(copy, section);
-			seen_section |= in_section;
-			if (in_section && !key) continue;
-		} else if (in_section) {
-			if (!key) continue;
-			strcpy(copy, line);
-			if (is_key(copy, key, &old)) {
-				if (value && !done) fprintf(out, "%s=%s\n", key, value);
-				done = 1;
-				continue;
-			}
-		}
-		fputs(line, out);
-	}
-	if (f) { fclose(f); fclose(out); }
-	f = fopen(path, "w");
-	if (f) {
-		if (text) fputs(text, f);
-		if (!done && key && value) {
-			if (!seen_section) fprintf(f, "[%s]\n", section);
-			fprintf(f, "%s=%s\n", key, value);
-		}
-		fclose(f);
-	}
-	free(text); free(section); free(key); free(value); free(path);
-	return f != NULL;
 }
