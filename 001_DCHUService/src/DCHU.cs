@@ -163,7 +163,8 @@ namespace DCHUService
 			try
 			{
 				buffer = BitConverter.GetBytes(data);
-				SetDCHU_Data(command, buffer, buffer.Length);
+				if (SetDCHU_Data(command, buffer, buffer.Length) == 0)
+					return 0;
 				DebugLog.WriteDbgLog2Outlog("DCHU Service, Set WMI=" + command.ToString() + "  Data=" + data.ToString());
 			}
 			catch
@@ -182,8 +183,8 @@ namespace DCHUService
 		{
 			Int32 Command = Convert.ToInt32(strData);
 			byte[] DataBuf = new byte[256];
-			DataBuf[0] = Convert.ToByte(strData);
-			Int32 status = SetDCHU_Data(Command, DataBuf, strData.Length);
+			BitConverter.GetBytes(Command).CopyTo(DataBuf, 0);
+			Int32 status = SetDCHU_Data(Command, DataBuf, sizeof(Int32));
 			return status;
 		}
 		public static Int32 GetDCHU_Data(Int32 command, ref byte buffer)
@@ -437,7 +438,7 @@ namespace DCHUService
 		/// </summary>
 		private void DoEventWork(BackgroundWorker worker, DoWorkEventArgs e)
 		{
-			UInt32 RetLen = 256;
+			UInt32 RetLen = 0;
 			UInt32 ByteReturned = 0;
 			IntPtr Handle = CreateFile(@"\\?\ACPI#CLV0001#1#{86994c74-ad43-4812-b7e7-0c420b5c5fd7}", FileAccess.ReadWrite, FileShare.None, IntPtr.Zero, FileMode.Open, FileOptions.None, IntPtr.Zero);
 			if (Handle == ((IntPtr)(-1))) throw new System.ComponentModel.Win32Exception();
@@ -454,6 +455,7 @@ namespace DCHUService
 
 				// Set Wait Event
 				Int32 status1 = DeviceIoControl1(Handle, IOCTL_ACPIBIOS_WAIT_EVENT, ref HsaWaitEvent, Marshal.SizeOf(typeof(ACPI_HSA_WAIT_EVENT)), null, RetLen, ref ByteReturned, IntPtr.Zero);
+				if (status1 == 0) throw new System.ComponentModel.Win32Exception();
 
 				while (true)
 				{
@@ -469,6 +471,7 @@ namespace DCHUService
 			}
 			finally
 			{
+				CloseHandle(HsaWaitEvent.HsaEvent);
 				CloseHandle(Handle);
 				SetArg001_bySendStatus(0);
 			}
@@ -503,10 +506,12 @@ namespace DCHUService
 			}
 			else
 			{
-				EventLog eventLog = new System.Diagnostics.EventLog();
-				eventLog.Source = "PowerBIOSServer_Out";
-				eventLog.Log = "OutLog";
-				eventLog.WriteEntry(log);
+				using (EventLog eventLog = new System.Diagnostics.EventLog())
+				{
+					eventLog.Source = "PowerBIOSServer_Out";
+					eventLog.Log = "OutLog";
+					eventLog.WriteEntry(log);
+				}
 				return true;
 			}
 		}

@@ -66,5 +66,13 @@ namespace DCHUService.Tests
 			Assert.True(WaitFor(() => !dchu.backgroundWorker1.IsBusy));
 			Assert.Equal(0, DCHU.ReadAppSettings(1, 12, 1)[0]);
 		}
+
+		[Fact]
+		public void TheStringFormSetsTheCommandWithItsNumberAsData()
+		{
+			Environment.SetEnvironmentVariable("INSYDEDCHU_STORE", Path.Combine(dir, "string.bin"));
+			Assert.Equal(1, DCHU.SetDCHU_Data("300"));
+			Assert.Equal(300, BitConverter.ToInt32(DCHU.GetWMIPackage(300), 0));
+		}
 	}
 }
