@@ -192,8 +192,8 @@ namespace InstallRyzenMasterSDK
 
         public DCHU()
         {
-            backgroundWorker1.RunWorkerAsync();
             backgroundWorker1.DoWork += new DoWorkEventHandler(backgroundWorker1_DoWork);
+            backgroundWorker1.RunWorkerAsync();
 
         }
 
@@ -203,7 +203,8 @@ namespace InstallRyzenMasterSDK
             try
             {
                 byteData = BitConverter.GetBytes(data);
-                SetDCHU_Data(command, byteData, byteData.Length);
+                if (SetDCHU_Data(command, byteData, byteData.Length) == 0)
+                    return 0;
                 DebugLog.WriteDbgLog2Outlog("DCHU Service, Set WMI=" + command.ToString() + "  Data=" + data.ToString());
             }
             catch
@@ -224,8 +225,8 @@ namespace InstallRyzenMasterSDK
         {
             Int32 command = Convert.ToInt32(strData);
             byte[] data = new byte[256];
-            data[0] = Convert.ToByte(strData);
-            int r = SetDCHU_Data(command, data,strData.Length);
+            BitConverter.GetBytes(command).CopyTo(data, 0);
+            int r = SetDCHU_Data(command, data, sizeof(Int32));
             return r;
         }
 
@@ -530,7 +531,7 @@ namespace InstallRyzenMasterSDK
 
         private void DoEventWork(BackgroundWorker worker, System.ComponentModel.DoWorkEventArgs e)
         {
-            UInt32 ret_size = 256;
+            UInt32 ret_size = 0;
             uint BytesReturned = 0;
 
 
@@ -556,9 +557,10 @@ namespace InstallRyzenMasterSDK
 
                 HsaWaitEvent.HsaEvent = CreateEvent(IntPtr.Zero, true, false, null);
 
-                DeviceIoControl1(hHandle, IOCTL_ACPIBIOS_WAIT_EVENT, ref HsaWaitEvent,
+                if (DeviceIoControl1(hHandle, IOCTL_ACPIBIOS_WAIT_EVENT, ref HsaWaitEvent,
                                     Marshal.SizeOf(typeof(ACPI_HSA_WAIT_EVENT)), null,
-                                   ret_size, ref BytesReturned, IntPtr.Zero);
+                                   ret_size, ref BytesReturned, IntPtr.Zero) == 0)
+                    throw new Win32Exception();
 
                 while (true)
                 {
@@ -580,6 +582,7 @@ namespace InstallRyzenMasterSDK
             }
             finally {
                 // make sure HANDLE is always closed
+               CloseHandle(HsaWaitEvent.HsaEvent);
                CloseHandle(hHandle);
                SetArg001_bySendStatus(0);
            }

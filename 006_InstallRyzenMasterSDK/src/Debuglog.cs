@@ -15,10 +15,12 @@ namespace InstallRyzenMasterSDK
         public static void WriteDbgLog2Outlog(string log)
         {
 
-            EventLog DebugLog = new EventLog();
-            DebugLog.Source = "PowerBIOSServer_Out";
-            DebugLog.Log = "OutLog";
-            DebugLog.WriteEntry(log);
+            using (EventLog DebugLog = new EventLog())
+            {
+                DebugLog.Source = "PowerBIOSServer_Out";
+                DebugLog.Log = "OutLog";
+                DebugLog.WriteEntry(log);
+            }
         }
 
         public static void WriteDbgLog2Inlog(string log)
@@ -30,10 +32,12 @@ namespace InstallRyzenMasterSDK
             else
             {
 
-                EventLog DebugLog = new EventLog();
-                DebugLog.Source = "PowerBiosServerSource";
-                DebugLog.Log = "PowerBiosServerLog";
-                DebugLog.WriteEntry(log);
+                using (EventLog DebugLog = new EventLog())
+                {
+                    DebugLog.Source = "PowerBiosServerSource";
+                    DebugLog.Log = "PowerBiosServerLog";
+                    DebugLog.WriteEntry(log);
+                }
             }
         }
     }
