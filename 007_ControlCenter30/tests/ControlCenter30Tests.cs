@@ -28,7 +28,7 @@ namespace ControlCenter30.Tests
 			}
 		}
 
-		// App_Startup's reading of what the BIOS supports, in a new process: the BIOS page (7, version 0) sends it
+		// App_Startup's reading of what the BIOS supports, in a new process: the BIOS page (7) of version 0 or 1.0 sends it
 		// to WMI 122, 16 and 96; the apps' list and count that decide between Page1 and "OSD Only".
 		static int[] Start(out int appCount)
 		{
@@ -53,6 +53,12 @@ namespace ControlCenter30.Tests
 			SetFirmwareData(16, 0x44, 0x00);
 			Assert.Equal(new int[10], Start(out appCount));
 			Assert.Equal(0, appCount);
+
+			// a BIOS page of version 1.0 holds the words itself: WMI 122's at offset 2, WMI 16's at 13
+			byte[] page = new byte[17];
+			page[0] = 0x01; page[4] = 0x80; page[13] = 0x41; page[14] = 0x02;
+			DCHU.WriteAppSettings(7, 0, page.Length, page);
+			Assert.Equal(new[] { 1, 0, 0, 0, 0, 0, 1, 0, 0, 1 }, Start(out appCount));
 		}
 	}
 }

@@ -326,7 +326,7 @@ namespace ControlCenter30
             int WMI21Data = (((int)offset[11]) << 8) + ((int)offset[10]);
             int WMI34Data = (((int)offset[14]) << 8) + ((int)offset[13]);
 
-            GetWMIFlag(122, WMI96Data); //SupportBIT.CPUOC
+            GetWMIFlag(122, WMI122Data); //SupportBIT.CPUOC
             GetWMIFlag(16 , WMI34Data );
             GetWMIFlag(96 , WMI21Data ); //SupportBIT.DTT
 

@@ -64,7 +64,8 @@ namespace ControlCenter30
             {
                 Temp = BitConverter.GetBytes(data);
                 Temp[3] = Convert.ToByte(SubCommand);
-                SetDCHU_Data(command, Temp, Temp.Length);
+                if (SetDCHU_Data(command, Temp, Temp.Length) == 0)
+                    return 0;
                 DebugLog.WriteDbgLog2Outlog("Set WMI=" + command.ToString() + "  SubCMD=" + SubCommand.ToString() + "  Data=" + data.ToString());
             }
             catch
@@ -78,8 +79,8 @@ namespace ControlCenter30
         {
             int command = Convert.ToInt32(strData);
             byte[] temp = new byte[PAGE_SIZE];
-            temp[0] = Convert.ToByte(strData);
-            int ret = SetDCHU_Data(command, temp, strData.Length);
+            BitConverter.GetBytes(command).CopyTo(temp, 0);
+            int ret = SetDCHU_Data(command, temp, sizeof(int));
             return ret;
         }
         public static int GetDCHU_Data(int command, ref byte buffer)
