@@ -51,7 +51,7 @@ namespace CC
 
 		private void ThreadStartingPoint()
 		{
-			base.Dispatcher.BeginInvoke(new Action(delegate()
+			Dispatcher.CurrentDispatcher.BeginInvoke(new Action(delegate()
 			{
 				this.loadingWindwos = new loading();
 				this.loadingWindwos.Show();
@@ -105,6 +105,7 @@ namespace CC
 			{
 				MessageBox.Show("No support this module!!!");
 				Application.Current.Shutdown();
+				return;
 			}
 			Color color = kbmodule.CustomMainSkin();
             // if Color R G B isnt empty
@@ -178,8 +179,9 @@ namespace CC
 					byte[] array = new byte[copydata.cbData];
                     bool flag2 = MainWindow.RtlMoveMemory(array, copydata.lpData, copydata.cbData);
                     this.Garnelia_WMI_Command = copydata.dwData;
-					Thread thread = new Thread(new ParameterizedThreadStart(this.ExecMessageCommand));
-					thread.Start(array);
+					int num = this.cc_WParam, command = this.Garnelia_WMI_Command;
+					Thread thread = new Thread(delegate() { this.ExecMessageCommand(array, num, command); });
+					thread.Start();
 				}
 			}
 			catch (Exception ex)
@@ -190,10 +192,10 @@ namespace CC
 			return IntPtr.Zero;
 		}
 
-		public void ExecMessageCommand(object a)
+		public void ExecMessageCommand(object a, int wParam, int command)
 		{
 			byte[] array = (byte[])a;
-			int num = this.cc_WParam;
+			int num = wParam;
 			if (num == 2)
 			{
 				if (array.Length >= 5)
@@ -202,7 +204,7 @@ namespace CC
 				}
 				else if (array.Length >= 4)
 				{
-					this.Get_Hotkey_Info(this.Garnelia_WMI_Command, array);
+					this.Get_Hotkey_Info(command, array);
 				}
 			}
 		}

@@ -128,12 +128,11 @@ namespace CC
 
         #region 色盤 鍵盤輸入 必須組合框有焦點才偵測
         /// <summary>
-        /// Applies the color on Return, or on a key whose Key value lies strictly between D0 and D9
-        /// or strictly between NumPad0 and NumPad9.
+        /// Applies the color on Return, or on a digit key D0 to D9 or NumPad0 to NumPad9.
         /// </summary>
         private void txt_color_EnterKeyDown(object sender, System.Windows.Input.KeyEventArgs e)
         {
-            if ((e.Key > Key.D0 && e.Key < Key.D9) || (e.Key > Key.NumPad0 && e.Key < Key.NumPad9) || e.Key == Key.Return) Set_color();
+            if ((e.Key >= Key.D0 && e.Key <= Key.D9) || (e.Key >= Key.NumPad0 && e.Key <= Key.NumPad9) || e.Key == Key.Return) Set_color();
         }
 
         #endregion

@@ -237,13 +237,13 @@ namespace CC
                     grid_color.IsEnabled = false;
                 }
 
-                // Per-key effect mode hands the layout to Show_UI_Perkey(2); in any other mode the
-                // grid is set enabled here.
+                // Per-key effect mode hands the layout to Show_UI_Perkey(2); otherwise the grid is
+                // enabled here unless it was disabled just above.
                 if ((RB_LEDMode_Perkey_Effect.IsChecked == true))
                 {
                     Show_UI_Perkey(2);
                 }
-                else
+                else if ((status != 0) && (RB_LEDMode_KB_Effect.IsChecked != true))
                 {
                     grid_color.IsEnabled = true;
                 }
