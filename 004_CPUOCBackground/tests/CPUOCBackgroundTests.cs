@@ -127,6 +127,33 @@ namespace CPUOC_Background.Tests
 				XTU_tuning_control_id.offset_voltage_offset, XTU_tuning_control_id.offset_voltage_override }.Select(Active));
 		}
 
+		// a setting that XTU applies only at a restart is applied too, from the app and from the Fn key
+		[Theory]
+		[InlineData("cpuoc_bg_106")]
+		[InlineData("cpuoc_bg_108")]
+		public void TheSavedSettingsAreAppliedWhereXtuAsksForARestart(string request)
+		{
+			var pl1 = new CPU_DRAM_OC.Model.TuningInfo().GetAvailableControls().Find(x => x.Id == (uint)XTU_tuning_control_id.power_limit_1);
+			TuningLibrary.Instance.Tune(pl1.Id, 30, false);
+			pl1.RequiresReboot = true;
+			try
+			{
+				SetSaved(33, BitConverter.GetBytes(70));
+				Ask(request, "CPUOC_BG, SetXTU PL1=70");
+				Assert.Equal(70, pl1.ActiveValue);
+			}
+			finally { pl1.RequiresReboot = false; }
+		}
+
+		// an ini file named without a folder is made where it is named
+		[Fact]
+		public void AnIniFileNamedWithoutAFolderIsMade()
+		{
+			string file = Path.Combine(dir, "CPUOC.ini");
+			new CPUOC.IniFile(file);
+			Assert.True(File.Exists(file));
+		}
+
 		// in performance mode (2) a reset sets the saved settings only when they were saved, else the BIOS
 		// defaults; in another mode it sets XTU's defaults and leaves the power limits
 		[Theory]

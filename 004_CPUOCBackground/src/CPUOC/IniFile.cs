@@ -18,12 +18,12 @@ namespace CPUOC
 
         public IniFile(string FileName, string IniPath = null)
         {
-            string TargetFilePath = IniPath + "\\" + FileName;
+            string TargetFilePath = IniPath == null ? FileName : IniPath + "\\" + FileName;
             if (File.Exists(TargetFilePath))
                 Path = new FileInfo(TargetFilePath ?? EXE + ".ini").FullName.ToString();
             else
             {
-                DirectoryInfo DirInfo = new DirectoryInfo(IniPath);
+                DirectoryInfo DirInfo = new DirectoryInfo(IniPath ?? ".");
                 if (!DirInfo.Exists)
                 {
                     Directory.CreateDirectory(IniPath);

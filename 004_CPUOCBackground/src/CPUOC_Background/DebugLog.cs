@@ -45,6 +45,7 @@ namespace CPUOC_Background
             eventLog.Source = "PowerBIOSServer_Out";
             eventLog.Log = "OutLog";
             eventLog.WriteEntry(log);
+            eventLog.Dispose();
             return (true);
         }
 
@@ -62,6 +63,7 @@ namespace CPUOC_Background
             eventLog.Source = "PowerBIOSServerSource";
             eventLog.Log = "PowerBIOSServerLog";
             eventLog.WriteEntry(log);
+            eventLog.Dispose();
             return (true);
         }
     }

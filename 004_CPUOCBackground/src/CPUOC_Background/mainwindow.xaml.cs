@@ -9,6 +9,7 @@ using System.Diagnostics;
 using System.ComponentModel;
 using System.Threading;
 using System.Timers;
+using System.Runtime.CompilerServices;
 using CC.SystemMonitor;
 
 namespace CPUOC_Background
@@ -103,6 +104,8 @@ namespace CPUOC_Background
             inlog.EnableRaisingEvents = true;
         }
 
+        // one at a time with the timer's reading, as both use and renew XTUInfo
+        [MethodImpl(MethodImplOptions.Synchronized)]
         private void inlog_EntryWritten(object sender, EntryWrittenEventArgs e)
         {            
             string tmpstr = e.Entry.Message.ToLower();
@@ -252,6 +255,7 @@ namespace CPUOC_Background
             }
         }
        
+        [MethodImpl(MethodImplOptions.Synchronized)]
         private void ReadCPUData_Elapsed(Object sender, ElapsedEventArgs e)
         {
             if (XTUInfo == null)
@@ -621,6 +625,7 @@ namespace CPUOC_Background
             }
 #endregion No physical lock
                        
+            outlog += "CPUOC_BG, SetXTU ApplyChanges=" + XTUInfo.SetTuning.ApplyChanges(false).ToString() + "\r\n";
             DebugLog.WriteDbgLog2Outlog(outlog);            
         }
 

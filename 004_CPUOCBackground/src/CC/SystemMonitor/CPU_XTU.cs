@@ -162,7 +162,8 @@ namespace CC.SystemMonitor
                 CPUOC_Background.DebugLog.WriteDbgLog2Inlog("CPUOC_BG, ServiceInfo == null");
             }
 
-            myCPUData.CPU_NAME = ServiceInfo[0].Data;
+            if (ServiceInfo != null && ServiceInfo.Count > 0)
+                myCPUData.CPU_NAME = ServiceInfo[0].Data;
 
             tuningInfo = new CPU_DRAM_OC.Model.TuningInfo();
             if (tuningInfo == null)
