@@ -188,12 +188,14 @@ namespace FanSpeedSetting
         private DispatcherTimer SystemMonitor_timer = new DispatcherTimer();
 
         private bool Insyde_DCHU_Ready = true;
+        private readonly ManualResetEvent loadingShown = new ManualResetEvent(false);
         private void ThreadStartingPoint()
         {
-            this.Dispatcher.BeginInvoke(new Action(() =>
+            Dispatcher.CurrentDispatcher.BeginInvoke(new Action(() =>
             {
                 loadingWindwos = new loading();
                 loadingWindwos.Show();
+                loadingShown.Set();
             }));
             Dispatcher.Run();
         }
@@ -216,6 +218,7 @@ namespace FanSpeedSetting
             newWindowThread.SetApartmentState(ApartmentState.STA);
             newWindowThread.IsBackground = true;
             newWindowThread.Start();
+            loadingShown.WaitOne();
 
             outlog = new EventLog();
             try
@@ -231,7 +234,7 @@ namespace FanSpeedSetting
             }
             catch (Exception e)    // catch all types of System.Exception objects
             {
-                outlog.WriteEntry(e.Message);
+                Debug.WriteLine(e.Message);
                 load_fail = true;
             }
         }
@@ -487,9 +490,9 @@ namespace FanSpeedSetting
             page_system_monitor.info_GPU.Foreground = newBrush;
 
 
-            byte T_r = buf[6];
-            byte T_g = buf[7];
-            byte T_b = buf[8];
+            byte T_r = buf[9];
+            byte T_g = buf[10];
+            byte T_b = buf[11];
             if (T_r == 0 && T_g == 0 && T_b == 0)
                 newColor = Color.FromArgb(255, 255, 0, 210);
             else

@@ -242,10 +242,13 @@ namespace FanSpeedSetting
             SystemMonitor_timer.Start();
             this.page_system_monitor.Visibility = Visibility.Visible;
 
-            Global.RW_REG.barkup_VB_CPUFan_H = VB_CPUFan.Height;
-            Global.RW_REG.barkup_VB_CPUFan_W = VB_CPUFan.Width;
-            Global.RW_REG.barkup_VB_CPU_Temp_W = VB_temp.Width;
-            Global.RW_REG.barkup_VB_CPU_Temp_H = VB_temp.Height;
+            if (Global.RW_REG.barkup_VB_CPUFan_H == 0)
+            {
+                Global.RW_REG.barkup_VB_CPUFan_H = VB_CPUFan.Height;
+                Global.RW_REG.barkup_VB_CPUFan_W = VB_CPUFan.Width;
+                Global.RW_REG.barkup_VB_CPU_Temp_W = VB_temp.Width;
+                Global.RW_REG.barkup_VB_CPU_Temp_H = VB_temp.Height;
+            }
 
 
 

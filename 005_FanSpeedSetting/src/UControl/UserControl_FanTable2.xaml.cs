@@ -112,7 +112,7 @@ namespace FanSpeedSetting.UControl
                 T2 = 60;
                 T3 = 80;
                 T4 = 100;
-
+                MessageBox.Show(warning);
             }
 
 
@@ -169,7 +169,7 @@ namespace FanSpeedSetting.UControl
                         P.Left = w;
 
                     if (h >= T4_point.Margin.Top - 3)
-                        P.Top = T4_point.Margin.Top - 6;
+                        P.Top = T4_point.Margin.Top - 3;
                     else if (h <= T2_point.Margin.Top)
                         P.Top = T2_point.Margin.Top + 3;
                     else
