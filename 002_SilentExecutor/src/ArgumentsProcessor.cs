@@ -11,7 +11,7 @@ namespace SilentExecutor
         {
             foreach (var arg in args)
             {
-                var pair = arg.Split(seperators);
+                var pair = arg.Split(seperators, 2);
                 if (pair.Count() == 2)
                 {
                     this.Add(pair[0], pair[1]);

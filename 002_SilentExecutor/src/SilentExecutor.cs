@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Threading.Tasks;
 
 namespace SilentExecutor
 {
@@ -22,7 +23,7 @@ namespace SilentExecutor
 
         public int Execute()
         {
-            Process process = new Process();
+            using Process process = new Process();
 
             // Check that the "Executable" argument was specified.
             if (!arguments.ContainsKey(EXECUTABLE))
@@ -52,22 +53,28 @@ namespace SilentExecutor
             process.StartInfo.RedirectStandardOutput = true;
             process.StartInfo.RedirectStandardError = true;
 
+            Task<string> standardOutput, standardError;
             try
             {
                 process.Start();
+                // Both pipes are read at once, so that a full one doesn't stop the child.
+                standardOutput = process.StandardOutput.ReadToEndAsync();
+                standardError = process.StandardError.ReadToEndAsync();
                 process.WaitForExit(5000);
             }
             catch(Exception ex)
             {
                 // Error messages are written to the trace log.
                 traceLogger.Log("Caught Exception: {0}", ex.Message);
+                return -1;
             }
 
             mainLogger.Log("Standard Out:");
-            mainLogger.Log(process.StandardOutput.ReadToEnd());
+            mainLogger.Log(standardOutput.Result);
             mainLogger.Log("Standard Error: ");
-            mainLogger.Log(process.StandardError.ReadToEnd());
+            mainLogger.Log(standardError.Result);
             
+            process.WaitForExit();
             return process.ExitCode;
         }
     }

@@ -24,6 +24,15 @@ namespace SilentExecutor.Tests
 		}
 
 		[Fact]
+		public void MuchOutputOnStandardErrorIsLoggedWithoutHanging()
+		{
+			var run = System.Threading.Tasks.Task.Run(() => Run("Executable=/bin/sh", "Arguments=-c \"yes err-line | head -c 100000 >&2; echo out-line\"", "LogFile=" + Path.GetTempFileName()));
+			Assert.True(run.Wait(20000));
+			Assert.Contains("out-line", run.Result);
+			Assert.Equal(0, Environment.ExitCode);
+		}
+
+		[Fact]
 		public void MissingOrEmptyExecutableTakesTheErrorPath()
 		{
 			string text = Run("Arguments=-x", "LogFile=" + Path.GetTempFileName());
@@ -32,7 +41,7 @@ namespace SilentExecutor.Tests
 
 			text = Run("Executable=", "LogFile=" + Path.GetTempFileName());
 			Assert.Contains("Caught Exception:", text);
-			Assert.Contains("Caught Exception in method Main", text);
+			Assert.Equal(-1, Environment.ExitCode);
 			Environment.ExitCode = 0;
 		}
 	}
