@@ -8,7 +8,7 @@ namespace RunAutoInstall
         [DllImport("InsydeDCHU.dll")]
         static extern int GetDCHU_Data_Integer(int command, ref int data);
         [DllImport("InsydeDCHU.dll")]
-        static extern int SetDCHU_Data(int command, byte[] buffer);
+        static extern int SetDCHU_Data(int command, byte[] buffer, int length);
         [DllImport("InsydeDCHU.dll")]
         static extern int GetDCHU_Data_Buffer(int command, ref byte buffer);
         [DllImport("InsydeDCHU.dll")]
@@ -21,8 +21,8 @@ namespace RunAutoInstall
         {
             int command = Convert.ToInt32(strData);
             Byte[] buffer = new Byte[256];
-            buffer[0] = Convert.ToByte(strData);
-            return SetDCHU_Data(command, buffer);
+            BitConverter.GetBytes(command).CopyTo(buffer, 0);
+            return SetDCHU_Data(command, buffer, sizeof(int));
         }
         public static int GetDCHU_Data(int command, ref byte buffer)
         {

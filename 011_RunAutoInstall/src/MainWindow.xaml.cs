@@ -155,7 +155,7 @@ namespace RunAutoInstall
                 {
                     Directory.CreateDirectory(folderPath);
                 }
-                System.IO.File.Create(filePath);
+                System.IO.File.Create(filePath).Dispose();
             }
         }
 
@@ -182,6 +182,9 @@ namespace RunAutoInstall
                     scriptProc.StartInfo.Arguments = arguments;
                 }
                 scriptProc.Start();
+                // Drain both redirected pipes, so that a full one doesn't stop the script.
+                scriptProc.BeginOutputReadLine();
+                scriptProc.BeginErrorReadLine();
 
                 scriptProc.WaitForExit();
                 scriptProc.Dispose();
@@ -281,8 +284,10 @@ namespace RunAutoInstall
                 rBaseKey.Close();
                 key2.Close();
             }
-            catch
+            catch (Exception ex)
             {
+                Console.WriteLine("SetPG_DISABLED failed: {0}", ex.Message);
+                rBaseKey.Close();
                 return;
             }
         }

@@ -47,5 +47,17 @@ namespace RunAutoInstall.Tests
 			Assert.Equal(new[] { true, false, true, false, true }, Array.ConvertAll(new[] { "CC3.0", "Flexikey", "GPU", "CPU", "Fan" }, app => File.Exists(Path.Combine(dir, app + ".ran"))));
 			Assert.Equal(0xA1, File.ReadAllBytes(store)[0xfc]);
 		}
+
+		// A batch file writing more than a pipe holds, on its output and its error, still runs to its end.
+		[Fact]
+		public void ABatchFileWithMuchOutputIsRunToItsEnd()
+		{
+			string bat = Path.Combine(Path.GetTempPath(), "runautoinstall-" + Guid.NewGuid().ToString("N") + ".bat");
+			File.WriteAllText(bat, "#!/bin/sh\nyes out-line | head -c 100000\nyes err-line | head -c 100000 >&2\ntouch " + bat + ".ran\n");
+			System.Diagnostics.Process.Start("chmod", "+x " + bat).WaitForExit();
+
+			Assert.True(System.Threading.Tasks.Task.Run(() => MainWindow.LaunchFile(bat)).Wait(20000));
+			Assert.True(File.Exists(bat + ".ran"));
+		}
 	}
 }
