@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using Microsoft.Win32;
 using Xunit;
 
@@ -35,6 +36,7 @@ namespace KillerLU.Tests
 			Install(OldKiller, "Killer Network Manager", "1.1.56.1120");
 			Install("{0A1B2C3D-0000-4000-8000-000000000002}", "Killer Performance Suite", "2.1.1");
 			Install("{0A1B2C3D-0000-4000-8000-000000000003}", "Other Network Manager", "1.0.0");
+			Install("{0A1B2C3D-0000-4000-8000-000000000004}", "Killer Wireless-AC Drivers", "1.10.0");
 			using (RegistryKey rfe = Registry.LocalMachine.CreateSubKey(Services + @"\rfecosvc"))
 				rfe.SetValue("State", "Running");
 		}
@@ -95,6 +97,7 @@ namespace KillerLU.Tests
 			Assert.False(Exists(Services + @"\rfecosvc"));
 			Assert.False(Exists(Uninstall + @"\" + OldKiller));
 			Assert.True(Exists(Uninstall + @"\{0A1B2C3D-0000-4000-8000-000000000002}"));
+			Assert.True(Exists(Uninstall + @"\{0A1B2C3D-0000-4000-8000-000000000004}"));
 			AssertNetworkServiceStarted();
 		}
 
@@ -114,6 +117,24 @@ namespace KillerLU.Tests
 			AssertNetworkServiceStarted();
 			Assert.True(Exists(Services + @"\rfecosvc"));
 			Assert.True(Exists(Uninstall + @"\" + OldKiller));
+		}
+
+		// PnpUtil (nothing calls it yet) runs $WINDIR\sysnative\pnputil.exe; here a script that takes 6 s to add a driver.
+		[Fact]
+		public void PnpUtilWaitsForASlowInstallAndReportsAToolThatFailsToStartAsFailed()
+		{
+			string pnputil = Path.Combine(dir, "Windows", "sysnative", "pnputil.exe");
+			Directory.CreateDirectory(Path.GetDirectoryName(pnputil));
+			File.WriteAllText(pnputil, "#!/bin/sh\ncase \"$1\" in /enum-drivers) printf 'Microsoft PnP Utility\\r\\n\\r\\nPublished Name: oem1.inf\\r\\n"
+				+ "Original Name: a.inf\\r\\nProvider Name: P\\r\\nClass Name: Net\\r\\nClass GUID: {G}\\r\\nDriver Version: 1.0\\r\\n' ;; *) sleep 6 ;; esac\n");
+			Process.Start("chmod", "+x " + pnputil).WaitForExit();
+			Environment.SetEnvironmentVariable("WINDIR", Path.Combine(dir, "Windows"));
+			Type type = typeof(KillerDCHUUninstaller.PnpUtil.IDriver).Assembly.GetType("KillerDCHUUninstaller.PnpUtil.PnpUtil");
+			object pnp = Activator.CreateInstance(type);
+			var driver = ((System.Collections.Generic.IEnumerable<KillerDCHUUninstaller.PnpUtil.IDriver>)type.GetProperty("Drivers").GetValue(pnp)).Single();
+			Assert.True((bool)type.GetMethod("InstallDriver").Invoke(pnp, new object[] { "a.inf" }));
+			File.Delete(pnputil);
+			Assert.False((bool)type.GetMethod("RemoveDriver").Invoke(pnp, new object[] { driver }));
 		}
 
 		[Theory]

@@ -174,7 +174,7 @@ namespace KillerLU
                     {
                         String version = newKey.GetValue(IS_INSTALLED_DISPLAY_VERSION).ToString();
                         if (listOfDisplayNamesToCheck.Any(l => displayName.Contains(l)) &&
-                            version.CompareTo(IS_INSTALLED_DISPLAY_VERSION_MAXIMUM) < 0)
+                            (Version.TryParse(version, out Version v) ? v < new Version(IS_INSTALLED_DISPLAY_VERSION_MAXIMUM) : version.CompareTo(IS_INSTALLED_DISPLAY_VERSION_MAXIMUM) < 0))
                         {
                             Console.WriteLine("Detected \"{0}\" is installed. Cleanup will be performed", displayName);
                             String uninstallKey = newKey.GetValue(IS_INSTALLED_UNINSTALL).ToString();
@@ -210,7 +210,9 @@ namespace KillerLU
                         }
                     }
                 }
+                newKey.Close();
             }
+            key.Close();
         }
 
         private static string ScanForUninstalls(RegistryView view)
@@ -232,7 +234,7 @@ namespace KillerLU
                     {
                         String version = newKey.GetValue(IS_INSTALLED_DISPLAY_VERSION).ToString();
                         if (listOfDisplayNamesToCheck.Any(l => displayName.Contains(l)) &&
-                            version.CompareTo(IS_INSTALLED_DISPLAY_VERSION_MAXIMUM) < 0)
+                            (Version.TryParse(version, out Version v) ? v < new Version(IS_INSTALLED_DISPLAY_VERSION_MAXIMUM) : version.CompareTo(IS_INSTALLED_DISPLAY_VERSION_MAXIMUM) < 0))
                         {
                             string sOutName = newKey.GetValue(IS_INSTALLED_DISPLAY_NAME).ToString();
                             string sOutArgs = newKey.GetValue(IS_INSTALLED_UNINSTALL).ToString();
@@ -241,7 +243,9 @@ namespace KillerLU
                         }
                     }
                 }
+                newKey.Close();
             }
+            key.Close();
             return sOut;
         }
     }

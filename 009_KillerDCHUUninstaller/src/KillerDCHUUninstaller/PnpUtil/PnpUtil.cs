@@ -33,9 +33,9 @@ namespace KillerDCHUUninstaller.PnpUtil
             try
             {
                 process.Start();
-                process.WaitForExit(5000);
+                process.WaitForExit();
             }
-            catch (Exception) { }
+            catch (Exception) { return false; }
 
             return process.ExitCode == 0;
         }
@@ -54,9 +54,9 @@ namespace KillerDCHUUninstaller.PnpUtil
             try
             {
                 process.Start();
-                process.WaitForExit(5000);
+                process.WaitForExit();
             }
-            catch (Exception) { }
+            catch (Exception) { return false; }
 
             return process.ExitCode == 0;
         }
@@ -97,7 +97,7 @@ namespace KillerDCHUUninstaller.PnpUtil
                 OriginalName = ExtractValue(driver_elements[1]),
                 ProviderName = ExtractValue(driver_elements[2]),
                 PublishedName = ExtractValue(driver_elements[0]),
-                SignerName = ExtractValue(driver_elements.Length > 6 ? driver_elements[6] : driver_elements[5])
+                SignerName = driver_elements.Length > 6 ? ExtractValue(driver_elements[6]) : null
             };
         }
 
