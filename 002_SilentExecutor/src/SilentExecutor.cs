@@ -60,7 +60,7 @@ namespace SilentExecutor
                 // Both pipes are read at once, so that a full one doesn't stop the child.
                 standardOutput = process.StandardOutput.ReadToEndAsync();
                 standardError = process.StandardError.ReadToEndAsync();
-                process.WaitForExit(5000);
+                process.WaitForExit();
             }
             catch(Exception ex)
             {
@@ -74,7 +74,6 @@ namespace SilentExecutor
             mainLogger.Log("Standard Error: ");
             mainLogger.Log(standardError.Result);
             
-            process.WaitForExit();
             return process.ExitCode;
         }
     }
