@@ -156,6 +156,12 @@ namespace KillerLU
             Console.WriteLine("Installs Present: \n {0}", output);
         }
         
+        // versions compare by their numbers (1.10 is newer than 1.7); one that is no version, as text
+        private static bool IsOlderThanMaximum(string version)
+        {
+            return Version.TryParse(version, out Version v) ? v < new Version(IS_INSTALLED_DISPLAY_VERSION_MAXIMUM) : version.CompareTo(IS_INSTALLED_DISPLAY_VERSION_MAXIMUM) < 0;
+        }
+
         private static void UninstallWith(RegistryView view, bool removeSuite)
         {
             List<string> listOfDisplayNamesToCheck = new List<string>(DISPLAY_NAMES_TO_CHECK);
@@ -174,7 +180,7 @@ namespace KillerLU
                     {
                         String version = newKey.GetValue(IS_INSTALLED_DISPLAY_VERSION).ToString();
                         if (listOfDisplayNamesToCheck.Any(l => displayName.Contains(l)) &&
-                            (Version.TryParse(version, out Version v) ? v < new Version(IS_INSTALLED_DISPLAY_VERSION_MAXIMUM) : version.CompareTo(IS_INSTALLED_DISPLAY_VERSION_MAXIMUM) < 0))
+                            IsOlderThanMaximum(version))
                         {
                             Console.WriteLine("Detected \"{0}\" is installed. Cleanup will be performed", displayName);
                             String uninstallKey = newKey.GetValue(IS_INSTALLED_UNINSTALL).ToString();
@@ -234,7 +240,7 @@ namespace KillerLU
                     {
                         String version = newKey.GetValue(IS_INSTALLED_DISPLAY_VERSION).ToString();
                         if (listOfDisplayNamesToCheck.Any(l => displayName.Contains(l)) &&
-                            (Version.TryParse(version, out Version v) ? v < new Version(IS_INSTALLED_DISPLAY_VERSION_MAXIMUM) : version.CompareTo(IS_INSTALLED_DISPLAY_VERSION_MAXIMUM) < 0))
+                            IsOlderThanMaximum(version))
                         {
                             string sOutName = newKey.GetValue(IS_INSTALLED_DISPLAY_NAME).ToString();
                             string sOutArgs = newKey.GetValue(IS_INSTALLED_UNINSTALL).ToString();
