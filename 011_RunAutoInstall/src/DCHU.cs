@@ -15,7 +15,7 @@ namespace RunAutoInstall
         public static extern int WriteAppSettings(int page, int offset, int length, ref byte buffer);
         public static int GetDCHU_Data(int command, ref int data)
         {
-            return GetDCHU_Data_Integer(Convert.ToInt32(command), ref data);
+            return GetDCHU_Data_Integer(command, ref data);
         }
         public static int SetDCHU_Data(string strData)
         {

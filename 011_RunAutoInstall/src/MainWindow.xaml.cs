@@ -324,7 +324,7 @@ namespace RunAutoInstall
         {
             using (PowerShell PowerShellInstance = PowerShell.Create())
             {
-                Console.WriteLine("add-appxpackage " + file.ToString());
+                Console.WriteLine("add-appxpackage " + file);
                 PowerShellInstance.AddCommand("Add-AppxPackage").AddParameter("Path", file);
 
                 PowerShellInstance.Invoke();
