@@ -278,11 +278,11 @@ namespace RunAutoInstall
 
             try
             {
-                RegistryKey key2 = rBaseKey.OpenSubKey(@"SYSTEM\CurrentControlSet\Services\MEIx64\Parameters", true);
-                key2.SetValue("PG_DISABLED", 1, RegistryValueKind.DWord);
+                RegistryKey parametersKey = rBaseKey.OpenSubKey(@"SYSTEM\CurrentControlSet\Services\MEIx64\Parameters", true);
+                parametersKey.SetValue("PG_DISABLED", 1, RegistryValueKind.DWord);
 
                 rBaseKey.Close();
-                key2.Close();
+                parametersKey.Close();
             }
             catch (Exception ex)
             {
