@@ -193,8 +193,8 @@ namespace FanSpeedSetting
         {
             Dispatcher.CurrentDispatcher.BeginInvoke(new Action(() =>
             {
-                loadingWindwos = new loading();
-                loadingWindwos.Show();
+                loadingWindow = new loading();
+                loadingWindow.Show();
                 loadingShown.Set();
             }));
             Dispatcher.Run();
@@ -209,7 +209,7 @@ namespace FanSpeedSetting
                 w.Dispatcher.Invoke(DispatcherPriority.Normal, new ThreadStart(w.Close));
         }
 
-        private loading loadingWindwos = new loading();
+        private loading loadingWindow = new loading();
         public MainWindow()
         {
             InitializeComponent();
@@ -258,7 +258,7 @@ namespace FanSpeedSetting
                 outlog.EnableRaisingEvents = true;
                 this.Dispatcher.BeginInvoke(new Action(() =>
                 {
-                    CloseWindowSafe(loadingWindwos);
+                    CloseWindowSafe(loadingWindow);
                 }));
             }
             catch
@@ -281,10 +281,10 @@ namespace FanSpeedSetting
         {
             this.Dispatcher.BeginInvoke(new Action(() =>
             {
-                string[] Results_temp00 = e.Entry.Message.Split('^');
-                if (Results_temp00.Length == 1)
+                string[] fields = e.Entry.Message.Split('^');
+                if (fields.Length == 1)
                 {
-                    if (Results_temp00[0] == "OnReady")
+                    if (fields[0] == "OnReady")
                     {
                         if (Global.support_bit.AntiDust_Fan == true)
                         {
@@ -295,20 +295,17 @@ namespace FanSpeedSetting
                 }
                 else
                 {
-                    if (Results_temp00[0] == "Arg001")
+                    if (fields[0] == "Arg001")
                     {
-                        string EVENT = Results_temp00[1];
-                        ExecEvent(Convert.ToInt32(EVENT));
+                        ExecEvent(Convert.ToInt32(fields[1]));
                     }
-                    else if (Results_temp00[0] == "clevofnkey")
+                    else if (fields[0] == "clevofnkey")
                     {
-                        string EVENT = Results_temp00[1];
-                        FnKeyEvent(EVENT);
+                        FnKeyEvent(fields[1]);
                     }
-                    else if (Results_temp00[0] == "clevocc30")
+                    else if (fields[0] == "clevocc30")
                     {
-                        string EVENT = Results_temp00[1];
-                        CC30Event(EVENT);
+                        CC30Event(fields[1]);
                     }
                 }
 
@@ -389,7 +386,7 @@ namespace FanSpeedSetting
 
             if (load_fail)
             {
-                CloseWindowSafe(loadingWindwos);
+                CloseWindowSafe(loadingWindow);
                 UC_DialogBox.Show(0, 10);
             }
             else
@@ -416,15 +413,14 @@ namespace FanSpeedSetting
                     }
                     else
                     {
-                        byte[] Buffer1 = new byte[4];
-                        Buffer1 = Global.insyde.GetAPPData(0, 12, 4);
+                        byte[] storedVersion = Global.insyde.GetAPPData(0, 12, 4);
 
-                        if (Buffer1[0] == 0)
+                        if (storedVersion[0] == 0)
                             Global.support_bit.ACPIBridge_Load_Default = true;
-                        if (version.Major != Buffer1[0] ||
-                            version.Minor != Buffer1[1] ||
-                            version.Build != Buffer1[2] ||
-                            version.Revision != Buffer1[3])
+                        if (version.Major != storedVersion[0] ||
+                            version.Minor != storedVersion[1] ||
+                            version.Build != storedVersion[2] ||
+                            version.Revision != storedVersion[3])
                         {
                             byte[] buffer = new byte[4];
 
@@ -443,8 +439,7 @@ namespace FanSpeedSetting
         }
         private void LoadSkinColor()
         {
-            byte[] buf = new byte[256];
-            buf = Global.insyde.GetWMIPackage(0x11);
+            byte[] buf = Global.insyde.GetWMIPackage(0x11);
 
             byte Skin = buf[2];
             switch (Skin)
@@ -519,9 +514,7 @@ namespace FanSpeedSetting
 
             if (msg == 0x4A)
             {
-                COPYDATASTRUCT copyDataStruct = new COPYDATASTRUCT();
-                Type m = copyDataStruct.GetType();
-                copyDataStruct = (COPYDATASTRUCT)Marshal.PtrToStructure(lParam, typeof(COPYDATASTRUCT));
+                COPYDATASTRUCT copyDataStruct = (COPYDATASTRUCT)Marshal.PtrToStructure(lParam, typeof(COPYDATASTRUCT));
                 Byte[] Data_get = new Byte[copyDataStruct.cbData];
                 RtlMoveMemory(Data_get, copyDataStruct.lpData, copyDataStruct.cbData);
 
@@ -532,9 +525,9 @@ namespace FanSpeedSetting
             return IntPtr.Zero;
         }
 
-        public void ExecMessageCommand(object a)
+        public void ExecMessageCommand(object data)
         {
-            byte[] Data_get = (byte[])a;
+            byte[] Data_get = (byte[])data;
 
             if (cc_WParam == 1)
             {
@@ -607,11 +600,11 @@ namespace FanSpeedSetting
             }
         }
 
-        public void ExecPackage(object a)
+        public void ExecPackage(object data)
         {
             this.Dispatcher.BeginInvoke(new Action(() =>
             {
-                byte[] Data_get = (byte[])a;
+                byte[] Data_get = (byte[])data;
                 for (int i = 0; i < Data_get.Length; i++)
                 {
                     Debug.WriteLine("Data_get[" + i + "]:" + Data_get[i].ToString());
