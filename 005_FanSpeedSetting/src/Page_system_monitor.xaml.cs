@@ -138,8 +138,7 @@ namespace FanSpeedSetting
         public void GetCustomerID()
         {
 
-            byte[] info = new byte[256];
-            info = Global.insyde.GetWMIPackage(17);
+            byte[] info = Global.insyde.GetWMIPackage(17);
             Global.support_bit.CustomerID = info[2];
 
         }
@@ -153,7 +152,7 @@ namespace FanSpeedSetting
                 Byte Color_R = Convert.ToByte(Global.RW_ini.Read_OEM("CustomSkinColor", "GPUSkinColorR"));
                 Byte Color_G = Convert.ToByte(Global.RW_ini.Read_OEM("CustomSkinColor", "GPUSkinColorG"));
                 Byte Color_B = Convert.ToByte(Global.RW_ini.Read_OEM("CustomSkinColor", "GPUSkinColorB"));
-                System.Windows.Media.Color TColor = System.Windows.Media.Color.FromArgb(255, (byte)Color_R, (byte)Color_G, (byte)Color_B);
+                System.Windows.Media.Color TColor = System.Windows.Media.Color.FromArgb(255, Color_R, Color_G, Color_B);
                 System.Windows.Media.Brush brush = new System.Windows.Media.SolidColorBrush(TColor);
 
                 info_GPU.Foreground = brush;
@@ -170,7 +169,7 @@ namespace FanSpeedSetting
                 Byte Color_R = Convert.ToByte(Global.RW_ini.Read_OEM("CustomSkinColor", "CPUSkinColorR"));
                 Byte Color_G = Convert.ToByte(Global.RW_ini.Read_OEM("CustomSkinColor", "CPUSkinColorG"));
                 Byte Color_B = Convert.ToByte(Global.RW_ini.Read_OEM("CustomSkinColor", "CPUSkinColorB"));
-                System.Windows.Media.Color TColor = System.Windows.Media.Color.FromArgb(255, (byte)Color_R, (byte)Color_G, (byte)Color_B);
+                System.Windows.Media.Color TColor = System.Windows.Media.Color.FromArgb(255, Color_R, Color_G, Color_B);
                 System.Windows.Media.Brush brush = new System.Windows.Media.SolidColorBrush(TColor);
 
 
@@ -311,8 +310,8 @@ namespace FanSpeedSetting
                 }
                 else if (SystemMonitor_Readcount == 1)
                 {
-                    Thread Thead_FanTest = new Thread(Thread_Read_FanSpeed);
-                    Thead_FanTest.Start();
+                    Thread readFanSpeed = new Thread(Thread_Read_FanSpeed);
+                    readFanSpeed.Start();
                     Read_FAN_Data();
                 }
                 else
@@ -424,7 +423,7 @@ namespace FanSpeedSetting
                 T_GPUFan_percent_value.Foreground = brushs;
                 F_unit.Visibility = Visibility.Visible;
             }
-            UC_FAN_GPU.Value = (int)(percent / 2);
+            UC_FAN_GPU.Value = percent / 2;
         }
 
         private void UpdateUI_CPUFan() //Fan1(CPU)  舊機種
@@ -458,7 +457,7 @@ namespace FanSpeedSetting
                 F_unit2.Visibility = Visibility.Visible;
             }
 
-            UC_FAN_CPU.Value = (int)(percent / 2);
+            UC_FAN_CPU.Value = percent / 2;
 
 
             UpdateUI_CPUFan(percent);
@@ -935,8 +934,7 @@ namespace FanSpeedSetting
         private void BTN_Reset_Fan_Click(object sender, RoutedEventArgs e)
         {
             
-            int fancnt = Global.fan.FanCount;
-            switch (fancnt)
+            switch (Global.fan.FanCount)
             {
                 case 1: 
                     UC_FanTable_CPU.Set_defult_FanTable(1);
@@ -968,7 +966,7 @@ namespace FanSpeedSetting
             String gpu_state= UC_FanTable_GPU1.Tag.ToString();
             String gpu2_state = UC_FanTable_GPU2.Tag.ToString();
 
-            if (cpu_state.ToString() == "1"|| gpu_state.ToString() == "1"|| gpu2_state.ToString()=="1")
+            if (cpu_state == "1"|| gpu_state == "1"|| gpu2_state=="1")
             {
                 BTN_SAVE_Fan.IsEnabled = true;               
             }
