@@ -39,12 +39,12 @@ namespace FanSpeedSetting
 
             // A 1920-wide screen gives 1920/1920*1.2 = 1.2, so a 600-wide window becomes 500,
             // while a 3840-wide screen gives 0.6, so it becomes 1000.
-            double currentScaleHeight = 1920 / rWinWidth * 1.2;
-            double currentScaleWeight = 1080 / rWinHeight * 1.2;
+            double currentScaleWidth = 1920 / rWinWidth * 1.2;
+            double currentScaleHeight = 1080 / rWinHeight * 1.2;
 
 
-            this.Width = _dbRawWidth / currentScaleHeight;
-            this.Height = _dbRawHeight / currentScaleWeight;
+            this.Width = _dbRawWidth / currentScaleWidth;
+            this.Height = _dbRawHeight / currentScaleHeight;
 
             //居中显示
             this.WindowStartupLocation = WindowStartupLocation.CenterScreen;
