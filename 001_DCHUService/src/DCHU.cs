@@ -176,21 +176,18 @@ namespace DCHUService
 
 		public static Int32 GetDCHU_Data(Int32 command, ref Int32 data)
 		{
-			Int32 status = GetDCHU_Data_Integer(Convert.ToInt32(command), ref data);
-			return status;
+			return GetDCHU_Data_Integer(command, ref data);
 		}
 		public static Int32 SetDCHU_Data(string strData)
 		{
 			Int32 Command = Convert.ToInt32(strData);
 			byte[] DataBuf = new byte[256];
 			BitConverter.GetBytes(Command).CopyTo(DataBuf, 0);
-			Int32 status = SetDCHU_Data(Command, DataBuf, sizeof(Int32));
-			return status;
+			return SetDCHU_Data(Command, DataBuf, sizeof(Int32));
 		}
 		public static Int32 GetDCHU_Data(Int32 command, ref byte buffer)
 		{
-			Int32 status = GetDCHU_Data_Buffer(command, ref buffer);
-			return status;
+			return GetDCHU_Data_Buffer(command, ref buffer);
 		}
 		// wrap helper functions
 		public static Int32 WriteAppSettings(int page, int offset, int length, byte[] buffer)
@@ -212,7 +209,7 @@ namespace DCHUService
 			byte[] buffer = new byte[length];
 			try
 			{
-				Int32 status = ReadAppSettings(page, offset, length, ref buffer[0]);
+				ReadAppSettings(page, offset, length, ref buffer[0]);
 			}
 			catch
 			{
@@ -325,7 +322,6 @@ namespace DCHUService
 		public static void SetCPUVoltageMode(int mode)
 		{
 			byte[] data = BitConverter.GetBytes(mode);
-			byte[] get_data = new byte[4];
 			WriteAppSettings(6, 73, 1, ref data[0]);
 		}
 
@@ -413,7 +409,7 @@ namespace DCHUService
 			byte[] buffer = new byte[256];
 			try
 			{
-				Int32 status = GetDCHU_Data_Buffer(command, ref buffer[0]);
+				GetDCHU_Data_Buffer(command, ref buffer[0]);
 			}
 			catch
 			{
