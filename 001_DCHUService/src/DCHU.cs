@@ -144,7 +144,7 @@ namespace DCHUService
 		[DllImport("kernel32.dll", EntryPoint = "DeviceIoControl", SetLastError = true)]
 		static extern System.Int32 DeviceIoControl2(IntPtr hDevice,
 		uint dwIoControlCode,
-		int tmp,
+		int lpInBuffer,
 		Int32 nInBufferSize,
 		ref long lpOutbuffer, uint nOutBufferSize,
 		ref uint lpByteReturned,
@@ -450,8 +450,8 @@ namespace DCHUService
 				HsaWaitEvent.HsaEvent = CreateEvent((IntPtr)0, true, false, null);
 
 				// Set Wait Event
-				Int32 status1 = DeviceIoControl1(Handle, IOCTL_ACPIBIOS_WAIT_EVENT, ref HsaWaitEvent, Marshal.SizeOf(typeof(ACPI_HSA_WAIT_EVENT)), null, RetLen, ref ByteReturned, IntPtr.Zero);
-				if (status1 == 0) throw new System.ComponentModel.Win32Exception();
+				Int32 status = DeviceIoControl1(Handle, IOCTL_ACPIBIOS_WAIT_EVENT, ref HsaWaitEvent, Marshal.SizeOf(typeof(ACPI_HSA_WAIT_EVENT)), null, RetLen, ref ByteReturned, IntPtr.Zero);
+				if (status == 0) throw new System.ComponentModel.Win32Exception();
 
 				while (true)
 				{
@@ -459,7 +459,7 @@ namespace DCHUService
 					ResetEvent(HsaWaitEvent.HsaEvent);
 
 					Int64 Arg001 = 0;
-					status1 = DeviceIoControl2(Handle, IOCTL_ACPIBIOS_GET_NOTIFY_VALUE, 0, 0, ref Arg001, 8, ref ByteReturned, IntPtr.Zero);
+					status = DeviceIoControl2(Handle, IOCTL_ACPIBIOS_GET_NOTIFY_VALUE, 0, 0, ref Arg001, 8, ref ByteReturned, IntPtr.Zero);
 					Console.WriteLine(Arg001);
 					DebugLog.WriteDbgLog2Outlog("Arg001^" + Arg001.ToString());
 					OnRaiseCustomEvent(new CustomEventArgs(Arg001.ToString()));
