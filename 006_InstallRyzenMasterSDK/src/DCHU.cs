@@ -216,9 +216,7 @@ namespace InstallRyzenMasterSDK
 
         public static int GetDCHU_Data(int command, ref int data)
         {
-            Int32 tmp = Convert.ToInt32(command);
-            int r = GetDCHU_Data_Integer(tmp, ref data);
-            return r;
+            return GetDCHU_Data_Integer(command, ref data);
         }
 
         public static int SetDCHU_Data(string strData)
@@ -226,15 +224,12 @@ namespace InstallRyzenMasterSDK
             Int32 command = Convert.ToInt32(strData);
             byte[] data = new byte[256];
             BitConverter.GetBytes(command).CopyTo(data, 0);
-            int r = SetDCHU_Data(command, data, sizeof(Int32));
-            return r;
+            return SetDCHU_Data(command, data, sizeof(Int32));
         }
 
         public static int GetDCHU_Data(int command, ref byte buffer)
         {
-            int r = GetDCHU_Data_Buffer(command, ref buffer);
-
-            return r;
+            return GetDCHU_Data_Buffer(command, ref buffer);
         }
 
         public static int WriteAppSettings(int page, int offset, int length, byte[] buffer)
@@ -255,7 +250,7 @@ namespace InstallRyzenMasterSDK
             byte[] ret = new byte[length];
             try
             {
-                int r = ReadAppSettings(page, offset, length, ref ret[0]);
+                ReadAppSettings(page, offset, length, ref ret[0]);
 
             }
             catch
@@ -386,7 +381,6 @@ namespace InstallRyzenMasterSDK
         {
             byte[] byteData;
             byteData = BitConverter.GetBytes(mode);
-            byte[] ret = new byte[4];
             WriteAppSettings(6, 73, 1, ref byteData[0]);
             return;
         }
@@ -510,7 +504,7 @@ namespace InstallRyzenMasterSDK
             byte[] buffer = new byte[256];
             try
             {
-                int r = GetDCHU_Data_Buffer(command, ref buffer[0]);
+                GetDCHU_Data_Buffer(command, ref buffer[0]);
             }
             catch
             { }
