@@ -148,7 +148,7 @@ namespace InstallRyzenMasterSDK
         static extern Int32 DeviceIoControl2(
             IntPtr hDevice,
             UInt32 dwIoControlCode,
-            Int32 tmp,
+            Int32 lpInBuffer,
             Int32 nInBufferSize,
             ref Int64 lpOutbuffer,
             uint nOutBufferSize,
@@ -564,13 +564,13 @@ namespace InstallRyzenMasterSDK
 
                     // GET_NOTIFY_VALUE 回應判斷
 
-                    Int64 tmpvalue = 0;
+                    Int64 Arg001 = 0;
                     int ret = DeviceIoControl2(hHandle, IOCTL_ACPIBIOS_GET_NOTIFY_VALUE, 0, 0,
-                                              ref tmpvalue,
+                                              ref Arg001,
                                               8, ref BytesReturned, IntPtr.Zero);
-                    Console.WriteLine(tmpvalue);
-                    DebugLog.WriteDbgLog2Outlog("Arg001^" + tmpvalue.ToString());
-                    OnRaiseCustomEvent(new CustomEventArgs(tmpvalue.ToString()));
+                    Console.WriteLine(Arg001);
+                    DebugLog.WriteDbgLog2Outlog("Arg001^" + Arg001.ToString());
+                    OnRaiseCustomEvent(new CustomEventArgs(Arg001.ToString()));
 
                 }
             }
