@@ -49,15 +49,15 @@ namespace InstallRyzenMasterSDK
                 byte[] myInstallVer = new byte[4];
                 DCHU.ReadAppSettings(0, 40, 4, ref myInstallVer[0]);//從 installer 讀取現有已安裝 SDK的Version
                 DebugLog.WriteDbgLog2Outlog("InstallRyzenMasterSDK, AMD Ryzen Master Driver Installed Version:" + myInstallVer[0].ToString() + "." + myInstallVer[1].ToString() + "." + myInstallVer[2].ToString() + "." + myInstallVer[3].ToString());
-                int temp1 = 1; 
-                int temp2 = 6;
-                int temp3 = 0;
-                int temp4 = 0;
+                int major = 1; 
+                int minor = 6;
+                int build = 0;
+                int revision = 0;
 
-                Version myCurrentVer = new Version(temp1,temp2,temp3,temp4);
-                Version myInstallVer1 = new Version(myInstallVer[0], myInstallVer[1], myInstallVer[2], myInstallVer[3]);
+                Version myCurrentVer = new Version(major,minor,build,revision);
+                Version myInstallVersion = new Version(myInstallVer[0], myInstallVer[1], myInstallVer[2], myInstallVer[3]);
 
-                if (myInstallVer1 < myCurrentVer && !AMD_Ryzen)
+                if (myInstallVersion < myCurrentVer && !AMD_Ryzen)
                {
                     if (!System.IO.Directory.Exists(targetDirectory))
                     {
@@ -72,10 +72,10 @@ namespace InstallRyzenMasterSDK
                    
                     DebugLog.WriteDbgLog2Inlog("w_arg254^"+ targetDirectory+"DriverUtility.bat -i");
                     //目前版本為1.6
-                    myInstallVer[0] = Convert.ToByte(temp1); 
-                    myInstallVer[1] = Convert.ToByte(temp2); 
-                    myInstallVer[2] = Convert.ToByte(temp3); 
-                    myInstallVer[3] = Convert.ToByte(temp4); 
+                    myInstallVer[0] = Convert.ToByte(major); 
+                    myInstallVer[1] = Convert.ToByte(minor); 
+                    myInstallVer[2] = Convert.ToByte(build); 
+                    myInstallVer[3] = Convert.ToByte(revision); 
                     DCHU.WriteAppSettings(0, 40, 4, ref myInstallVer[0]);
                     DebugLog.WriteDbgLog2Outlog("InstallRyzenMasterSDK, install AMD Ryzen Master Driver done, Version:" + myInstallVer[0].ToString() + "." + myInstallVer[1].ToString() + "." + myInstallVer[2].ToString() + "." + myInstallVer[3].ToString());
                 }
