@@ -64,11 +64,11 @@ namespace InstallRyzenMasterSDK
                         System.IO.Directory.CreateDirectory(targetDirectory);
                     }
                     fileEntries = System.IO.Directory.GetFiles(targetDirectory);
-                    IsFileExist(fileEntries, "AMDRyzenMasterDriver.inf");
-                    IsFileExist(fileEntries, "AMDRyzenMasterDriver.sys");
-                    IsFileExist(fileEntries, "Device.dll");
-                    IsFileExist(fileEntries, "Platform.dll");
-                    IsFileExist(fileEntries, "DriverUtility.bat");
+                    CopyFileIfMissing(fileEntries, "AMDRyzenMasterDriver.inf");
+                    CopyFileIfMissing(fileEntries, "AMDRyzenMasterDriver.sys");
+                    CopyFileIfMissing(fileEntries, "Device.dll");
+                    CopyFileIfMissing(fileEntries, "Platform.dll");
+                    CopyFileIfMissing(fileEntries, "DriverUtility.bat");
                    
                     DebugLog.WriteDbgLog2Inlog("w_arg254^"+ targetDirectory+"DriverUtility.bat -i");
                     //目前版本為1.6
@@ -99,7 +99,7 @@ namespace InstallRyzenMasterSDK
             return false;
         }
 
-        private static void IsFileExist(string[] allFiles, string fileName)
+        private static void CopyFileIfMissing(string[] allFiles, string fileName)
         {
 
             for (int i = 0; i < allFiles.Length; i++)
