@@ -234,15 +234,15 @@ namespace InstallRyzenMasterSDK
 
         public static int WriteAppSettings(int page, int offset, int length, byte[] buffer)
         {
-            int r;
+            int status;
             try
             {
 
-                r = WriteAppSettings(page, offset, length, ref buffer[0]);
+                status = WriteAppSettings(page, offset, length, ref buffer[0]);
             }
             catch
             { return 0; }
-            return r;
+            return status;
         }
 
         public static byte[] ReadAppSettings(int page, int offset, int length)
