@@ -166,7 +166,7 @@ namespace FanSpeedSetting
             IntPtr lpOverlapped);
         [DllImport("kernel32.dll", EntryPoint = "DeviceIoControl", SetLastError = true)]
         static extern int DeviceIoControl2(IntPtr hDevice, uint dwIoControlCode,
-            int tmp,
+            int lpInBuffer,
             Int32 nInBufferSize,
          ref Int64 lpOutbuffer,
             uint nOutBufferSize,
