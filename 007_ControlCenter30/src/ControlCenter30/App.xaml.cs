@@ -114,13 +114,12 @@ namespace ControlCenter30
 
         private int GetWmi13andReturnKBType()
         {
-            _wmi13 = new Byte[256];
+            _wmi13 = new Byte[PAGE_SIZE];
 
             // Get 256 bytes package 
             DCHU.GetDCHU_Data(13, ref _wmi13[0]);
 
-            int kb_type = _wmi13[0x0F] & 0xF;
-            return kb_type;
+            return _wmi13[0x0F] & 0xF;
         }
 
         private int GetWmi17andReturnCustomID()
@@ -128,8 +127,7 @@ namespace ControlCenter30
             // Get 256 bytes package 
             Byte[] _package = DCHU.GetWMIPackage(17);
         
-            var _customID = _package[2];
-            return (int)_customID;
+            return _package[2];
         }
 
 
@@ -248,15 +246,12 @@ namespace ControlCenter30
 
         public static int GetPowerMode()
         {
-            int mode = -1;
-
             int len = 1;
             byte[] temp = new byte[len];
             int page = 1;
             int offset_mode = 1;
             int result = DCHU.ReadAppSettings(page, offset_mode, len, ref temp[0]);
-            mode = temp[0];
-            return mode;
+            return temp[0];
         }
 
         public static void SetPreviousPowerMode(int mode)
@@ -267,36 +262,28 @@ namespace ControlCenter30
 
         public static int GetPreviousPowerMode()
         {
-            int mode = -1;
-
             int len = 1;
             byte[] temp = new byte[len];
             int offset_mode = 30;
             int page = 1;
             int result = DCHU.ReadAppSettings(page, offset_mode, len, ref temp[0]);
-            mode = temp[0];
-            return mode;
+            return temp[0];
         }
 
         public static int GetGARNELIA_ID()
         {
-            int garnelia_id = 0x0000;
-
             int len = 2;
             byte[] temp = new byte[len];
             int offset = 0;
             int page = 0;
             int result = DCHU.ReadAppSettings(page, offset, len, ref temp[0]);
-            garnelia_id = ((((int)temp[0]) << 8) + ((int)temp[1]));
-
-            return garnelia_id;
+            return (temp[0] << 8) + temp[1];
         }
 
         public static void Init_WMI()
         {
-            byte[] BIOSFeature = new byte[PAGE_SIZE];
-            BIOSFeature = DCHU.ReadAppSettings(7, 0, PAGE_SIZE);
-            int BIOSSpecialFeature_version = ((((int)BIOSFeature[0]) << 8) + ((int)BIOSFeature[1]));
+            byte[] BIOSFeature = DCHU.ReadAppSettings(7, 0, PAGE_SIZE);
+            int BIOSSpecialFeature_version = (BIOSFeature[0] << 8) + BIOSFeature[1];
 
             switch (BIOSSpecialFeature_version)
             {
@@ -321,10 +308,10 @@ namespace ControlCenter30
 
         static void BIOSSpecialFeature_v1_0(byte[] offset)
         {
-            int WMI122Data = (((int)offset[5]) << 24) + (((int)offset[4]) << 16) + (((int)offset[3]) << 8) + ((int)offset[2]);
-            int WMI96Data  = (((int)offset[9]) << 24) + (((int)offset[8]) << 16) + (((int)offset[7]) << 8) + ((int)offset[6]);
-            int WMI21Data = (((int)offset[11]) << 8) + ((int)offset[10]);
-            int WMI34Data = (((int)offset[14]) << 8) + ((int)offset[13]);
+            int WMI122Data = (offset[5] << 24) + (offset[4] << 16) + (offset[3] << 8) + offset[2];
+            int WMI96Data  = (offset[9] << 24) + (offset[8] << 16) + (offset[7] << 8) + offset[6];
+            int WMI21Data = (offset[11] << 8) + offset[10];
+            int WMI34Data = (offset[14] << 8) + offset[13];
 
             GetWMIFlag(122, WMI122Data); //SupportBIT.CPUOC
             GetWMIFlag(16 , WMI34Data );
