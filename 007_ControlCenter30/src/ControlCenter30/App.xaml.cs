@@ -299,38 +299,38 @@ namespace ControlCenter30
             }
         }
                
-        static void BIOSSpecialFeature_v0_0(byte[] offset)
+        static void BIOSSpecialFeature_v0_0(byte[] BIOSFeature)
         {
             GetWMIFlag(122, DCHU.GetWMI(122));
             GetWMIFlag(16, DCHU.GetWMI(16));
             GetWMIFlag(96, DCHU.GetWMI(96));
         }
 
-        static void BIOSSpecialFeature_v1_0(byte[] offset)
+        static void BIOSSpecialFeature_v1_0(byte[] BIOSFeature)
         {
-            int WMI122Data = (offset[5] << 24) + (offset[4] << 16) + (offset[3] << 8) + offset[2];
-            int WMI96Data  = (offset[9] << 24) + (offset[8] << 16) + (offset[7] << 8) + offset[6];
-            int WMI21Data = (offset[11] << 8) + offset[10];
-            int WMI34Data = (offset[14] << 8) + offset[13];
+            int WMI122Data = (BIOSFeature[5] << 24) + (BIOSFeature[4] << 16) + (BIOSFeature[3] << 8) + BIOSFeature[2];
+            int WMI96Data  = (BIOSFeature[9] << 24) + (BIOSFeature[8] << 16) + (BIOSFeature[7] << 8) + BIOSFeature[6];
+            int WMI21Data = (BIOSFeature[11] << 8) + BIOSFeature[10];
+            int WMI34Data = (BIOSFeature[14] << 8) + BIOSFeature[13];
 
             GetWMIFlag(122, WMI122Data); //SupportBIT.CPUOC
             GetWMIFlag(16 , WMI34Data );
             GetWMIFlag(96 , WMI21Data ); //SupportBIT.DTT
 
             //TurboFan
-            if (((offset[16] >> 4) & 0x1) == 1) Global.SupportBIT.TurboFan = true;
+            if (((BIOSFeature[16] >> 4) & 0x1) == 1) Global.SupportBIT.TurboFan = true;
 
             //PowerModeBit         
-            if (((offset[17] & 0x0F) != 0))
+            if (((BIOSFeature[17] & 0x0F) != 0))
             {
                 Global.SupportBIT.PowerModeBit = true;
                 
-                if (((offset[17] >> 0) & 0x1) == 1) Global.SupportBIT.PowerModeBit_Quite        = true;
-                if (((offset[17] >> 1) & 0x1) == 1) Global.SupportBIT.PowerModeBit_PowerSaving  = true;
-                if (((offset[17] >> 2) & 0x1) == 1) Global.SupportBIT.PowerModeBit_Performance  = true;
-                if (((offset[17] >> 3) & 0x1) == 1) Global.SupportBIT.PowerModeBit_Entertainment= true;
+                if (((BIOSFeature[17] >> 0) & 0x1) == 1) Global.SupportBIT.PowerModeBit_Quite        = true;
+                if (((BIOSFeature[17] >> 1) & 0x1) == 1) Global.SupportBIT.PowerModeBit_PowerSaving  = true;
+                if (((BIOSFeature[17] >> 2) & 0x1) == 1) Global.SupportBIT.PowerModeBit_Performance  = true;
+                if (((BIOSFeature[17] >> 3) & 0x1) == 1) Global.SupportBIT.PowerModeBit_Entertainment= true;
             }
-            Global.SupportBIT.PowerModeUI_ID = (offset[17] >> 4) & 0x0F;
+            Global.SupportBIT.PowerModeUI_ID = (BIOSFeature[17] >> 4) & 0x0F;
         }
     }
 }
