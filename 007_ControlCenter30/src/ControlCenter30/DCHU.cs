@@ -44,9 +44,7 @@ namespace ControlCenter30
 
         public static int GetDCHU_Data(int command, ref int data)
         {
-            int ret = GetDCHU_Data_Integer(Convert.ToInt32(command), ref data);
-
-            return ret;
+            return GetDCHU_Data_Integer(command, ref data);
         }
 
         public static int GetWMI(int command)
@@ -80,13 +78,11 @@ namespace ControlCenter30
             int command = Convert.ToInt32(strData);
             byte[] temp = new byte[PAGE_SIZE];
             BitConverter.GetBytes(command).CopyTo(temp, 0);
-            int ret = SetDCHU_Data(command, temp, sizeof(int));
-            return ret;
+            return SetDCHU_Data(command, temp, sizeof(int));
         }
         public static int GetDCHU_Data(int command, ref byte buffer)
         {
-            int ret = GetDCHU_Data_Buffer(command, ref buffer);
-            return ret;
+            return GetDCHU_Data_Buffer(command, ref buffer);
         }
 
         public static int WriteAppSettings(int page, int offset, int length, Byte[] buffer)
