@@ -157,7 +157,7 @@ namespace CC
 			}
 		}
 
-		// A firmware WMI function's 256-byte data, as 003 reads it through DCHU.
+		// A firmware WMI function's 256-byte data, read through DCHU.
 		internal static byte[] GetWMIPackage(int command)
 		{
 			byte[] package = new byte[WMI_PACKAGE_SIZE];

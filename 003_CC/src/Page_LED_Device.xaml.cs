@@ -1,7 +1,7 @@
 /*
- * Holds the state fields and native bindings for a WPF lighting user control, whose other partial
- * pieces are not shown here. The three cdecl entry points in perkey_api.dll take plain bytes, so
- * colour and effect values must fit 0–255 before being passed.
+ * Holds the state fields and native bindings of the keyboard-lighting page. The three cdecl entry
+ * points in perkey_api.dll take plain bytes, so colour and effect values must fit 0–255 before being
+ * passed.
  */
 namespace CC {
     using System.Windows;

@@ -1,5 +1,5 @@
 // What the tests build the app's plain classes on in place of WPF, which Mono can't load: the colour
-// type KBModule uses, and the bases of the page and app pieces that share Constants.cs with RWReg.
+// type KBModule uses, and the bases of the page and app partial classes that share Constants.cs with RWReg.
 namespace System.Windows
 {
     public class Application
