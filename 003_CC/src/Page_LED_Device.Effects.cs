@@ -45,267 +45,267 @@ namespace CC
 			// Reused for every effect's sub-status, not only for blink.
 			int perkeyBlinkStatus = 0;
 			this.Show_Color_KBLayout_UI(false, false);
-			CC.Page_LED_Device.KB.Mode = mode;
+			KB.Mode = mode;
 			// Clears the static status each time, so switching effects never keeps a static-colour
 			// state.
-			CC.Page_LED_Device.KB.StaticStatus = 0;
+			KB.StaticStatus = 0;
 			switch (mode)
 			{
 			case 0:
 			{
-				this.RB_PerKey_Effect_wave.IsChecked = new bool?(true);
+				this.RB_PerKey_Effect_wave.IsChecked = true;
 				break;
 			}
 			case 1:
-				this.RB_PerKey_Effect_Breath.IsChecked = new bool?(true);
+				this.RB_PerKey_Effect_Breath.IsChecked = true;
 				// Sub-status 0 means random colours, and any other value means custom colours,
 				// which also brings back the colour layout.
-				perkeyBlinkStatus = CC.Page_LED_Device.KB.GetPerkeyBreathStatus();
+				perkeyBlinkStatus = KB.GetPerkeyBreathStatus();
 				if (perkeyBlinkStatus == 0)
 				{
-					this.RB_Perkey_Breath_random.IsChecked = new bool?(true);
+					this.RB_Perkey_Breath_random.IsChecked = true;
 				}
 				else
 				{
-					this.RB_Perkey_Breath_custom.IsChecked = new bool?(true);
+					this.RB_Perkey_Breath_custom.IsChecked = true;
 					this.Show_Color_KBLayout_UI(true, false);
 				}
 				break;
 			case 2:
-				this.RB_PerKey_Effect_Blink.IsChecked = new bool?(true);
-				perkeyBlinkStatus = CC.Page_LED_Device.KB.GetPerkeyBlinkStatus();
+				this.RB_PerKey_Effect_Blink.IsChecked = true;
+				perkeyBlinkStatus = KB.GetPerkeyBlinkStatus();
 				if (perkeyBlinkStatus == 0)
 				{
-					this.RB_Perkey_Blink_random.IsChecked = new bool?(true);
+					this.RB_Perkey_Blink_random.IsChecked = true;
 				}
 				else
 				{
-					this.RB_Perkey_Blink_custom.IsChecked = new bool?(true);
+					this.RB_Perkey_Blink_custom.IsChecked = true;
 					this.Show_Color_KBLayout_UI(true, false);
 				}
 				break;
 			case 3:
 			{
-				this.RB_PerKey_Effect_Random.IsChecked = new bool?(true);
+				this.RB_PerKey_Effect_Random.IsChecked = true;
 				break;
 			}
 			case 4:
 			{
-				this.RB_PerKey_Effect_Scan.IsChecked = new bool?(true);
+				this.RB_PerKey_Effect_Scan.IsChecked = true;
 				break;
 			}
 			case 5:
-				this.RB_PerKey_Effect_ripple.IsChecked = new bool?(true);
+				this.RB_PerKey_Effect_ripple.IsChecked = true;
 				// Sub-status carries two choices: 0 is ripple with random colours, 1 is ripple
 				// with custom colours, 2 is reactive with random colours, and any other value
 				// falls to reactive with custom colours.
-				perkeyBlinkStatus = CC.Page_LED_Device.KB.GetPerkeyRippleStatus();
+				perkeyBlinkStatus = KB.GetPerkeyRippleStatus();
 				if (perkeyBlinkStatus == 0)
 				{
-					this.RB_Perkey_Ripple_Ripple.IsChecked = new bool?(true);
-					this.RB_Perkey_Ripple_random.IsChecked = new bool?(true);
+					this.RB_Perkey_Ripple_Ripple.IsChecked = true;
+					this.RB_Perkey_Ripple_random.IsChecked = true;
 				}
 				else if (perkeyBlinkStatus == 1)
 				{
-					this.RB_Perkey_Ripple_Ripple.IsChecked = new bool?(true);
-					this.RB_Perkey_Ripple_custom.IsChecked = new bool?(true);
+					this.RB_Perkey_Ripple_Ripple.IsChecked = true;
+					this.RB_Perkey_Ripple_custom.IsChecked = true;
 					this.Show_Color_KBLayout_UI(true, false);
 				}
 				else if (perkeyBlinkStatus == 2)
 				{
-					this.RB_Perkey_Ripple_Reactive.IsChecked = new bool?(true);
-					this.RB_Perkey_Ripple_random.IsChecked = new bool?(true);
+					this.RB_Perkey_Ripple_Reactive.IsChecked = true;
+					this.RB_Perkey_Ripple_random.IsChecked = true;
 				}
 				else
 				{
-					this.RB_Perkey_Ripple_Reactive.IsChecked = new bool?(true);
-					this.RB_Perkey_Ripple_custom.IsChecked = new bool?(true);
+					this.RB_Perkey_Ripple_Reactive.IsChecked = true;
+					this.RB_Perkey_Ripple_custom.IsChecked = true;
 					this.Show_Color_KBLayout_UI(true, false);
 				}
 				break;
 			case 6:
 			{
-				this.RB_PerKey_Effect_Snake.IsChecked = new bool?(true);
+				this.RB_PerKey_Effect_Snake.IsChecked = true;
 				break;
 			}
 			case 7:
-				this.RB_PerKey_Effect_wave.IsChecked = new bool?(true);
+				this.RB_PerKey_Effect_wave.IsChecked = true;
 				// Wave sub-status packs direction and colour source into one value. Values 0 to 7
 				// are arrows 1 to 8 with default colours, and 8 to 15 are the same arrows with
 				// custom colours. For example, 10 gives arrow 3 with custom colours, the same code
 				// that RB_Wave_Custom_Click builds as 2 + 8.
-				perkeyBlinkStatus = CC.Page_LED_Device.KB.GetPerkeyWaveStatus();
+				perkeyBlinkStatus = KB.GetPerkeyWaveStatus();
 				int num = perkeyBlinkStatus;
 				switch (num)
 				{
 				case 0:
-					this.RB_Perkey_Wave_Arrow1.IsChecked = new bool?(true);
-					this.RB_Wave_Default.IsChecked = new bool?(true);
+					this.RB_Perkey_Wave_Arrow1.IsChecked = true;
+					this.RB_Wave_Default.IsChecked = true;
 					break;
 				case 1:
-					this.RB_Perkey_Wave_Arrow2.IsChecked = new bool?(true);
-					this.RB_Wave_Default.IsChecked = new bool?(true);
+					this.RB_Perkey_Wave_Arrow2.IsChecked = true;
+					this.RB_Wave_Default.IsChecked = true;
 					break;
 				case 2:
-					this.RB_Perkey_Wave_Arrow3.IsChecked = new bool?(true);
-					this.RB_Wave_Default.IsChecked = new bool?(true);
+					this.RB_Perkey_Wave_Arrow3.IsChecked = true;
+					this.RB_Wave_Default.IsChecked = true;
 					break;
 				case 3:
-					this.RB_Perkey_Wave_Arrow4.IsChecked = new bool?(true);
-					this.RB_Wave_Default.IsChecked = new bool?(true);
+					this.RB_Perkey_Wave_Arrow4.IsChecked = true;
+					this.RB_Wave_Default.IsChecked = true;
 					break;
 				case 4:
-					this.RB_Perkey_Wave_Arrow5.IsChecked = new bool?(true);
-					this.RB_Wave_Default.IsChecked = new bool?(true);
+					this.RB_Perkey_Wave_Arrow5.IsChecked = true;
+					this.RB_Wave_Default.IsChecked = true;
 					break;
 				case 5:
-					this.RB_Perkey_Wave_Arrow6.IsChecked = new bool?(true);
-					this.RB_Wave_Default.IsChecked = new bool?(true);
+					this.RB_Perkey_Wave_Arrow6.IsChecked = true;
+					this.RB_Wave_Default.IsChecked = true;
 					break;
 				case 6:
-					this.RB_Perkey_Wave_Arrow7.IsChecked = new bool?(true);
-					this.RB_Wave_Default.IsChecked = new bool?(true);
+					this.RB_Perkey_Wave_Arrow7.IsChecked = true;
+					this.RB_Wave_Default.IsChecked = true;
 					break;
 				case 7:
-					this.RB_Perkey_Wave_Arrow8.IsChecked = new bool?(true);
-					this.RB_Wave_Default.IsChecked = new bool?(true);
+					this.RB_Perkey_Wave_Arrow8.IsChecked = true;
+					this.RB_Wave_Default.IsChecked = true;
 					break;
 				case 8:
-					this.RB_Perkey_Wave_Arrow1.IsChecked = new bool?(true);
-					this.RB_Wave_Custom.IsChecked = new bool?(true);
+					this.RB_Perkey_Wave_Arrow1.IsChecked = true;
+					this.RB_Wave_Custom.IsChecked = true;
 					this.Show_Color_KBLayout_UI(true, false);
 					break;
 				case 9:
-					this.RB_Perkey_Wave_Arrow2.IsChecked = new bool?(true);
-					this.RB_Wave_Custom.IsChecked = new bool?(true);
+					this.RB_Perkey_Wave_Arrow2.IsChecked = true;
+					this.RB_Wave_Custom.IsChecked = true;
 					this.Show_Color_KBLayout_UI(true, false);
 					break;
 				case 10:
-					this.RB_Perkey_Wave_Arrow3.IsChecked = new bool?(true);
-					this.RB_Wave_Custom.IsChecked = new bool?(true);
+					this.RB_Perkey_Wave_Arrow3.IsChecked = true;
+					this.RB_Wave_Custom.IsChecked = true;
 					this.Show_Color_KBLayout_UI(true, false);
 					break;
 				case 11:
-					this.RB_Perkey_Wave_Arrow4.IsChecked = new bool?(true);
-					this.RB_Wave_Custom.IsChecked = new bool?(true);
+					this.RB_Perkey_Wave_Arrow4.IsChecked = true;
+					this.RB_Wave_Custom.IsChecked = true;
 					this.Show_Color_KBLayout_UI(true, false);
 					break;
 				case 12:
-					this.RB_Perkey_Wave_Arrow5.IsChecked = new bool?(true);
-					this.RB_Wave_Custom.IsChecked = new bool?(true);
+					this.RB_Perkey_Wave_Arrow5.IsChecked = true;
+					this.RB_Wave_Custom.IsChecked = true;
 					this.Show_Color_KBLayout_UI(true, false);
 					break;
 				case 13:
-					this.RB_Perkey_Wave_Arrow6.IsChecked = new bool?(true);
-					this.RB_Wave_Custom.IsChecked = new bool?(true);
+					this.RB_Perkey_Wave_Arrow6.IsChecked = true;
+					this.RB_Wave_Custom.IsChecked = true;
 					this.Show_Color_KBLayout_UI(true, false);
 					break;
 				case 14:
-					this.RB_Perkey_Wave_Arrow7.IsChecked = new bool?(true);
-					this.RB_Wave_Custom.IsChecked = new bool?(true);
+					this.RB_Perkey_Wave_Arrow7.IsChecked = true;
+					this.RB_Wave_Custom.IsChecked = true;
 					this.Show_Color_KBLayout_UI(true, false);
 					break;
 				case 15:
-					this.RB_Perkey_Wave_Arrow8.IsChecked = new bool?(true);
-					this.RB_Wave_Custom.IsChecked = new bool?(true);
+					this.RB_Perkey_Wave_Arrow8.IsChecked = true;
+					this.RB_Wave_Custom.IsChecked = true;
 					this.Show_Color_KBLayout_UI(true, false);
 					break;
 				}
 				break;
 			case 8:
-				this.RB_PerKey_Effect_Scan.IsChecked = new bool?(true);
+				this.RB_PerKey_Effect_Scan.IsChecked = true;
 				// In custom scan mode, colour slot 1 is selected, so the RGB fields have a defined
 				// slot to refer to.
-				perkeyBlinkStatus = CC.Page_LED_Device.KB.GetPerkeyScanStatus();
+				perkeyBlinkStatus = KB.GetPerkeyScanStatus();
 				if (perkeyBlinkStatus == 0)
 				{
-					this.RB_Perkey_Scan_Random.IsChecked = new bool?(true);
+					this.RB_Perkey_Scan_Random.IsChecked = true;
 				}
 				else
 				{
-					this.RB_Perkey_Scan_Custom.IsChecked = new bool?(true);
-					this.RB_Perkey_Scan_Color1.IsChecked = new bool?(true);
+					this.RB_Perkey_Scan_Custom.IsChecked = true;
+					this.RB_Perkey_Scan_Color1.IsChecked = true;
 					this.Show_Color_KBLayout_UI(true, false);
 				}
 				break;
 			case 9:
-				this.RB_PerKey_Effect_Random.IsChecked = new bool?(true);
-				perkeyBlinkStatus = CC.Page_LED_Device.KB.GetPerkeyRandomStatus();
+				this.RB_PerKey_Effect_Random.IsChecked = true;
+				perkeyBlinkStatus = KB.GetPerkeyRandomStatus();
 				if (perkeyBlinkStatus == 0)
 				{
-					this.RB_Perkey_Random_random.IsChecked = new bool?(true);
+					this.RB_Perkey_Random_random.IsChecked = true;
 				}
 				else
 				{
-					this.RB_Perkey_Random_custom.IsChecked = new bool?(true);
+					this.RB_Perkey_Random_custom.IsChecked = true;
 					this.Show_Color_KBLayout_UI(true, false);
 				}
 				break;
 			case 10:
-				this.RB_PerKey_Effect_Snake.IsChecked = new bool?(true);
+				this.RB_PerKey_Effect_Snake.IsChecked = true;
 				// Snake uses the same packing as wave but with four directions. Values 0 to 3 are
 				// arrows 1 to 4 with random colours, and 4 to 7 are the same arrows with custom
 				// colours.
-				perkeyBlinkStatus = CC.Page_LED_Device.KB.GetPerkeySnakeStatus();
+				perkeyBlinkStatus = KB.GetPerkeySnakeStatus();
 				num = perkeyBlinkStatus;
 				switch (num)
 				{
 				case 0:
-					this.RB_Perkey_Snake_Arrow1.IsChecked = new bool?(true);
-					this.RB_Snake_Random.IsChecked = new bool?(true);
+					this.RB_Perkey_Snake_Arrow1.IsChecked = true;
+					this.RB_Snake_Random.IsChecked = true;
 					break;
 				case 1:
-					this.RB_Perkey_Snake_Arrow2.IsChecked = new bool?(true);
-					this.RB_Snake_Random.IsChecked = new bool?(true);
+					this.RB_Perkey_Snake_Arrow2.IsChecked = true;
+					this.RB_Snake_Random.IsChecked = true;
 					break;
 				case 2:
-					this.RB_Perkey_Snake_Arrow3.IsChecked = new bool?(true);
-					this.RB_Snake_Random.IsChecked = new bool?(true);
+					this.RB_Perkey_Snake_Arrow3.IsChecked = true;
+					this.RB_Snake_Random.IsChecked = true;
 					break;
 				case 3:
-					this.RB_Perkey_Snake_Arrow4.IsChecked = new bool?(true);
-					this.RB_Snake_Random.IsChecked = new bool?(true);
+					this.RB_Perkey_Snake_Arrow4.IsChecked = true;
+					this.RB_Snake_Random.IsChecked = true;
 					break;
 				case 4:
-					this.RB_Perkey_Snake_Arrow1.IsChecked = new bool?(true);
-					this.RB_Snake_Custom.IsChecked = new bool?(true);
+					this.RB_Perkey_Snake_Arrow1.IsChecked = true;
+					this.RB_Snake_Custom.IsChecked = true;
 					this.Show_Color_KBLayout_UI(true, false);
 					break;
 				case 5:
-					this.RB_Perkey_Snake_Arrow2.IsChecked = new bool?(true);
-					this.RB_Snake_Custom.IsChecked = new bool?(true);
+					this.RB_Perkey_Snake_Arrow2.IsChecked = true;
+					this.RB_Snake_Custom.IsChecked = true;
 					this.Show_Color_KBLayout_UI(true, false);
 					break;
 				case 6:
-					this.RB_Perkey_Snake_Arrow3.IsChecked = new bool?(true);
-					this.RB_Snake_Custom.IsChecked = new bool?(true);
+					this.RB_Perkey_Snake_Arrow3.IsChecked = true;
+					this.RB_Snake_Custom.IsChecked = true;
 					this.Show_Color_KBLayout_UI(true, false);
 					break;
 				case 7:
-					this.RB_Perkey_Snake_Arrow4.IsChecked = new bool?(true);
-					this.RB_Snake_Custom.IsChecked = new bool?(true);
+					this.RB_Perkey_Snake_Arrow4.IsChecked = true;
+					this.RB_Snake_Custom.IsChecked = true;
 					this.Show_Color_KBLayout_UI(true, false);
 					break;
 				}
 				break;
 			case 11:
-				this.RB_PerKey_Effect_Fn.IsChecked = new bool?(true);
+				this.RB_PerKey_Effect_Fn.IsChecked = true;
 				this.Show_Color_KBLayout_UI(true, false);
 				break;
 			}
 			// The mode is sent only after KB.Mode and the radio states are set, so the controller
 			// gets the final mode.
-			CC.Page_LED_Device.KB.SetMode();
-			int sleepTimerTrigger = CC.Page_LED_Device.KB.SleepTimerTrigger;
+			KB.SetMode();
+			int sleepTimerTrigger = KB.SleepTimerTrigger;
 			// A trigger of 1 re-arms the sleep timer with KB.SleepTimer. Any other value switches
 			// the trigger off, so the saved timer is pushed to the device again after each mode
 			// change.
 			if (sleepTimerTrigger.Equals(1))
 			{
-				CC.Page_LED_Device.KB.SetSleepTimerTrigger(CC.Page_LED_Device.KB.SleepTimer);
+				KB.SetSleepTimerTrigger(KB.SleepTimer);
 				return;
 			}
-			CC.Page_LED_Device.KB.SetSleepTimerTriggerOff();
+			KB.SetSleepTimerTriggerOff();
 		}
 
 		/// <summary>
@@ -316,7 +316,7 @@ namespace CC
 		/// </summary>
 		private void RB_PerKey_Effect_wave_Click(object sender, RoutedEventArgs e)
 		{
-			if (CC.Page_LED_Device.KB.SupportPerkeyNewEffect())
+			if (KB.SupportPerkeyNewEffect())
 			{
 				this.Load_PerKey_Effet(7);
 				this.UpdateRGBText();
@@ -330,7 +330,7 @@ namespace CC
 			this.Show_Color_KBLayout_UI(false, false);
 			// If no arrow is checked, GetWaveVector returns 0, the same as arrow 1.
 			int dir = this.GetWaveVector();
-			CC.Page_LED_Device.KB.SetPerkeyWaveDefaultMode(dir);
+			KB.SetPerkeyWaveDefaultMode(dir);
 			this.SetSleepTimer();
 		}
 
@@ -340,7 +340,7 @@ namespace CC
 			// Offset 8 moves the direction into the custom-colour range. For example, arrow 5
 			// gives 4 + 8 = 12, which Load_PerKey_Effet maps back to arrow 5 with custom colours.
 			int dir = this.GetWaveVector() + 8;
-			CC.Page_LED_Device.KB.SetPerkeyWaveColorMode(dir);
+			KB.SetPerkeyWaveColorMode(dir);
 			this.SetSleepTimer();
 			this.UpdateRGBText();
 		}
@@ -401,88 +401,88 @@ namespace CC
 			{
 				if (this.RB_Wave_Custom.IsChecked.Equals(true))
 				{
-					CC.Page_LED_Device.KB.SetPerkeyWaveColorMode(8);
+					KB.SetPerkeyWaveColorMode(8);
 				}
 				else
 				{
-					CC.Page_LED_Device.KB.SetPerkeyWaveDefaultMode(0);
+					KB.SetPerkeyWaveDefaultMode(0);
 				}
 			}
 			else if (rbItem.Name.Contains("2"))
 			{
 				if (this.RB_Wave_Custom.IsChecked.Equals(true))
 				{
-					CC.Page_LED_Device.KB.SetPerkeyWaveColorMode(9);
+					KB.SetPerkeyWaveColorMode(9);
 				}
 				else
 				{
-					CC.Page_LED_Device.KB.SetPerkeyWaveDefaultMode(1);
+					KB.SetPerkeyWaveDefaultMode(1);
 				}
 			}
 			else if (rbItem.Name.Contains("3"))
 			{
 				if (this.RB_Wave_Custom.IsChecked.Equals(true))
 				{
-					CC.Page_LED_Device.KB.SetPerkeyWaveColorMode(10);
+					KB.SetPerkeyWaveColorMode(10);
 				}
 				else
 				{
-					CC.Page_LED_Device.KB.SetPerkeyWaveDefaultMode(2);
+					KB.SetPerkeyWaveDefaultMode(2);
 				}
 			}
 			else if (rbItem.Name.Contains("4"))
 			{
 				if (this.RB_Wave_Custom.IsChecked.Equals(true))
 				{
-					CC.Page_LED_Device.KB.SetPerkeyWaveColorMode(11);
+					KB.SetPerkeyWaveColorMode(11);
 				}
 				else
 				{
-					CC.Page_LED_Device.KB.SetPerkeyWaveDefaultMode(3);
+					KB.SetPerkeyWaveDefaultMode(3);
 				}
 			}
 			else if (rbItem.Name.Contains("5"))
 			{
 				if (this.RB_Wave_Custom.IsChecked.Equals(true))
 				{
-					CC.Page_LED_Device.KB.SetPerkeyWaveColorMode(12);
+					KB.SetPerkeyWaveColorMode(12);
 				}
 				else
 				{
-					CC.Page_LED_Device.KB.SetPerkeyWaveDefaultMode(4);
+					KB.SetPerkeyWaveDefaultMode(4);
 				}
 			}
 			else if (rbItem.Name.Contains("6"))
 			{
 				if (this.RB_Wave_Custom.IsChecked.Equals(true))
 				{
-					CC.Page_LED_Device.KB.SetPerkeyWaveColorMode(13);
+					KB.SetPerkeyWaveColorMode(13);
 				}
 				else
 				{
-					CC.Page_LED_Device.KB.SetPerkeyWaveDefaultMode(5);
+					KB.SetPerkeyWaveDefaultMode(5);
 				}
 			}
 			else if (rbItem.Name.Contains("7"))
 			{
 				if (this.RB_Wave_Custom.IsChecked.Equals(true))
 				{
-					CC.Page_LED_Device.KB.SetPerkeyWaveColorMode(14);
+					KB.SetPerkeyWaveColorMode(14);
 				}
 				else
 				{
-					CC.Page_LED_Device.KB.SetPerkeyWaveDefaultMode(6);
+					KB.SetPerkeyWaveDefaultMode(6);
 				}
 			}
 			else if (rbItem.Name.Contains("8"))
 			{
 				if (this.RB_Wave_Custom.IsChecked.Equals(true))
 				{
-					CC.Page_LED_Device.KB.SetPerkeyWaveColorMode(15);
+					KB.SetPerkeyWaveColorMode(15);
 				}
 				else
 				{
-					CC.Page_LED_Device.KB.SetPerkeyWaveDefaultMode(7);
+					KB.SetPerkeyWaveDefaultMode(7);
 				}
 			}
 			this.SetSleepTimer();
@@ -506,7 +506,7 @@ namespace CC
 
 		private void RB_PerKey_Effect_Random_Click(object sender, RoutedEventArgs e)
 		{
-			if (CC.Page_LED_Device.KB.SupportPerkeyNewEffect())
+			if (KB.SupportPerkeyNewEffect())
 			{
 				this.Load_PerKey_Effet(9);
 				this.UpdateRGBText();
@@ -522,21 +522,21 @@ namespace CC
 		private void RB_Perkey_Random_random_Click(object sender, RoutedEventArgs e)
 		{
 			this.Show_Color_KBLayout_UI(false, false);
-			CC.Page_LED_Device.KB.SetPerkeyRandomRandomMode();
+			KB.SetPerkeyRandomRandomMode();
 			this.SetSleepTimer();
 		}
 
 		private void RB_Perkey_Random_custom_Click(object sender, RoutedEventArgs e)
 		{
 			this.Show_Color_KBLayout_UI(true, false);
-			CC.Page_LED_Device.KB.SetPerkeyRandomColorMode();
+			KB.SetPerkeyRandomColorMode();
 			this.SetSleepTimer();
 			this.UpdateRGBText();
 		}
 
 		private void RB_PerKey_Effect_Scan_Click(object sender, RoutedEventArgs e)
 		{
-			if (CC.Page_LED_Device.KB.SupportPerkeyNewEffect())
+			if (KB.SupportPerkeyNewEffect())
 			{
 				this.Load_PerKey_Effet(8);
 				this.UpdateRGBText();
@@ -553,7 +553,7 @@ namespace CC
 
 		private void RB_PerKey_Effect_Snake_Click(object sender, RoutedEventArgs e)
 		{
-			if (CC.Page_LED_Device.KB.SupportPerkeyNewEffect())
+			if (KB.SupportPerkeyNewEffect())
 			{
 				this.Load_PerKey_Effet(10);
 				this.UpdateRGBText();
@@ -570,7 +570,7 @@ namespace CC
 		{
 			this.Show_Color_KBLayout_UI(false, false);
 			int dir = this.GetSnakeVector();
-			CC.Page_LED_Device.KB.SetPerkeySnakeRandomMode(dir);
+			KB.SetPerkeySnakeRandomMode(dir);
 			this.SetSleepTimer();
 		}
 
@@ -580,7 +580,7 @@ namespace CC
 			// Offset 4 selects the custom-colour half of the snake codes. For example, arrow 2
 			// gives 1 + 4 = 5.
 			int dir = this.GetSnakeVector() + 4;
-			CC.Page_LED_Device.KB.SetPerkeySnakeColorMode(dir);
+			KB.SetPerkeySnakeColorMode(dir);
 			this.SetSleepTimer();
 			this.UpdateRGBText();
 		}
@@ -623,44 +623,44 @@ namespace CC
 			{
 				if (this.RB_Snake_Custom.IsChecked.Equals(true))
 				{
-					CC.Page_LED_Device.KB.SetPerkeySnakeColorMode(4);
+					KB.SetPerkeySnakeColorMode(4);
 				}
 				else
 				{
-					CC.Page_LED_Device.KB.SetPerkeySnakeRandomMode(0);
+					KB.SetPerkeySnakeRandomMode(0);
 				}
 			}
 			else if (rbItem.Name.Contains("2"))
 			{
 				if (this.RB_Snake_Custom.IsChecked.Equals(true))
 				{
-					CC.Page_LED_Device.KB.SetPerkeySnakeColorMode(5);
+					KB.SetPerkeySnakeColorMode(5);
 				}
 				else
 				{
-					CC.Page_LED_Device.KB.SetPerkeySnakeRandomMode(1);
+					KB.SetPerkeySnakeRandomMode(1);
 				}
 			}
 			else if (rbItem.Name.Contains("3"))
 			{
 				if (this.RB_Snake_Custom.IsChecked.Equals(true))
 				{
-					CC.Page_LED_Device.KB.SetPerkeySnakeColorMode(6);
+					KB.SetPerkeySnakeColorMode(6);
 				}
 				else
 				{
-					CC.Page_LED_Device.KB.SetPerkeySnakeRandomMode(2);
+					KB.SetPerkeySnakeRandomMode(2);
 				}
 			}
 			else if (rbItem.Name.Contains("4"))
 			{
 				if (this.RB_Snake_Custom.IsChecked.Equals(true))
 				{
-					CC.Page_LED_Device.KB.SetPerkeySnakeColorMode(7);
+					KB.SetPerkeySnakeColorMode(7);
 				}
 				else
 				{
-					CC.Page_LED_Device.KB.SetPerkeySnakeRandomMode(3);
+					KB.SetPerkeySnakeRandomMode(3);
 				}
 			}
 			this.SetSleepTimer();
@@ -675,7 +675,7 @@ namespace CC
 		private void RB_Perkey_Breath_custom_Click(object sender, RoutedEventArgs e)
 		{
 			this.Show_Color_KBLayout_UI(true, false);
-			CC.Page_LED_Device.KB.SetPerkeyBreathColorMode();
+			KB.SetPerkeyBreathColorMode();
 			this.SetSleepTimer();
 			this.UpdateRGBText();
 		}
@@ -687,13 +687,13 @@ namespace CC
 		private void RB_Perkey_Scan_Random_Click(object sender, RoutedEventArgs e)
 		{
 			this.Show_Color_KBLayout_UI(false, false);
-			CC.Page_LED_Device.KB.SetPerkeyScanRandomMode();
+			KB.SetPerkeyScanRandomMode();
 		}
 
 		private void RB_Perkey_Scan_Custom_Click(object sender, RoutedEventArgs e)
 		{
 			this.Show_Color_KBLayout_UI(true, false);
-			CC.Page_LED_Device.KB.SetPerkeyScanColorMode();
+			KB.SetPerkeyScanColorMode();
 			this.SetSleepTimer();
 			this.UpdateRGBText();
 			// Selects colour slot 1 only when neither slot is checked, so a slot the user chose
@@ -701,7 +701,7 @@ namespace CC
 			// RB_Perkey_Scan_Color1_Click does not run from here.
 			if (!this.RB_Perkey_Scan_Color1.IsChecked.Equals(true) && !this.RB_Perkey_Scan_Color2.IsChecked.Equals(true))
 			{
-				this.RB_Perkey_Scan_Color1.IsChecked = new bool?(true);
+				this.RB_Perkey_Scan_Color1.IsChecked = true;
 			}
 		}
 
@@ -711,13 +711,13 @@ namespace CC
 		/// </summary>
 		private void RB_Perkey_Scan_Color1_Click(object sender, RoutedEventArgs e)
 		{
-			Color scanColor = CC.Page_LED_Device.KB.GetPerkeyScanColor1();
+			Color scanColor = KB.GetPerkeyScanColor1();
 			this.SetRGBText(scanColor.R.ToString(), scanColor.G.ToString(), scanColor.B.ToString());
 		}
 
 		private void RB_Perkey_Scan_Color2_Click(object sender, RoutedEventArgs e)
 		{
-			Color scanColor = CC.Page_LED_Device.KB.GetPerkeyScanColor2();
+			Color scanColor = KB.GetPerkeyScanColor2();
 			this.SetRGBText(scanColor.R.ToString(), scanColor.G.ToString(), scanColor.B.ToString());
 		}
 
@@ -730,7 +730,7 @@ namespace CC
 		private void RB_Perkey_Blink_custom_Click(object sender, RoutedEventArgs e)
 		{
 			this.Show_Color_KBLayout_UI(true, false);
-			CC.Page_LED_Device.KB.SetPerkeyBlinkColorMode();
+			KB.SetPerkeyBlinkColorMode();
 			this.SetSleepTimer();
 			this.UpdateRGBText();
 		}
@@ -758,9 +758,9 @@ namespace CC
 			// The colour stored on KB is sent back with the new mode, so switching to custom keeps
 			// the last custom ripple colour. Each channel comes from its own GetPerkeyRippleColor
 			// call.
-			byte red = CC.Page_LED_Device.KB.GetPerkeyRippleColor().R;
-			byte green = CC.Page_LED_Device.KB.GetPerkeyRippleColor().G;
-			byte blue = CC.Page_LED_Device.KB.GetPerkeyRippleColor().B;
+			byte red = KB.GetPerkeyRippleColor().R;
+			byte green = KB.GetPerkeyRippleColor().G;
+			byte blue = KB.GetPerkeyRippleColor().B;
 			bool? isChecked = this.RB_Perkey_Ripple_Ripple.IsChecked;
 			bool flag = true;
 			if (isChecked.GetValueOrDefault() == flag & isChecked != null)
@@ -786,9 +786,9 @@ namespace CC
 			if (isChecked.GetValueOrDefault() == flag & isChecked != null)
 			{
 				this.Show_Color_KBLayout_UI(true, false);
-				byte red = CC.Page_LED_Device.KB.GetPerkeyRippleColor().R;
-				byte green = CC.Page_LED_Device.KB.GetPerkeyRippleColor().G;
-				byte blue = CC.Page_LED_Device.KB.GetPerkeyRippleColor().B;
+				byte red = KB.GetPerkeyRippleColor().R;
+				byte green = KB.GetPerkeyRippleColor().G;
+				byte blue = KB.GetPerkeyRippleColor().B;
 				this.Perkey_SetRipponColor(red, green, blue);
 				this.UpdateRGBText();
 				return;
@@ -808,9 +808,9 @@ namespace CC
 			if (isChecked.GetValueOrDefault() == flag & isChecked != null)
 			{
 				this.Show_Color_KBLayout_UI(true, false);
-				byte red = CC.Page_LED_Device.KB.GetPerkeyRippleColor().R;
-				byte green = CC.Page_LED_Device.KB.GetPerkeyRippleColor().G;
-				byte blue = CC.Page_LED_Device.KB.GetPerkeyRippleColor().B;
+				byte red = KB.GetPerkeyRippleColor().R;
+				byte green = KB.GetPerkeyRippleColor().G;
+				byte blue = KB.GetPerkeyRippleColor().B;
 				this.Perkey_SetReactiveColor(red, green, blue);
 				this.UpdateRGBText();
 				return;
@@ -845,14 +845,14 @@ namespace CC
 				return;
 			}
 			// The double slider value is truncated, not rounded, so 3.9 becomes speed 3.
-			CC.Page_LED_Device.KB.Speed = (int)((System.Windows.Controls.Slider)sender).Value;
-			CC.Page_LED_Device.KB.SetStatus();
-			if (CC.Page_LED_Device.KB.SleepTimerTrigger.Equals(1))
+			KB.Speed = (int)((System.Windows.Controls.Slider)sender).Value;
+			KB.SetStatus();
+			if (KB.SleepTimerTrigger.Equals(1))
 			{
-				CC.Page_LED_Device.KB.SetSleepTimerTrigger(CC.Page_LED_Device.KB.SleepTimer);
+				KB.SetSleepTimerTrigger(KB.SleepTimer);
 				return;
 			}
-			CC.Page_LED_Device.KB.SetSleepTimerTriggerOff();
+			KB.SetSleepTimerTriggerOff();
 		}
 
 		/// <summary>
@@ -861,36 +861,36 @@ namespace CC
 		/// </summary>
 		private void Perkey_SetClearAll()
 		{
-			CC.Page_LED_Device.KB.PerkeyClearColor();
+			KB.PerkeyClearColor();
 		}
 
 		private void Perkey_SetBreathRandomColor()
 		{
-			CC.Page_LED_Device.KB.SetPerkeyBreathRandomMode();
+			KB.SetPerkeyBreathRandomMode();
 			this.SetSleepTimer();
 		}
 
 		private void Perkey_SetBreathWithColor(byte red, byte green, byte blue)
 		{
-			CC.Page_LED_Device.KB.SetPerkeyBreathColorMode(System.Windows.Media.Color.FromRgb(red, green, blue));
+			KB.SetPerkeyBreathColorMode(System.Windows.Media.Color.FromRgb(red, green, blue));
 			this.SetSleepTimer();
 		}
 
 		private void Perkey_SetWave()
 		{
-			CC.Page_LED_Device.KB.SetPerkeyWaveMode();
+			KB.SetPerkeyWaveMode();
 			this.SetSleepTimer();
 		}
 
 		private void Perkey_SetBlinkRandomColor()
 		{
-			CC.Page_LED_Device.KB.SetPerkeyBlinkRandomMode();
+			KB.SetPerkeyBlinkRandomMode();
 			this.SetSleepTimer();
 		}
 
 		private void Perkey_SetBlinkWithColor(byte red, byte green, byte blue)
 		{
-			CC.Page_LED_Device.KB.SetPerkeyBlinkColorMode(System.Windows.Media.Color.FromRgb(red, green, blue));
+			KB.SetPerkeyBlinkColorMode(System.Windows.Media.Color.FromRgb(red, green, blue));
 			this.SetSleepTimer();
 		}
 
@@ -909,7 +909,7 @@ namespace CC
 
 		private void Perkey_SetRippon()
 		{
-			CC.Page_LED_Device.KB.SetPerkeyRippleRandomMode();
+			KB.SetPerkeyRippleRandomMode();
 			this.SetSleepTimer();
 		}
 
@@ -922,13 +922,13 @@ namespace CC
 			{
 				red = byte.MaxValue;
 			}
-			CC.Page_LED_Device.KB.SetPerkeyRippleColorMode(System.Windows.Media.Color.FromRgb(red, green, blue));
+			KB.SetPerkeyRippleColorMode(System.Windows.Media.Color.FromRgb(red, green, blue));
 			this.SetSleepTimer();
 		}
 
 		private void Perkey_SetReactive()
 		{
-			CC.Page_LED_Device.KB.SetPerkeyFIAORandomMode();
+			KB.SetPerkeyFIAORandomMode();
 			this.SetSleepTimer();
 		}
 
@@ -938,25 +938,25 @@ namespace CC
 			{
 				red = byte.MaxValue;
 			}
-			CC.Page_LED_Device.KB.SetPerkeyFIAOColorMode(System.Windows.Media.Color.FromRgb(red, green, blue));
+			KB.SetPerkeyFIAOColorMode(System.Windows.Media.Color.FromRgb(red, green, blue));
 			this.SetSleepTimer();
 		}
 
 		private void Perkey_SetScan()
 		{
-			CC.Page_LED_Device.KB.SetPerkeyScanMode();
+			KB.SetPerkeyScanMode();
 			this.SetSleepTimer();
 		}
 
 		private void Perkey_SetSnake()
 		{
-			CC.Page_LED_Device.KB.SetPerkeySnakeMode();
+			KB.SetPerkeySnakeMode();
 			this.SetSleepTimer();
 		}
 
 		private void Perkey_SetRandom()
 		{
-			CC.Page_LED_Device.KB.SetPerkeyRandomMode();
+			KB.SetPerkeyRandomMode();
 			this.SetSleepTimer();
 		}
 
@@ -968,57 +968,57 @@ namespace CC
 		/// </summary>
 		private void RB_KB_Effect_wave_Click(object sender, RoutedEventArgs e)
 		{
-			CC.Page_LED_Device.KB.Mode = 4;
-			CC.Page_LED_Device.KB.SetRGB3ParStatusOn();
-			CC.Page_LED_Device.KB.SetMode();
+			KB.Mode = 4;
+			KB.SetRGB3ParStatusOn();
+			KB.SetMode();
 			this.T_KB_Effect_mode.Text = this.RB_KB_Effect_wave.ToolTip.ToString();
 		}
 
 		private void RB_KB_Effect_Breath_Click(object sender, RoutedEventArgs e)
 		{
-			CC.Page_LED_Device.KB.Mode = 2;
-			CC.Page_LED_Device.KB.SetRGB3ParStatusOn();
-			CC.Page_LED_Device.KB.SetMode();
+			KB.Mode = 2;
+			KB.SetRGB3ParStatusOn();
+			KB.SetMode();
 			this.T_KB_Effect_mode.Text = this.RB_KB_Effect_Breath.ToolTip.ToString();
 		}
 
 		private void RB_KB_Effect_cycle_Click(object sender, RoutedEventArgs e)
 		{
-			CC.Page_LED_Device.KB.Mode = 3;
-			CC.Page_LED_Device.KB.SetRGB3ParStatusOn();
-			CC.Page_LED_Device.KB.SetMode();
+			KB.Mode = 3;
+			KB.SetRGB3ParStatusOn();
+			KB.SetMode();
 			this.T_KB_Effect_mode.Text = this.RB_KB_Effect_cycle.ToolTip.ToString();
 		}
 
 		private void RB_KB_Effect_random_Click(object sender, RoutedEventArgs e)
 		{
-			CC.Page_LED_Device.KB.Mode = 0;
-			CC.Page_LED_Device.KB.SetRGB3ParStatusOn();
-			CC.Page_LED_Device.KB.SetMode();
+			KB.Mode = 0;
+			KB.SetRGB3ParStatusOn();
+			KB.SetMode();
 			this.T_KB_Effect_mode.Text = this.RB_KB_Effect_random.ToolTip.ToString();
 		}
 
 		private void RB_KB_Effect_Flash_Click(object sender, RoutedEventArgs e)
 		{
-			CC.Page_LED_Device.KB.Mode = 7;
-			CC.Page_LED_Device.KB.SetRGB3ParStatusOn();
-			CC.Page_LED_Device.KB.SetMode();
+			KB.Mode = 7;
+			KB.SetRGB3ParStatusOn();
+			KB.SetMode();
 			this.T_KB_Effect_mode.Text = this.RB_KB_Effect_Flash.ToolTip.ToString();
 		}
 
 		private void RB_KB_Effect_Dance_Click(object sender, RoutedEventArgs e)
 		{
-			CC.Page_LED_Device.KB.Mode = 5;
-			CC.Page_LED_Device.KB.SetRGB3ParStatusOn();
-			CC.Page_LED_Device.KB.SetMode();
+			KB.Mode = 5;
+			KB.SetRGB3ParStatusOn();
+			KB.SetMode();
 			this.T_KB_Effect_mode.Text = this.RB_KB_Effect_Dance.ToolTip.ToString();
 		}
 
 		private void RB_KB_Effect_Tempo_Click(object sender, RoutedEventArgs e)
 		{
-			CC.Page_LED_Device.KB.Mode = 6;
-			CC.Page_LED_Device.KB.SetRGB3ParStatusOn();
-			CC.Page_LED_Device.KB.SetMode();
+			KB.Mode = 6;
+			KB.SetRGB3ParStatusOn();
+			KB.SetMode();
 			this.T_KB_Effect_mode.Text = this.RB_KB_Effect_Tempo.ToolTip.ToString();
 		}
 
@@ -1033,26 +1033,26 @@ namespace CC
 			int value = (int)((System.Windows.Controls.Slider)sender).Value;
 			if (this.KBType == 1)
 			{
-				CC.Page_LED_Device.KB.SetBrightnessLevel(value);
+				KB.SetBrightnessLevel(value);
 			}
 			else if (this.KBType == 2 || this.KBType == 6 || this.KBType == 22)
 			{
 				if (value == 0)
 				{
-					CC.Page_LED_Device.KB.SetRGB3ParStatusOn();
-					CC.Page_LED_Device.KB.Status = 0;
-					CC.Page_LED_Device.KB.SetBrightnessLevel(value);
+					KB.SetRGB3ParStatusOn();
+					KB.Status = 0;
+					KB.SetBrightnessLevel(value);
 				}
 				else
 				{
-					CC.Page_LED_Device.KB.SetRGB3ParStatusOn();
-					CC.Page_LED_Device.KB.Status = 1;
-					CC.Page_LED_Device.KB.SetBrightnessLevel(value);
+					KB.SetRGB3ParStatusOn();
+					KB.Status = 1;
+					KB.SetBrightnessLevel(value);
 				}
 			}
 			else if (this.KBType == 3)
 			{
-				CC.Page_LED_Device.KB.SetBrightnessLevel(value);
+				KB.SetBrightnessLevel(value);
 			}
 			// Runs for every keyboard type, so the page's preview follows the slider even when no
 			// level was sent.
