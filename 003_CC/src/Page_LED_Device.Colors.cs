@@ -264,7 +264,7 @@ namespace CC
                 {
                     if (RB_Perkey_Ripple_Ripple.IsChecked == true)
                     {
-                        Perkey_SetRipponColor(R, G, B);
+                        Perkey_SetRippleColor(R, G, B);
                     }
                 }
                 if (RB_PerKey_Effect_ripple.IsChecked == true)

@@ -42,8 +42,7 @@ namespace CC
 		/// </summary>
 		private void Load_PerKey_Effet(int mode)
 		{
-			// Reused for every effect's sub-status, not only for blink.
-			int perkeyBlinkStatus = 0;
+			int subStatus = 0;
 			this.Show_Color_KBLayout_UI(false, false);
 			KB.Mode = mode;
 			// Clears the static status each time, so switching effects never keeps a static-colour
@@ -60,8 +59,8 @@ namespace CC
 				this.RB_PerKey_Effect_Breath.IsChecked = true;
 				// Sub-status 0 means random colours, and any other value means custom colours,
 				// which also brings back the colour layout.
-				perkeyBlinkStatus = KB.GetPerkeyBreathStatus();
-				if (perkeyBlinkStatus == 0)
+				subStatus = KB.GetPerkeyBreathStatus();
+				if (subStatus == 0)
 				{
 					this.RB_Perkey_Breath_random.IsChecked = true;
 				}
@@ -73,8 +72,8 @@ namespace CC
 				break;
 			case 2:
 				this.RB_PerKey_Effect_Blink.IsChecked = true;
-				perkeyBlinkStatus = KB.GetPerkeyBlinkStatus();
-				if (perkeyBlinkStatus == 0)
+				subStatus = KB.GetPerkeyBlinkStatus();
+				if (subStatus == 0)
 				{
 					this.RB_Perkey_Blink_random.IsChecked = true;
 				}
@@ -99,19 +98,19 @@ namespace CC
 				// Sub-status carries two choices: 0 is ripple with random colours, 1 is ripple
 				// with custom colours, 2 is reactive with random colours, and any other value
 				// falls to reactive with custom colours.
-				perkeyBlinkStatus = KB.GetPerkeyRippleStatus();
-				if (perkeyBlinkStatus == 0)
+				subStatus = KB.GetPerkeyRippleStatus();
+				if (subStatus == 0)
 				{
 					this.RB_Perkey_Ripple_Ripple.IsChecked = true;
 					this.RB_Perkey_Ripple_random.IsChecked = true;
 				}
-				else if (perkeyBlinkStatus == 1)
+				else if (subStatus == 1)
 				{
 					this.RB_Perkey_Ripple_Ripple.IsChecked = true;
 					this.RB_Perkey_Ripple_custom.IsChecked = true;
 					this.Show_Color_KBLayout_UI(true, false);
 				}
-				else if (perkeyBlinkStatus == 2)
+				else if (subStatus == 2)
 				{
 					this.RB_Perkey_Ripple_Reactive.IsChecked = true;
 					this.RB_Perkey_Ripple_random.IsChecked = true;
@@ -134,9 +133,8 @@ namespace CC
 				// are arrows 1 to 8 with default colours, and 8 to 15 are the same arrows with
 				// custom colours. For example, 10 gives arrow 3 with custom colours, the same code
 				// that RB_Wave_Custom_Click builds as 2 + 8.
-				perkeyBlinkStatus = KB.GetPerkeyWaveStatus();
-				int num = perkeyBlinkStatus;
-				switch (num)
+				subStatus = KB.GetPerkeyWaveStatus();
+				switch (subStatus)
 				{
 				case 0:
 					this.RB_Perkey_Wave_Arrow1.IsChecked = true;
@@ -216,8 +214,8 @@ namespace CC
 				this.RB_PerKey_Effect_Scan.IsChecked = true;
 				// In custom scan mode, colour slot 1 is selected, so the RGB fields have a defined
 				// slot to refer to.
-				perkeyBlinkStatus = KB.GetPerkeyScanStatus();
-				if (perkeyBlinkStatus == 0)
+				subStatus = KB.GetPerkeyScanStatus();
+				if (subStatus == 0)
 				{
 					this.RB_Perkey_Scan_Random.IsChecked = true;
 				}
@@ -230,8 +228,8 @@ namespace CC
 				break;
 			case 9:
 				this.RB_PerKey_Effect_Random.IsChecked = true;
-				perkeyBlinkStatus = KB.GetPerkeyRandomStatus();
-				if (perkeyBlinkStatus == 0)
+				subStatus = KB.GetPerkeyRandomStatus();
+				if (subStatus == 0)
 				{
 					this.RB_Perkey_Random_random.IsChecked = true;
 				}
@@ -246,9 +244,8 @@ namespace CC
 				// Snake uses the same packing as wave but with four directions. Values 0 to 3 are
 				// arrows 1 to 4 with random colours, and 4 to 7 are the same arrows with custom
 				// colours.
-				perkeyBlinkStatus = KB.GetPerkeySnakeStatus();
-				num = perkeyBlinkStatus;
-				switch (num)
+				subStatus = KB.GetPerkeySnakeStatus();
+				switch (subStatus)
 				{
 				case 0:
 					this.RB_Perkey_Snake_Arrow1.IsChecked = true;
@@ -296,11 +293,10 @@ namespace CC
 			// The mode is sent only after KB.Mode and the radio states are set, so the controller
 			// gets the final mode.
 			KB.SetMode();
-			int sleepTimerTrigger = KB.SleepTimerTrigger;
 			// A trigger of 1 re-arms the sleep timer with KB.SleepTimer. Any other value switches
 			// the trigger off, so the saved timer is pushed to the device again after each mode
 			// change.
-			if (sleepTimerTrigger.Equals(1))
+			if (KB.SleepTimerTrigger.Equals(1))
 			{
 				KB.SetSleepTimerTrigger(KB.SleepTimer);
 				return;
@@ -742,11 +738,9 @@ namespace CC
 		private void RB_Perkey_Ripple_random_Click(object sender, RoutedEventArgs e)
 		{
 			this.Show_Color_KBLayout_UI(false, false);
-			bool? isChecked = this.RB_Perkey_Ripple_Ripple.IsChecked;
-			bool flag = true;
-			if (isChecked.GetValueOrDefault() == flag & isChecked != null)
+			if (this.RB_Perkey_Ripple_Ripple.IsChecked == true)
 			{
-				this.Perkey_SetRippon();
+				this.Perkey_SetRipple();
 				return;
 			}
 			this.Perkey_SetReactive();
@@ -761,11 +755,9 @@ namespace CC
 			byte red = KB.GetPerkeyRippleColor().R;
 			byte green = KB.GetPerkeyRippleColor().G;
 			byte blue = KB.GetPerkeyRippleColor().B;
-			bool? isChecked = this.RB_Perkey_Ripple_Ripple.IsChecked;
-			bool flag = true;
-			if (isChecked.GetValueOrDefault() == flag & isChecked != null)
+			if (this.RB_Perkey_Ripple_Ripple.IsChecked == true)
 			{
-				this.Perkey_SetRipponColor(red, green, blue);
+				this.Perkey_SetRippleColor(red, green, blue);
 			}
 			else
 			{
@@ -781,20 +773,18 @@ namespace CC
 		/// </summary>
 		private void RB_Perkey_Ripple_Ripple_Click(object sender, RoutedEventArgs e)
 		{
-			bool? isChecked = this.RB_Perkey_Ripple_custom.IsChecked;
-			bool flag = true;
-			if (isChecked.GetValueOrDefault() == flag & isChecked != null)
+			if (this.RB_Perkey_Ripple_custom.IsChecked == true)
 			{
 				this.Show_Color_KBLayout_UI(true, false);
 				byte red = KB.GetPerkeyRippleColor().R;
 				byte green = KB.GetPerkeyRippleColor().G;
 				byte blue = KB.GetPerkeyRippleColor().B;
-				this.Perkey_SetRipponColor(red, green, blue);
+				this.Perkey_SetRippleColor(red, green, blue);
 				this.UpdateRGBText();
 				return;
 			}
 			this.Show_Color_KBLayout_UI(false, false);
-			this.Perkey_SetRippon();
+			this.Perkey_SetRipple();
 		}
 
 		/// <summary>
@@ -803,9 +793,7 @@ namespace CC
 		/// </summary>
 		private void RB_Perkey_Ripple_Reactive_Click(object sender, RoutedEventArgs e)
 		{
-			bool? isChecked = this.RB_Perkey_Ripple_custom.IsChecked;
-			bool flag = true;
-			if (isChecked.GetValueOrDefault() == flag & isChecked != null)
+			if (this.RB_Perkey_Ripple_custom.IsChecked == true)
 			{
 				this.Show_Color_KBLayout_UI(true, false);
 				byte red = KB.GetPerkeyRippleColor().R;
@@ -837,9 +825,7 @@ namespace CC
 		/// </summary>
 		private void KbSpeedSlider_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
 		{
-			bool? isChecked = this.RB_LEDMode_LightBarX170.IsChecked;
-			bool flag = true;
-			if (isChecked.GetValueOrDefault() == flag & isChecked != null)
+			if (this.RB_LEDMode_LightBarX170.IsChecked == true)
 			{
 				this.X170LB.SetSpeed((byte)((System.Windows.Controls.Slider)sender).Value);
 				return;
@@ -903,17 +889,17 @@ namespace CC
 		{
 			// Math.Round with zero digits rounds to a whole number, and a midpoint goes to the
 			// even neighbour, so blue 128 gives 100.39, which rounds to 100.
-			byte newBlue = (byte)Math.Round(200.0 / Convert.ToDouble(byte.MaxValue) * (double)blue, 0);
+			byte newBlue = (byte)Math.Round(200.0 / byte.MaxValue * blue, 0);
 			SetLEDStatus(1, key, red, green, newBlue);
 		}
 
-		private void Perkey_SetRippon()
+		private void Perkey_SetRipple()
 		{
 			KB.SetPerkeyRippleRandomMode();
 			this.SetSleepTimer();
 		}
 
-		private void Perkey_SetRipponColor(byte red, byte green, byte blue)
+		private void Perkey_SetRippleColor(byte red, byte green, byte blue)
 		{
 			// An all-zero colour is replaced with full red before it is sent, so (0,0,0) becomes
 			// (255,0,0). Any non-zero channel, as in (0,0,1), leaves the colour unchanged. The
