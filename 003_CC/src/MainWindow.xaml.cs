@@ -53,8 +53,8 @@ namespace CC
 		{
 			Dispatcher.CurrentDispatcher.BeginInvoke(new Action(delegate()
 			{
-				this.loadingWindwos = new loading();
-				this.loadingWindwos.Show();
+				this.loadingWindow = new loading();
+				this.loadingWindow.Show();
 			}), new object[0]);
 			Dispatcher.Run();
 		}
@@ -81,8 +81,7 @@ namespace CC
 
 		private void CheckAppExistOrNot()
 		{
-			bool flag = Process.GetProcessesByName(Process.GetCurrentProcess().ProcessName).GetUpperBound(0) > 0;
-			if (flag)
+			if (Process.GetProcessesByName(Process.GetCurrentProcess().ProcessName).GetUpperBound(0) > 0)
 			{
 				Environment.Exit(Environment.ExitCode);
 			}
@@ -92,16 +91,13 @@ namespace CC
 		{
             this.Visibility = Visibility.Hidden;
             Global.RW_REG = new RWReg();
-            string text = "Software\\ControlCenter2.0\\UI";
-			Microsoft.Win32.Registry.CurrentUser.CreateSubKey(text);
-			text = "Software\\ControlCenter2.0\\LED\\PKB";
-			Microsoft.Win32.Registry.CurrentUser.CreateSubKey(text);
+			Microsoft.Win32.Registry.CurrentUser.CreateSubKey("Software\\ControlCenter2.0\\UI");
+			Microsoft.Win32.Registry.CurrentUser.CreateSubKey("Software\\ControlCenter2.0\\LED\\PKB");
 			Microsoft.Win32.Registry.SetValue("HKEY_CURRENT_USER\\Software\\ControlCenter2.0\\WMI\\", "WMI_122", BitConverter.ToInt32(KBModule.GetWMIPackage(122), 0), Microsoft.Win32.RegistryValueKind.DWord);
 			this.CC_Path = System.Windows.Forms.Application.StartupPath;
 			Global.MultiLang = new language();
 			KBModule kbmodule = new KBModule();
-			int num = kbmodule.GetKBType();
-			if (num == 0)
+			if (kbmodule.GetKBType() == 0)
 			{
 				MessageBox.Show("No support this module!!!");
 				Application.Current.Shutdown();
@@ -115,7 +111,7 @@ namespace CC
 			}
 			base.Dispatcher.BeginInvoke(new Action(delegate()
 			{
-				this.CloseWindowSafe(this.loadingWindwos);
+				this.CloseWindowSafe(this.loadingWindow);
 			}), new object[0]);
 		}
 
@@ -130,8 +126,7 @@ namespace CC
 		private void LoadCustomIcon()
 		{
 			string text = this.CC_Path + "\\image\\logo.png";
-			bool flag = File.Exists(text);
-			if (flag)
+			if (File.Exists(text))
 			{
 				BitmapImage bitmapImage = new BitmapImage();
 				bitmapImage.BeginInit();
@@ -140,8 +135,7 @@ namespace CC
 				this.Image_logo.Source = bitmapImage;
 			}
 			text = this.CC_Path + "\\image\\title.png";
-			flag = File.Exists(text);
-			if (flag)
+			if (File.Exists(text))
 			{
 				BitmapImage bitmapImage2 = new BitmapImage();
 				bitmapImage2.BeginInit();
@@ -163,24 +157,22 @@ namespace CC
 		{
 			try
 			{
-				bool flag = !int.TryParse(wParam.ToString(), out this.cc_WParam);
-				if (flag)
+				if (!int.TryParse(wParam.ToString(), out this.cc_WParam))
 				{
 					return IntPtr.Zero;
 				}
 				else if (msg == 74)
 				{
-					CC.MainWindow.COPYDATASTRUCT copydata;
-					copydata = (CC.MainWindow.COPYDATASTRUCT)Marshal.PtrToStructure(lParam, typeof(CC.MainWindow.COPYDATASTRUCT));
+					CC.MainWindow.COPYDATASTRUCT copydata = (CC.MainWindow.COPYDATASTRUCT)Marshal.PtrToStructure(lParam, typeof(CC.MainWindow.COPYDATASTRUCT));
 					if (copydata.cbData < 0 || (copydata.cbData > 0 && copydata.lpData == 0U))
 					{
 						return IntPtr.Zero;
 					}
 					byte[] array = new byte[copydata.cbData];
-                    bool flag2 = MainWindow.RtlMoveMemory(array, copydata.lpData, copydata.cbData);
+                    MainWindow.RtlMoveMemory(array, copydata.lpData, copydata.cbData);
                     this.Garnelia_WMI_Command = copydata.dwData;
-					int num = this.cc_WParam, command = this.Garnelia_WMI_Command;
-					Thread thread = new Thread(delegate() { this.ExecMessageCommand(array, num, command); });
+					int message_wParam = this.cc_WParam, command = this.Garnelia_WMI_Command;
+					Thread thread = new Thread(delegate() { this.ExecMessageCommand(array, message_wParam, command); });
 					thread.Start();
 				}
 			}
@@ -195,8 +187,7 @@ namespace CC
 		public void ExecMessageCommand(object a, int wParam, int command)
 		{
 			byte[] array = (byte[])a;
-			int num = wParam;
-			if (num == 2)
+			if (wParam == 2)
 			{
 				if (array.Length >= 5)
 				{
@@ -233,24 +224,22 @@ namespace CC
 			// From Get_Hotkey_Info (Called from ExecMessageCommand())
 			base.Dispatcher.BeginInvoke(new Action(delegate()
 			{
-				
-				int num = case_index;
-                if (num == 515)
+                if (case_index == 515)
                 {
                     page_led_device.UpdateBrightnessStatus(value1);
                     return;
                 }
-                if (num == 516)
+                if (case_index == 516)
                 {
                     page_led_device.UpdateBrightnessStatus(value1);
                     return;
                 }
-                if (num == 517)
+                if (case_index == 517)
                 {
                     page_led_device.UpdateKbStatus(value1);
                     return;
                 }
-                if (num != 518)
+                if (case_index != 518)
                 {
 					return;
                 }
@@ -292,16 +281,15 @@ namespace CC
 		{
 			double primaryScreenWidth = SystemParameters.PrimaryScreenWidth;
 			double primaryScreenHeight = SystemParameters.PrimaryScreenHeight;
-			float num = 2560f / (float)primaryScreenWidth;
-			float num2 = 1440f / (float)primaryScreenHeight;
-			this.maxW = Math.Round(this._dbRawWidth / (double)num, 0);
-			this.maxH = Math.Round(this._dbRawHeight / (double)num2, 0);
+			float widthScale = 2560f / (float)primaryScreenWidth;
+			float heightScale = 1440f / (float)primaryScreenHeight;
+			this.maxW = Math.Round(this._dbRawWidth / widthScale, 0);
+			this.maxH = Math.Round(this._dbRawHeight / heightScale, 0);
 			this.MaxWidth = this.maxW;
 			this.MaxHeight = this.maxH;
 			this.VB_main.Width = this.MaxWidth;
 			this.VB_main.Height = this.MaxHeight;
-			bool flag = Global.RW_REG.window_Width == 0;
-			if (flag)
+			if (Global.RW_REG.window_Width == 0)
 			{
 				this.Width = this.MaxWidth;
 				this.Height = this.MaxHeight;
@@ -310,35 +298,32 @@ namespace CC
 			}
 			else
 			{
-				this.Width = (double)Global.RW_REG.window_Width;
-				this.Height = (double)Global.RW_REG.window_Height;
+				this.Width = Global.RW_REG.window_Width;
+				this.Height = Global.RW_REG.window_Height;
 			}
-			this.VB_Style.Width = (double)(500f / num);
-			this.VB_Style.Height = (double)(77f / num2);
+			this.VB_Style.Width = 500f / widthScale;
+			this.VB_Style.Height = 77f / heightScale;
 			this.MinWidth = this.VB_Style.Width;
 			this.MinHeight = this.VB_Style.Height + 200.0;
-			this.Check_FullSrceen.IsChecked = new bool?(false);
-			bool flag2 = Global.RW_REG.window_FullSrceen == 1;
-			if (flag2)
+			this.Check_FullSrceen.IsChecked = false;
+			if (Global.RW_REG.window_FullSrceen == 1)
 			{
 				this.MaxWidth = double.PositiveInfinity;
 				this.MaxHeight = double.PositiveInfinity;
 				this.Width = double.NaN;
 				this.Height = double.NaN;
 				base.WindowState = WindowState.Maximized;
-				this.Check_FullSrceen.IsChecked = new bool?(true);
+				this.Check_FullSrceen.IsChecked = true;
 				this.VB_main.Width = this.Width;
 				this.VB_main.Height = this.Height;
 			}
 			this.window.Left = (primaryScreenWidth - this.Width) / 2.0;
 			this.window.Top = (primaryScreenHeight - this.Height) / 2.0;
-			bool flag3 = this.window.Left < 0.0;
-			if (flag3)
+			if (this.window.Left < 0.0)
 			{
 				this.window.Left = 0.0;
 			}
-			bool flag4 = this.window.Top < 0.0;
-			if (flag4)
+			if (this.window.Top < 0.0)
 			{
 				this.window.Top = 0.0;
 			}
@@ -348,30 +333,28 @@ namespace CC
 		{
 			double primaryScreenWidth = SystemParameters.PrimaryScreenWidth;
 			double primaryScreenHeight = SystemParameters.PrimaryScreenHeight;
-			float num = 2560f / (float)primaryScreenWidth;
-			float num2 = 1440f / (float)primaryScreenHeight;
+			float widthScale = 2560f / (float)primaryScreenWidth;
+			float heightScale = 1440f / (float)primaryScreenHeight;
 			base.WindowState = WindowState.Normal;
 			this.MaxWidth = this.maxW;
 			this.MaxHeight = this.maxH;
 			this.VB_main.Width = this.MaxWidth;
 			this.VB_main.Height = this.MaxHeight;
-			this.Width = (double)Global.RW_REG.window_Width;
-			this.Height = (double)Global.RW_REG.window_Height;
-			this.VB_Style.Width = (double)(500f / num);
-			this.VB_Style.Height = (double)(77f / num2);
+			this.Width = Global.RW_REG.window_Width;
+			this.Height = Global.RW_REG.window_Height;
+			this.VB_Style.Width = 500f / widthScale;
+			this.VB_Style.Height = 77f / heightScale;
 			this.MinWidth = this.VB_Style.Width;
 			this.MinHeight = this.VB_Style.Height + 200.0;
-			bool flag = this.window.Left < 0.0;
-			if (flag)
+			if (this.window.Left < 0.0)
 			{
 				this.window.Left = 0.0;
 			}
-			bool flag2 = this.window.Top < 0.0;
-			if (flag2)
+			if (this.window.Top < 0.0)
 			{
 				this.window.Top = 0.0;
 			}
-			this.Check_FullSrceen.IsChecked = new bool?(false);
+			this.Check_FullSrceen.IsChecked = false;
 			Global.RW_REG.window_FullSrceen = 0;
 			base.Topmost = false;
 		}
@@ -387,19 +370,15 @@ namespace CC
 			this.Visibility = Visibility.Visible;
 			this.VB_main.Width = this.Width;
 			this.VB_main.Height = this.Height;
-			this.Check_FullSrceen.IsChecked = new bool?(true);
+			this.Check_FullSrceen.IsChecked = true;
 			Global.RW_REG.window_FullSrceen = 1;
 		}
 
 		private void window_SizeChanged(object sender, SizeChangedEventArgs e)
 		{
-			bool? isChecked = this.Check_FullSrceen.IsChecked;
-			bool flag2 = true;
-			bool flag = !(isChecked.GetValueOrDefault() == flag2 && isChecked != null);
-			if (flag)
+			if (this.Check_FullSrceen.IsChecked != true)
 			{
-				bool flag3 = base.WindowState == WindowState.Maximized;
-				if (flag3)
+				if (base.WindowState == WindowState.Maximized)
 				{
 					this.WindowFullSrceen();
 				}
@@ -413,8 +392,7 @@ namespace CC
 
 		private void window_StateChanged(object sender, EventArgs e)
 		{
-			bool flag = base.WindowState == WindowState.Maximized;
-			if (flag)
+			if (base.WindowState == WindowState.Maximized)
 			{
 				Global.RW_REG.window_FullSrceen = 1;
 			}
@@ -426,8 +404,7 @@ namespace CC
 
 		private void title_move_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
 		{
-			bool flag = this.Width >= this.maxW - 1.0;
-			if (flag)
+			if (this.Width >= this.maxW - 1.0)
 			{
 				this.Width -= 0.5;
 				this.Height -= 0.5;
@@ -437,14 +414,13 @@ namespace CC
 
 		private void title_move_MouseMove(object sender, MouseEventArgs e)
 		{
-			bool flag = e.LeftButton == MouseButtonState.Pressed && base.WindowState == WindowState.Maximized;
-			if (flag)
+			if (e.LeftButton == MouseButtonState.Pressed && base.WindowState == WindowState.Maximized)
 			{
 				this.WindowFitSize();
 			}
 		}
 
-		private loading loadingWindwos = new loading();
+		private loading loadingWindow = new loading();
 
 		private double _dbRawWidth = 1920.0;
 
