@@ -669,10 +669,10 @@ namespace CC
             sleep_timer_init = false;
             // Totals under 5 seconds are raised to 5. KB.SleepTimer is set to 5 without a hardware
             // call, and the recursive call takes the else branch and selects 0, 0, 5.
-            if((hh == 0) & (mm == 0)&(ss<5))
+            if((hh == 0) & (mm == 0)&(ss<MIN_KB_SLEEP_TIME))
             {
-                KB.SleepTimer = 5;
-                SetUISleepTimer(0, 0, 5);
+                KB.SleepTimer = MIN_KB_SLEEP_TIME;
+                SetUISleepTimer(0, 0, MIN_KB_SLEEP_TIME);
             }
             else
             {
@@ -734,17 +734,14 @@ namespace CC
 
             // A total under 5 seconds is not sent. Moving the seconds box to 5 raises this handler
             // again while sleep_timer_init is true, and that pass sends the 5-second time.
-            if ((hh == 0) & (mm == 0) & (ss < 5))
+            if ((hh == 0) & (mm == 0) & (ss < MIN_KB_SLEEP_TIME))
             {
-                SleepTimerSecCustom.SelectedItem = 5;
+                SleepTimerSecCustom.SelectedItem = MIN_KB_SLEEP_TIME;
             }
             else
             {
-                int sleep_timer;
-
                 // Total in seconds; for example, 1 h 2 min 5 s gives 5 + 120 + 3600 = 3725.
-                sleep_timer = Convert.ToInt32((ss + (mm * 60) + (hh * 60 * 60)));
-                KB.SleepTimer = sleep_timer;
+                KB.SleepTimer = ss + (mm * 60) + (hh * 60 * 60);
                 KB.SetSleepTimerTrigger(KB.SleepTimer);
 
             }
@@ -778,17 +775,15 @@ namespace CC
             mm = (int)SleepTimerMinCustom.SelectedItem;
             ss = (int)SleepTimerSecCustom.SelectedItem;
 
-            if ((hh == 0) & (mm == 0) & (ss < 5))
+            if ((hh == 0) & (mm == 0) & (ss < MIN_KB_SLEEP_TIME))
             {
                 // Setting the seconds to 5 raises SleepTimerCustom_SelectionChanged, which sends
                 // the time if sleep_timer_init is true.
-                SleepTimerSecCustom.SelectedItem = 5;
+                SleepTimerSecCustom.SelectedItem = MIN_KB_SLEEP_TIME;
             }
             else
             {
-                int sleep_timer;
-                sleep_timer = Convert.ToInt32((ss + (mm * 60) + (hh * 60 * 60)));
-                KB.SleepTimer = sleep_timer;
+                KB.SleepTimer = ss + (mm * 60) + (hh * 60 * 60);
                 KB.SetSleepTimerTrigger(KB.SleepTimer);
             }
         }
@@ -800,7 +795,7 @@ namespace CC
         /// </summary>
         void UpdateSleepSecCbo()
         {
-            if (this.KBType == 0)
+            if (this.KBType == (int)Device.Type.None)
             {
                 return;
             }
@@ -818,7 +813,7 @@ namespace CC
                     var select_sec_item = SleepTimerSecCustom.SelectedItem;
                     SleepTimerSecCustom.ItemsSource = null;
                     List<int> Secondsdata = new List<int>();
-                    for (var i = 5; i < 60; i++)
+                    for (var i = MIN_KB_SLEEP_TIME; i < 60; i++)
                     {
                         Secondsdata.Add(i);
                     }
