@@ -51,7 +51,7 @@ namespace CC
                             grid_color.IsEnabled = true;
                         }
                     }
-                }else if( KBType == 3)
+                }else if( KBType == (int)Device.Type.KB_Perkey)
                 {
                     // Per-key static mode decides on its own and returns, so none of the effect
                     // checks below run.
@@ -500,7 +500,7 @@ namespace CC
         public void UpdateBrightnessStatus(int status)
         {
             // For type 3 the slider shows 0 while KB is off, whatever level was passed.
-            if ((KBType == 3) )
+            if ((KBType == (int)Device.Type.KB_Perkey) )
             {
                 if(KB.Status == 0)
                 {
@@ -891,7 +891,7 @@ namespace CC
         private void main_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {         
             // Only an IsChecked of false returns; a null state lets the selection start.
-            if((KBType != 3) ||
+            if((KBType != (int)Device.Type.KB_Perkey) ||
                 (RB_LEDMode_Perkey_static.IsChecked == false))
             {
                 return;

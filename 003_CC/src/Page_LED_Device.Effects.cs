@@ -1036,7 +1036,7 @@ namespace CC
 					KB.SetBrightnessLevel(value);
 				}
 			}
-			else if (this.KBType == 3)
+			else if (this.KBType == (int)Device.Type.KB_Perkey)
 			{
 				KB.SetBrightnessLevel(value);
 			}

@@ -35,7 +35,7 @@ namespace CC
             Point tmp_left_top;
             Point tmp_right_bottom;
             // When KBType is 3, dragging only selects keys while per-key static mode is checked.
-            if ((KBType == 3) && ((bool)this.RB_LEDMode_Perkey_static.IsChecked == false)) return;
+            if ((KBType == (int)Device.Type.KB_Perkey) && ((bool)this.RB_LEDMode_Perkey_static.IsChecked == false)) return;
             if (e.LeftButton != MouseButtonState.Pressed) return;
             // is_mouse_trigger must already be set for a drag to count, and the button-up handler
             // clears it. A move with the button held but no armed drag is ignored.
@@ -193,7 +193,7 @@ namespace CC
         /// </summary>
         private void main_PreviewMouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
-            if ((KBType == 3) && ((bool)this.RB_LEDMode_Perkey_static.IsChecked == false)) return;
+            if ((KBType == (int)Device.Type.KB_Perkey) && ((bool)this.RB_LEDMode_Perkey_static.IsChecked == false)) return;
 
             // The Contains check lets this run safely even when no rectangle was added, for
             // example after a click without a drag.
@@ -234,7 +234,7 @@ namespace CC
                     grid_KB_Partial.Visibility = Visibility.Hidden;
                     Canvas_KB_Effect.Visibility = Visibility.Hidden;
                     break;
-                case 3:
+                case (int)Device.Type.KB_Perkey:
                     Show_Color_KBLayout_UI(true, false);
                     grid_LED_Speed.Visibility = Visibility.Hidden;
                     Canvas_Perkey_Effect.Visibility = Visibility.Hidden;
@@ -286,7 +286,7 @@ namespace CC
                     grid_KB_Partial.Visibility = Visibility.Hidden;
                     Canvas_KB_Effect.Visibility = Visibility.Hidden;
                     break;
-                case 3:
+                case (int)Device.Type.KB_Perkey:
                     Show_Color_KBLayout_UI(true, false);
                     grid_LED_Speed.Visibility = Visibility.Hidden;
                     Canvas_Perkey_Effect.Visibility = Visibility.Hidden;
@@ -425,7 +425,7 @@ namespace CC
                     grid_KB_Partial.Visibility = Visibility.Hidden;
                     Canvas_KB_Effect.Visibility = Visibility.Hidden;
                     break;
-                case 3:
+                case (int)Device.Type.KB_Perkey:
                     Show_Color_KBLayout_UI(true, false);
                     Canvas_Perkey_Effect.Visibility = Visibility.Hidden;
                     break;

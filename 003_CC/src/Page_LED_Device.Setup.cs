@@ -71,7 +71,7 @@ namespace CC
 
                 // The literals 2 and 6 are compared directly against KBType, matching the same
                 // literal cases in Init_UI's switch.
-                if (KBType == (int)(2))
+                if (KBType == 2)
                 {
                     InitRgbStackPanel();
                 }
@@ -80,7 +80,7 @@ namespace CC
                     UpdateSpeedUI();
                     UpdateRGBText();
                 }
-                if (KBType.Equals((int)(6)))
+                if (KBType.Equals(6))
                 {
                     // Shows the three channels of the colour from GetRGBLeftColor as text, then
                     // refreshes the whole-keyboard controls.
@@ -343,7 +343,7 @@ namespace CC
                 // Keeps only the White panel. Brightness is set to two levels unless KB reports
                 // six-level white support; in that case InitBrightnessUI is not called and the
                 // slider keeps its XAML maximum.
-                case (int)(1):
+                case 1:
                     Show_UI_KB_ALL(true);
                     Show_UI_Perkey(0);
                         
@@ -373,7 +373,7 @@ namespace CC
 
                 // Keeps only the RGB panel, preselects the whole-keyboard radio and uses four
                 // brightness levels.
-                case (int)(2):
+                case 2:
                     Show_UI_Perkey(0);
                     Show_UI_KB_ALL(true);
                     RB_LEDMode_KB_ALL.IsChecked = true;
@@ -458,7 +458,7 @@ namespace CC
                 // Keeps only the White panel. The separate and ten-colour pickers and the mode
                 // rectangles are replaced by the whole-keyboard picker, and BTN_color_picker is
                 // disabled.
-                case (int)(6):
+                case 6:
                     Show_UI_KB_ALL(true);
                     Show_UI_Perkey(0);
                     SP_LED_Mode.Children.Remove(SP_RB_Keyboard_PerKey);
@@ -495,7 +495,7 @@ namespace CC
 
                 // Same panel pruning as type 1, but it always uses four brightness levels and has
                 // no six-level check.
-                case (int)(22):
+                case 22:
                     Show_UI_KB_ALL(true);
                     Show_UI_Perkey(0);
 
@@ -597,7 +597,7 @@ namespace CC
             switch (KB.CustomID())
             {
                 case 1:
-                    if (KBType.Equals((int)(6)))
+                    if (KBType.Equals(6))
                     {
                         BitmapImage cp_whole = new BitmapImage();
                         cp_whole.BeginInit();
@@ -607,7 +607,7 @@ namespace CC
                     }
                     break;
                 case 5:
-                    if (KBType.Equals((int)(6)))
+                    if (KBType.Equals(6))
                     {
                         BitmapImage cp_whole = new BitmapImage();
                         cp_whole.BeginInit();
@@ -617,7 +617,7 @@ namespace CC
                     }
                     break;
                 case 6:
-                    if (KBType.Equals((int)(6)))
+                    if (KBType.Equals(6))
                     {
                         BitmapImage cp_whole = new BitmapImage();
                         cp_whole.BeginInit();
