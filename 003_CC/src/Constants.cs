@@ -76,7 +76,7 @@ namespace CC
 			}
 			set
 			{
-				Microsoft.Win32.Registry.SetValue("HKEY_CURRENT_USER\\Software\\ControlCenter2.0\\UI\\", "window_Width", (object)value, Microsoft.Win32.RegistryValueKind.DWord);
+				Microsoft.Win32.Registry.SetValue("HKEY_CURRENT_USER\\Software\\ControlCenter2.0\\UI\\", "window_Width", value, Microsoft.Win32.RegistryValueKind.DWord);
 			}
 		}
 
@@ -88,15 +88,14 @@ namespace CC
 			}
 			set
 			{
-				Microsoft.Win32.Registry.SetValue("HKEY_CURRENT_USER\\Software\\ControlCenter2.0\\UI\\", "window_Height", (object)value, Microsoft.Win32.RegistryValueKind.DWord);
+				Microsoft.Win32.Registry.SetValue("HKEY_CURRENT_USER\\Software\\ControlCenter2.0\\UI\\", "window_Height", value, Microsoft.Win32.RegistryValueKind.DWord);
 			}
 		}
 
 		public string Check_language()
 		{
 			string text = "";
-			var num = CC.other_Class.InsydeAcpiProt.ReadAcpiUILanguage();
-			switch (num)
+			switch (CC.other_Class.InsydeAcpiProt.ReadAcpiUILanguage())
 			{
 				case 0:
 					text = global::System.Globalization.CultureInfo.CurrentCulture.Name.ToLower();
@@ -282,7 +281,7 @@ namespace CC
 			}
 			set
 			{
-				Microsoft.Win32.Registry.SetValue("HKEY_CURRENT_USER\\Software\\ControlCenter2.0\\LED", "FirstRun", (object)value, Microsoft.Win32.RegistryValueKind.DWord);
+				Microsoft.Win32.Registry.SetValue("HKEY_CURRENT_USER\\Software\\ControlCenter2.0\\LED", "FirstRun", value, Microsoft.Win32.RegistryValueKind.DWord);
 			}
 		}
 	}

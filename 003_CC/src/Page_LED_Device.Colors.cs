@@ -37,9 +37,9 @@ namespace CC
             // The swatch color lives in the border, not the background, and the BorderBrush must
             // be a SolidColorBrush or the cast throws. Example: a border of (0, 128, 255) shows
             // "0", "128" and "255".
-            txt_color_red.Text = ((System.Windows.Media.Color)((SolidColorBrush)((Button)(BTN_color_plate_bule)).BorderBrush).GetValue(SolidColorBrush.ColorProperty)).R.ToString();
-            txt_color_green.Text = ((System.Windows.Media.Color)((SolidColorBrush)((Button)(BTN_color_plate_bule)).BorderBrush).GetValue(SolidColorBrush.ColorProperty)).G.ToString();
-            txt_color_blue.Text = ((System.Windows.Media.Color)((SolidColorBrush)((Button)(BTN_color_plate_bule)).BorderBrush).GetValue(SolidColorBrush.ColorProperty)).B.ToString();
+            txt_color_red.Text = ((System.Windows.Media.Color)((SolidColorBrush)BTN_color_plate_bule.BorderBrush).GetValue(SolidColorBrush.ColorProperty)).R.ToString();
+            txt_color_green.Text = ((System.Windows.Media.Color)((SolidColorBrush)BTN_color_plate_bule.BorderBrush).GetValue(SolidColorBrush.ColorProperty)).G.ToString();
+            txt_color_blue.Text = ((System.Windows.Media.Color)((SolidColorBrush)BTN_color_plate_bule.BorderBrush).GetValue(SolidColorBrush.ColorProperty)).B.ToString();
         }
         /// <summary>
         /// Same preview as the blue swatch, reading BTN_color_plate_sky_blue's border color.
@@ -47,9 +47,9 @@ namespace CC
         private void BTN_color_plate_sky_blue_MouseMove(object sender, System.Windows.Input.MouseEventArgs e)
         {
             txt_color_isKeyboardFocus = false;
-            txt_color_red.Text = ((System.Windows.Media.Color)((SolidColorBrush)((Button)(BTN_color_plate_sky_blue)).BorderBrush).GetValue(SolidColorBrush.ColorProperty)).R.ToString();
-            txt_color_green.Text = ((System.Windows.Media.Color)((SolidColorBrush)((Button)(BTN_color_plate_sky_blue)).BorderBrush).GetValue(SolidColorBrush.ColorProperty)).G.ToString();
-            txt_color_blue.Text = ((System.Windows.Media.Color)((SolidColorBrush)((Button)(BTN_color_plate_sky_blue)).BorderBrush).GetValue(SolidColorBrush.ColorProperty)).B.ToString();
+            txt_color_red.Text = ((System.Windows.Media.Color)((SolidColorBrush)BTN_color_plate_sky_blue.BorderBrush).GetValue(SolidColorBrush.ColorProperty)).R.ToString();
+            txt_color_green.Text = ((System.Windows.Media.Color)((SolidColorBrush)BTN_color_plate_sky_blue.BorderBrush).GetValue(SolidColorBrush.ColorProperty)).G.ToString();
+            txt_color_blue.Text = ((System.Windows.Media.Color)((SolidColorBrush)BTN_color_plate_sky_blue.BorderBrush).GetValue(SolidColorBrush.ColorProperty)).B.ToString();
         }
         /// <summary>
         /// Same preview, reading BTN_color_plate_green's border color.
@@ -57,9 +57,9 @@ namespace CC
         private void BTN_color_plate_green_MouseMove(object sender, System.Windows.Input.MouseEventArgs e)
         {
             txt_color_isKeyboardFocus = false;
-            txt_color_red.Text = ((System.Windows.Media.Color)((SolidColorBrush)((Button)(BTN_color_plate_green)).BorderBrush).GetValue(SolidColorBrush.ColorProperty)).R.ToString();
-            txt_color_green.Text = ((System.Windows.Media.Color)((SolidColorBrush)((Button)(BTN_color_plate_green)).BorderBrush).GetValue(SolidColorBrush.ColorProperty)).G.ToString();
-            txt_color_blue.Text = ((System.Windows.Media.Color)((SolidColorBrush)((Button)(BTN_color_plate_green)).BorderBrush).GetValue(SolidColorBrush.ColorProperty)).B.ToString();
+            txt_color_red.Text = ((System.Windows.Media.Color)((SolidColorBrush)BTN_color_plate_green.BorderBrush).GetValue(SolidColorBrush.ColorProperty)).R.ToString();
+            txt_color_green.Text = ((System.Windows.Media.Color)((SolidColorBrush)BTN_color_plate_green.BorderBrush).GetValue(SolidColorBrush.ColorProperty)).G.ToString();
+            txt_color_blue.Text = ((System.Windows.Media.Color)((SolidColorBrush)BTN_color_plate_green.BorderBrush).GetValue(SolidColorBrush.ColorProperty)).B.ToString();
         }
         /// <summary>
         /// Same preview, reading BTN_color_plate_yellow's border color.
@@ -67,9 +67,9 @@ namespace CC
         private void BTN_color_plate_yellow_MouseMove(object sender, System.Windows.Input.MouseEventArgs e)
         {
             txt_color_isKeyboardFocus = false;
-            txt_color_red.Text = ((System.Windows.Media.Color)((SolidColorBrush)((Button)(BTN_color_plate_yellow)).BorderBrush).GetValue(SolidColorBrush.ColorProperty)).R.ToString();
-            txt_color_green.Text = ((System.Windows.Media.Color)((SolidColorBrush)((Button)(BTN_color_plate_yellow)).BorderBrush).GetValue(SolidColorBrush.ColorProperty)).G.ToString();
-            txt_color_blue.Text = ((System.Windows.Media.Color)((SolidColorBrush)((Button)(BTN_color_plate_yellow)).BorderBrush).GetValue(SolidColorBrush.ColorProperty)).B.ToString();
+            txt_color_red.Text = ((System.Windows.Media.Color)((SolidColorBrush)BTN_color_plate_yellow.BorderBrush).GetValue(SolidColorBrush.ColorProperty)).R.ToString();
+            txt_color_green.Text = ((System.Windows.Media.Color)((SolidColorBrush)BTN_color_plate_yellow.BorderBrush).GetValue(SolidColorBrush.ColorProperty)).G.ToString();
+            txt_color_blue.Text = ((System.Windows.Media.Color)((SolidColorBrush)BTN_color_plate_yellow.BorderBrush).GetValue(SolidColorBrush.ColorProperty)).B.ToString();
         }
         /// <summary>
         /// Same preview, reading BTN_color_plate_orange's border color.
@@ -77,9 +77,9 @@ namespace CC
         private void BTN_color_plate_orange_MouseMove(object sender, System.Windows.Input.MouseEventArgs e)
         {
             txt_color_isKeyboardFocus = false;
-            txt_color_red.Text = ((System.Windows.Media.Color)((SolidColorBrush)((Button)(BTN_color_plate_orange)).BorderBrush).GetValue(SolidColorBrush.ColorProperty)).R.ToString();
-            txt_color_green.Text = ((System.Windows.Media.Color)((SolidColorBrush)((Button)(BTN_color_plate_orange)).BorderBrush).GetValue(SolidColorBrush.ColorProperty)).G.ToString();
-            txt_color_blue.Text = ((System.Windows.Media.Color)((SolidColorBrush)((Button)(BTN_color_plate_orange)).BorderBrush).GetValue(SolidColorBrush.ColorProperty)).B.ToString();
+            txt_color_red.Text = ((System.Windows.Media.Color)((SolidColorBrush)BTN_color_plate_orange.BorderBrush).GetValue(SolidColorBrush.ColorProperty)).R.ToString();
+            txt_color_green.Text = ((System.Windows.Media.Color)((SolidColorBrush)BTN_color_plate_orange.BorderBrush).GetValue(SolidColorBrush.ColorProperty)).G.ToString();
+            txt_color_blue.Text = ((System.Windows.Media.Color)((SolidColorBrush)BTN_color_plate_orange.BorderBrush).GetValue(SolidColorBrush.ColorProperty)).B.ToString();
         }
         /// <summary>
         /// Same preview, reading BTN_color_plate_white's border color.
@@ -87,9 +87,9 @@ namespace CC
         private void BTN_color_plate_white_MouseMove(object sender, System.Windows.Input.MouseEventArgs e)
         {
             txt_color_isKeyboardFocus = false;
-            txt_color_red.Text = ((System.Windows.Media.Color)((SolidColorBrush)((Button)(BTN_color_plate_white)).BorderBrush).GetValue(SolidColorBrush.ColorProperty)).R.ToString();
-            txt_color_green.Text = ((System.Windows.Media.Color)((SolidColorBrush)((Button)(BTN_color_plate_white)).BorderBrush).GetValue(SolidColorBrush.ColorProperty)).G.ToString();
-            txt_color_blue.Text = ((System.Windows.Media.Color)((SolidColorBrush)((Button)(BTN_color_plate_white)).BorderBrush).GetValue(SolidColorBrush.ColorProperty)).B.ToString();
+            txt_color_red.Text = ((System.Windows.Media.Color)((SolidColorBrush)BTN_color_plate_white.BorderBrush).GetValue(SolidColorBrush.ColorProperty)).R.ToString();
+            txt_color_green.Text = ((System.Windows.Media.Color)((SolidColorBrush)BTN_color_plate_white.BorderBrush).GetValue(SolidColorBrush.ColorProperty)).G.ToString();
+            txt_color_blue.Text = ((System.Windows.Media.Color)((SolidColorBrush)BTN_color_plate_white.BorderBrush).GetValue(SolidColorBrush.ColorProperty)).B.ToString();
         }
         /// <summary>
         /// Same preview, reading BTN_color_plate_black's border color.
@@ -97,9 +97,9 @@ namespace CC
         private void BTN_color_plate_black_MouseMove(object sender, System.Windows.Input.MouseEventArgs e)
         {
             txt_color_isKeyboardFocus = false;
-            txt_color_red.Text = ((System.Windows.Media.Color)((SolidColorBrush)((Button)(BTN_color_plate_black)).BorderBrush).GetValue(SolidColorBrush.ColorProperty)).R.ToString();
-            txt_color_green.Text = ((System.Windows.Media.Color)((SolidColorBrush)((Button)(BTN_color_plate_black)).BorderBrush).GetValue(SolidColorBrush.ColorProperty)).G.ToString();
-            txt_color_blue.Text = ((System.Windows.Media.Color)((SolidColorBrush)((Button)(BTN_color_plate_black)).BorderBrush).GetValue(SolidColorBrush.ColorProperty)).B.ToString();
+            txt_color_red.Text = ((System.Windows.Media.Color)((SolidColorBrush)BTN_color_plate_black.BorderBrush).GetValue(SolidColorBrush.ColorProperty)).R.ToString();
+            txt_color_green.Text = ((System.Windows.Media.Color)((SolidColorBrush)BTN_color_plate_black.BorderBrush).GetValue(SolidColorBrush.ColorProperty)).G.ToString();
+            txt_color_blue.Text = ((System.Windows.Media.Color)((SolidColorBrush)BTN_color_plate_black.BorderBrush).GetValue(SolidColorBrush.ColorProperty)).B.ToString();
         }
         /// <summary>
         /// Shared hover handler that works for any swatch because it reads from sender, which must
@@ -109,9 +109,9 @@ namespace CC
         {
             txt_color_isKeyboardFocus = false;
             Button btn = (Button)sender;
-            txt_color_red.Text = ((System.Windows.Media.Color)((SolidColorBrush)((Button)(btn)).BorderBrush).GetValue(SolidColorBrush.ColorProperty)).R.ToString();
-            txt_color_green.Text = ((System.Windows.Media.Color)((SolidColorBrush)((Button)(btn)).BorderBrush).GetValue(SolidColorBrush.ColorProperty)).G.ToString();
-            txt_color_blue.Text = ((System.Windows.Media.Color)((SolidColorBrush)((Button)(btn)).BorderBrush).GetValue(SolidColorBrush.ColorProperty)).B.ToString();
+            txt_color_red.Text = ((System.Windows.Media.Color)((SolidColorBrush)btn.BorderBrush).GetValue(SolidColorBrush.ColorProperty)).R.ToString();
+            txt_color_green.Text = ((System.Windows.Media.Color)((SolidColorBrush)btn.BorderBrush).GetValue(SolidColorBrush.ColorProperty)).G.ToString();
+            txt_color_blue.Text = ((System.Windows.Media.Color)((SolidColorBrush)btn.BorderBrush).GetValue(SolidColorBrush.ColorProperty)).B.ToString();
         }
         #endregion
 
@@ -291,8 +291,8 @@ namespace CC
                 {
                     if (RB_Snake_Custom.IsChecked.Equals(true))
                     {
-                        int ScanDirection = GetSnakeVector() + 4;
-                        KB.SetPerkeySnakeColorMode(ScanDirection, Color.FromRgb(R, G, B));
+                        int snakeDirection = GetSnakeVector() + 4;
+                        KB.SetPerkeySnakeColorMode(snakeDirection, Color.FromRgb(R, G, B));
                         SetSleepTimer();
                     }
                 }

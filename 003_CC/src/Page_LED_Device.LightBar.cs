@@ -113,8 +113,7 @@ namespace CC
                       select tmp;
             // kbl_last_time holds the keys that were inside the rectangle on the previous move. It
             // is empty on the first move after a button-up, because that handler clears it.
-            int kbl_last_time_len = kbl_last_time.Count();
-            if (kbl_last_time_len == 0)
+            if (kbl_last_time.Count() == 0)
             {
                 // On the first move there is nothing to compare, so every hit key is ticked. The
                 // foreach casts each child of canvas_kb to CheckBox, so that canvas must hold only
@@ -432,7 +431,7 @@ namespace CC
             }
             grid_LED_Speed.Visibility = Visibility.Visible;
             SP_BR.Children.Clear();
-            SP_BR.Children.Add((UserControl)this.SP_BR_X170LB);
+            SP_BR.Children.Add(this.SP_BR_X170LB);
             grid_KB_Sleep_Timer.Visibility = Visibility.Hidden;
             canvas_KB_layout.Visibility = Visibility.Hidden;
             grid_perkey_static.Visibility = Visibility.Hidden;
@@ -541,7 +540,7 @@ namespace CC
         private void RB_LEDMode_LightBarX170_Unchecked(object sender, RoutedEventArgs e)
         {
             SP_BR.Children.Clear();
-            SP_BR.Children.Add((UserControl)this.SP_BR_KB);
+            SP_BR.Children.Add(this.SP_BR_KB);
             grid_KB_Sleep_Timer.Visibility = Visibility.Visible;
             if (KB.SupportOverrideBootEffect())
             {
@@ -712,9 +711,9 @@ namespace CC
                 // For a non-zero brightness, the colour grid is re-enabled only when the chosen
                 // effect uses a colour: static, or breath, blink or meteor with custom selected.
                 // Otherwise it keeps its current state.
-                if ((bool)(RB_x170_Effect_Static.IsChecked == true) || (bool)(RB_x170_Effect_Meteor.IsChecked == true && RB_X170_Meteor_custom.IsChecked == true) ||
-                    (bool)(RB_x170_Effect_Breath.IsChecked == true && RB_X170_Breath_custom.IsChecked == true) ||
-                    (bool)(RB_x170_Effect_Blink.IsChecked == true && RB_X170_Blink_custom.IsChecked == true))
+                if ((RB_x170_Effect_Static.IsChecked == true) || (RB_x170_Effect_Meteor.IsChecked == true && RB_X170_Meteor_custom.IsChecked == true) ||
+                    (RB_x170_Effect_Breath.IsChecked == true && RB_X170_Breath_custom.IsChecked == true) ||
+                    (RB_x170_Effect_Blink.IsChecked == true && RB_X170_Blink_custom.IsChecked == true))
                     grid_color.IsEnabled = true;
             }
         }

@@ -51,9 +51,9 @@ namespace CC
             RB_KBSleepTimer_OFF.Content = Global.MultiLang.Translation("_DISABLE");
             RB_KBSleepTimer_ON.Content = Global.MultiLang.Translation("_Enable");
 
-            T_Blue.Text = (string)Global.MultiLang.Translation("_Blue") + ":";
-            T_Green.Text = (string)Global.MultiLang.Translation("_Green") + ":";
-            T_Read.Text = (string)Global.MultiLang.Translation("_Red") + ":";
+            T_Blue.Text = Global.MultiLang.Translation("_Blue") + ":";
+            T_Green.Text = Global.MultiLang.Translation("_Green") + ":";
+            T_Read.Text = Global.MultiLang.Translation("_Red") + ":";
 
             BTN_Restore_PerKey_static.Content = Global.MultiLang.Translation("_Restore");
 

@@ -781,7 +781,7 @@ namespace CC
             foreach (CheckBox cb in canvas_kb.Children)
             {
 
-                if (Convert.ToInt32(cb.Visibility).Equals(Convert.ToInt32(System.Windows.Visibility.Visible)))
+                if (cb.Visibility == System.Windows.Visibility.Visible)
                 {
                     double LeftRate = canvas_KB_layout.Margin.Left;
                     double TopRate = canvas_KB_layout.Margin.Top;
