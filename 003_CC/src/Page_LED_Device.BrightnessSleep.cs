@@ -497,29 +497,29 @@ namespace CC
         /// sets the colour grid from that level. Unlike UpdateBrightnessUI it uses the level
         /// itself, so a level of 0 disables the grid.
         /// </summary>
-        public void UpdateBrightnessStatus(int status)
+        public void UpdateBrightnessStatus(int level)
         {
             // For type 3 the slider shows 0 while KB is off, whatever level was passed.
             if ((KBType == (int)Device.Type.KB_Perkey) )
             {
                 if(KB.Status == 0)
                 {
-                    status = 0;
+                    level = 0;
                 }
-                KbBrightnessSlider.Value = status;
+                KbBrightnessSlider.Value = level;
             }else
             if ((KBType == 2) || (KBType == 6) ||
                 (KBType == 22))
             {
                 if (KB.Status == 0)
                 {
-                    status = 0;
+                    level = 0;
                 }
                 // Only levels 0 to 4 are acted on: 0 turns KB off, and 1 to 4 turn it on and send
                 // SetBrightnessLevel. Any other value leaves KB and the slider unchanged, yet the
-                // grid checks below still treat it as on. For example, status 5 in per-key static
+                // grid checks below still treat it as on. For example, level 5 in per-key static
                 // mode enables the grid.
-                switch (status)
+                switch (level)
                 {
                     default:
                         break;
@@ -552,7 +552,7 @@ namespace CC
             }else
             {
                 // Other types show the passed value as it is.
-                KbBrightnessSlider.Value = status;
+                KbBrightnessSlider.Value = level;
             }
 
             // Matches UpdateBrightnessUI for Blink, Breath and Ripple custom, but every other
@@ -563,7 +563,7 @@ namespace CC
                     ((RB_PerKey_Effect_Breath.IsChecked == true) && (RB_Perkey_Breath_custom.IsChecked == true)) ||
                     ((RB_PerKey_Effect_ripple.IsChecked == true) && (RB_Perkey_Ripple_custom.IsChecked == true)))
                 {
-                    if ((status == 0))
+                    if ((level == 0))
                     {
                         grid_color.IsEnabled = false;
                     }
@@ -579,7 +579,7 @@ namespace CC
             }          
             else if (RB_LEDMode_Perkey_static.IsChecked == true)
             {
-                if (status == 0)
+                if (level == 0)
                 {
                     grid_color.IsEnabled = false;
                 }
@@ -590,7 +590,7 @@ namespace CC
             }
             else
             {
-                if ((status == 0) ||
+                if ((level == 0) ||
                     (RB_LEDMode_KB_Effect.IsChecked == true))
                 {
                     grid_color.IsEnabled = false;
@@ -920,20 +920,20 @@ namespace CC
             {
                 // Finds the keys in kbl whose bounds strictly contain the point; a point exactly
                 // on an edge matches no key.
-                IEnumerable<KeyBoardLocation> kb_ctrl = kbl.Where(tmp => tmp.LeftPoint < start_point.X && tmp.RightPoint > start_point.X && tmp.TopPoint < start_point.Y && tmp.BottomPoint > start_point.Y);
-                if (kb_ctrl.Count() != 0)
+                IEnumerable<KeyBoardLocation> hit_keys = kbl.Where(tmp => tmp.LeftPoint < start_point.X && tmp.RightPoint > start_point.X && tmp.TopPoint < start_point.Y && tmp.BottomPoint > start_point.Y);
+                if (hit_keys.Count() != 0)
                 {
                     // Every child of canvas_kb is cast to CheckBox, so any other child type throws
                     // InvalidCastException. All keys except the first hit, matched by Name, are
                     // unchecked; the hit key's own state is left as it was.
                     foreach (var child in canvas_kb.Children)
                     {
-                        var tmp_ctrl = (CheckBox)child;
+                        var key = (CheckBox)child;
 
-                        var tmp_ctrl2 = kb_ctrl.First();
-                        if (tmp_ctrl2.Name.Equals(tmp_ctrl.Name) == false)
+                        var first_hit = hit_keys.First();
+                        if (first_hit.Name.Equals(key.Name) == false)
                         {
-                            tmp_ctrl.IsChecked = false;
+                            key.IsChecked = false;
                         }
                     }
                 }
@@ -942,8 +942,8 @@ namespace CC
                     // Clicking outside every key clears the whole selection.
                     foreach (var child in canvas_kb.Children)
                     {
-                        var tmp_ctrl = (CheckBox)child;
-                        tmp_ctrl.IsChecked = false;
+                        var key = (CheckBox)child;
+                        key.IsChecked = false;
                     }
                 }
             }

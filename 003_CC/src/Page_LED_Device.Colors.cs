@@ -162,7 +162,7 @@ namespace CC
             {
                 // The log lists the color and then each key code written, all in decimal. It is
                 // written once, after every key has been handled.
-                string Str = "[Color] Red: " + R.ToString() + ", Green: " + G.ToString() + ", Blue: " + B.ToString() + "\n";
+                string log = "[Color] Red: " + R.ToString() + ", Green: " + G.ToString() + ", Blue: " + B.ToString() + "\n";
                 // Every child of canvas_kb is cast to CheckBox, and only checked, visible keys are
                 // recolored.
                 foreach (CheckBox cb in canvas_kb.Children)
@@ -173,19 +173,19 @@ namespace CC
                         // reads four-digit values above 7fff as negative, but the shift and mask
                         // still split the bytes: "a5a9" gives high 0xa5 and low 0xa9, while "6f"
                         // gives high 0 and low 0x6f.
-                        short tmpShort = Convert.ToInt16(cb.Content.ToString(), 16);
-                        Byte tmpByte_high = (Byte)(tmpShort >> 8);
-                        Byte tmpByte = (Byte)(tmpShort & 0xff);
+                        short keyCodes = Convert.ToInt16(cb.Content.ToString(), 16);
+                        Byte keyCode_high = (Byte)(keyCodes >> 8);
+                        Byte keyCode = (Byte)(keyCodes & 0xff);
                         // This branch uses the WithReg setter for every code, while
                         // PerkeyLoadStatic uses the plain setter and PerkeyFirstRunStaticColor
                         // uses OnlyReg.
-                        KB.SetPerkeyStaticColorWithReg(tmpByte, Color.FromRgb(R, G, B));
-                        Str += "Key " + tmpByte.ToString() + ", ";
+                        KB.SetPerkeyStaticColorWithReg(keyCode, Color.FromRgb(R, G, B));
+                        log += "Key " + keyCode.ToString() + ", ";
                         // A zero high byte means the CheckBox stands for one key code only.
-                        if(tmpByte_high > 0)
+                        if(keyCode_high > 0)
                         {
-                            KB.SetPerkeyStaticColorWithReg(tmpByte_high, Color.FromRgb(R, G, B));
-                            Str += "Key " + tmpByte_high.ToString() + ", ";
+                            KB.SetPerkeyStaticColorWithReg(keyCode_high, Color.FromRgb(R, G, B));
+                            log += "Key " + keyCode_high.ToString() + ", ";
                         }
 
                         // When PerKeyType is 1, the "a5a9" key also drives codes 0xa6 and 0xa8, so
@@ -195,16 +195,16 @@ namespace CC
                         {
                             KB.SetPerkeyStaticColorWithReg(0xa6, Color.FromRgb(R, G, B));//左shift是多出來的key
                             KB.SetPerkeyStaticColorWithReg(0xa8, Color.FromRgb(R, G, B));
-                            Str += "Key " + 0xa6.ToString() + ", ";
-                            Str += "Key " + 0xa8.ToString() + ", ";
+                            log += "Key " + 0xa6.ToString() + ", ";
+                            log += "Key " + 0xa8.ToString() + ", ";
                         }
                         // "6f" also drives codes 0x4e and 0x4f, whatever PerKeyType is.
                         if (cb.Content.Equals("6f"))//右ctrl是多出來的key
                         {
                             KB.SetPerkeyStaticColorWithReg(0x4e, Color.FromRgb(R, G, B));
                             KB.SetPerkeyStaticColorWithReg(0x4f, Color.FromRgb(R, G, B));
-                            Str += "Key " + 0x4e.ToString() + ", ";
-                            Str += "Key " + 0x4f.ToString() + ", ";
+                            log += "Key " + 0x4e.ToString() + ", ";
+                            log += "Key " + 0x4f.ToString() + ", ";
                         }
                         // Black means unlit, so the border becomes fully transparent. Any other
                         // color is drawn at alpha 0xc8, which is 200 of 255.
@@ -219,7 +219,7 @@ namespace CC
                     }
                 }
 
-                KB.WriteLog(Str, "Perkey_Message");
+                KB.WriteLog(log, "Perkey_Message");
                 // SetSleepTimer follows the key writes here, as it does after the scan, random,
                 // wave, snake and Fn writes below.
                 SetSleepTimer();
@@ -452,19 +452,19 @@ namespace CC
                     // Only Hidden keys are skipped; Collapsed ones are still processed.
                     if (cb.Visibility == Visibility.Hidden) continue;
 
-                    short tmpShort = Convert.ToInt16(cb.Content.ToString(), 16);
-                    Byte tmpByte_high = (Byte)(tmpShort >> 8);
-                    Byte tmpByte = (Byte)(tmpShort & 0xff);
+                    short keyCodes = Convert.ToInt16(cb.Content.ToString(), 16);
+                    Byte keyCode_high = (Byte)(keyCodes >> 8);
+                    Byte keyCode = (Byte)(keyCodes & 0xff);
 
                     // The low byte encodes position: its top three bits give the row and its low
                     // five bits give the column. Example: 0x6f (0110 1111) gives row 3, column 15,
                     // and 0xa9 gives row 5, column 9.
-                    int tmpRow = (tmpByte >> 5) & 0x07;
-                    int tmpColumn = tmpByte & 0x1f;
+                    int row = (keyCode >> 5) & 0x07;
+                    int column = keyCode & 0x1f;
 
                     // The color is looked up from the low byte's position alone. The high-byte
                     // code and the extra Shift and Ctrl codes are given that same color.
-                    c = KB.GetPerkeyStaticColor(tmpRow, tmpColumn);
+                    c = KB.GetPerkeyStaticColor(row, column);
 
                     if (cb.Content.Equals("a5a9") && PerKeyType == 1)//左Shift
                     {
@@ -477,10 +477,10 @@ namespace CC
                         KB.SetPerkeyStaticColor(0x4f, c);
                     }
 
-                    KB.SetPerkeyStaticColor(tmpByte, c);
-                    if (tmpByte_high > 0)
+                    KB.SetPerkeyStaticColor(keyCode, c);
+                    if (keyCode_high > 0)
                     {
-                        KB.SetPerkeyStaticColor(tmpByte_high, c);
+                        KB.SetPerkeyStaticColor(keyCode_high, c);
                     }
                     
                     // Same border rule as in Set_color: stored black becomes transparent, and any
@@ -530,9 +530,9 @@ namespace CC
                 try
                 {
                     if (cb.Visibility == Visibility.Hidden) continue;
-                    short tmpShort = Convert.ToInt16(cb.Content.ToString(), 16);
-                    Byte tmpByte_high = (Byte)(tmpShort >> 8);
-                    Byte tmpByte = (Byte)(tmpShort & 0xff);
+                    short keyCodes = Convert.ToInt16(cb.Content.ToString(), 16);
+                    Byte keyCode_high = (Byte)(keyCodes >> 8);
+                    Byte keyCode = (Byte)(keyCodes & 0xff);
 
                     // Uses the same extra codes as Set_color and PerkeyLoadStatic, so keys with
                     // several codes stay one color.
@@ -546,10 +546,10 @@ namespace CC
                         KB.SetPerkeyStaticColorOnlyReg(0x4e, color);
                         KB.SetPerkeyStaticColorOnlyReg(0x4f, color);
                     }
-                    KB.SetPerkeyStaticColorOnlyReg(tmpByte, color);
-                    if (tmpByte_high > 0)
+                    KB.SetPerkeyStaticColorOnlyReg(keyCode, color);
+                    if (keyCode_high > 0)
                     {
-                        KB.SetPerkeyStaticColorOnlyReg(tmpByte_high, color);
+                        KB.SetPerkeyStaticColorOnlyReg(keyCode_high, color);
                     }
 
 

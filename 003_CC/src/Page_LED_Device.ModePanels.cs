@@ -715,9 +715,9 @@ namespace CC
             Point mousePoint = e.GetPosition(image_color_picker);
             int X = (int)(mousePoint.X / image_color_picker.ActualWidth * source.PixelWidth);
             int Y = (int)(mousePoint.Y / image_color_picker.ActualHeight * source.PixelHeight);
-            CroppedBitmap CBS = new CroppedBitmap(source, new Int32Rect(X, Y, 1, 1));
+            CroppedBitmap pixel = new CroppedBitmap(source, new Int32Rect(X, Y, 1, 1));
             byte[] pixels = new byte[4];
-            CBS.CopyPixels(pixels, 4, 0);
+            pixel.CopyPixels(pixels, 4, 0);
             txt_color_red.Text = Convert.ToString(pixels[2]);
             txt_color_green.Text = Convert.ToString(pixels[1]);
             txt_color_blue.Text = Convert.ToString(pixels[0]);
@@ -733,9 +733,9 @@ namespace CC
             Point mousePoint = e.GetPosition(image_color_picker_whole);
             int X = (int)(mousePoint.X / image_color_picker_whole.ActualWidth * source.PixelWidth);
             int Y = (int)(mousePoint.Y / image_color_picker_whole.ActualHeight * source.PixelHeight);
-            CroppedBitmap CBS = new CroppedBitmap(source, new Int32Rect(X, Y, 1, 1));
+            CroppedBitmap pixel = new CroppedBitmap(source, new Int32Rect(X, Y, 1, 1));
             byte[] pixels = new byte[4];
-            CBS.CopyPixels(pixels, 4, 0);
+            pixel.CopyPixels(pixels, 4, 0);
             txt_color_red.Text = Convert.ToString(pixels[2]);
             txt_color_green.Text = Convert.ToString(pixels[1]);
             txt_color_blue.Text = Convert.ToString(pixels[0]);

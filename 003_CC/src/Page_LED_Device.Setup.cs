@@ -530,24 +530,24 @@ namespace CC
 
             // A black skin colour is treated as "no custom skin", so the border keeps its XAML
             // brush; any non-zero channel replaces it with an opaque brush.
-            Color cs = KB.CustomMainSkin();
-            if (cs.R != 0 || cs.G != 0 || cs.B != 0)
+            Color skin = KB.CustomMainSkin();
+            if (skin.R != 0 || skin.G != 0 || skin.B != 0)
             {
-                userControl.BorderBrush = new SolidColorBrush(Color.FromArgb(255, cs.R, cs.G, cs.B));
+                userControl.BorderBrush = new SolidColorBrush(Color.FromArgb(255, skin.R, skin.G, skin.B));
             }
             // Sized to the ten palette buttons; GetPalette fills it by reference, and index 0 to 9
             // maps in order from pink through black.
-            Color[] pl = new Color[10];
+            Color[] paletteColors = new Color[10];
 
-            KB.GetPalette(ref pl);
+            KB.GetPalette(ref paletteColors);
 
             for (int i = 0; i < 10; i++)
             {
                 // A black palette entry leaves that button's XAML border unchanged; for example,
-                // pl[3] of (10,20,30) recolours the sky-blue button, while (0,0,0) does nothing.
-                if (pl[i].R != 0 || pl[i].G != 0 || pl[i].B != 0)
+                // paletteColors[3] of (10,20,30) recolours the sky-blue button, while (0,0,0) does nothing.
+                if (paletteColors[i].R != 0 || paletteColors[i].G != 0 || paletteColors[i].B != 0)
                 {
-                    Brush palette = new SolidColorBrush(Color.FromArgb(255, pl[i].R, pl[i].G, pl[i].B));
+                    Brush palette = new SolidColorBrush(Color.FromArgb(255, paletteColors[i].R, paletteColors[i].G, paletteColors[i].B));
                     if (i.Equals(0))
                     {
                         this.BTN_color_plate_pink.BorderBrush = palette;
