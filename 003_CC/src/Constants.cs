@@ -306,8 +306,8 @@ namespace CC
 
 		public void Init_WMI()
 		{
-			int num = Global.RW_REG.WMI_122();
-			if ((num & 4) == 4)
+			int wmi122 = Global.RW_REG.WMI_122();
+			if ((wmi122 & 4) == 4)
 			{
 				this._3DHP = true;
 			}
@@ -315,35 +315,35 @@ namespace CC
 			{
 				this._3DHP = false;
 			}
-			if ((num >> 12 & 1) == 1)
+			if ((wmi122 >> 12 & 1) == 1)
 			{
 				this.LightBar = true;
 			}
-			if ((num >> 18 & 1) == 1)
+			if ((wmi122 >> 18 & 1) == 1)
 			{
 				this.LOGO = true;
 			}
-			if ((num >> 19 & 1) == 1)
+			if ((wmi122 >> 19 & 1) == 1)
 			{
 				this._3DHP = true;
 			}
-			if ((num >> 20 & 1) == 1)
+			if ((wmi122 >> 20 & 1) == 1)
 			{
 				this.Switch_MSHybrid_DGPU = true;
 			}
-			if ((num & 4194304) == 4194304)
+			if ((wmi122 & 4194304) == 4194304)
 			{
 				this.ESS = true;
 			}
-			if ((num >> 23 & 1) == 1)
+			if ((wmi122 >> 23 & 1) == 1)
 			{
 				this.OC_CPU = true;
 			}
-			if ((num >> 24 & 1) == 1)
+			if ((wmi122 >> 24 & 1) == 1)
 			{
 				this.OC_MEM = true;
 			}
-			if ((num >> 26 & 1) == 1)
+			if ((wmi122 >> 26 & 1) == 1)
 			{
 				this.OC_GPU = true;
 			}

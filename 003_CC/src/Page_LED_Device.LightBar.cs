@@ -103,8 +103,8 @@ namespace CC
             // A key is excluded only if it lies wholly left of, right of, above or below the
             // rectangle, so any key partly inside is selected. The comparisons are strict, so a
             // key whose edge exactly touches the rectangle counts as inside. The query is deferred
-            // and runs again each time ret is enumerated below.
-            var ret = from tmp in kbl
+            // and runs again each time hits is enumerated below.
+            var hits = from tmp in kbl
                       where
                       !(((tmp.LeftPoint < tmp_left_top.X) && (tmp.RightPoint < tmp_left_top.X)) ||
                       ((tmp.LeftPoint > tmp_right_bottom.X) && (tmp.RightPoint > tmp_right_bottom.X)) ||
@@ -118,7 +118,7 @@ namespace CC
                 // On the first move there is nothing to compare, so every hit key is ticked. The
                 // foreach casts each child of canvas_kb to CheckBox, so that canvas must hold only
                 // CheckBoxes.
-                foreach (var tmp in ret)//如果是首次载入
+                foreach (var tmp in hits)//如果是首次载入
                 {
                     foreach (CheckBox key in canvas_kb.Children)
                     {
@@ -135,7 +135,7 @@ namespace CC
                 // On later moves, keys still inside are removed from kbl_last_time and newly
                 // covered keys are ticked. Afterwards kbl_last_time holds only the keys that left
                 // the rectangle since the last move.
-                foreach (var tmp in ret)
+                foreach (var tmp in hits)
                 {
                     if (kbl_last_time.Contains(tmp))//判断是否是上次选择的按键
                     {
@@ -181,7 +181,7 @@ namespace CC
             }
             // This move's hits are stored as the baseline for the next move's comparison.
             kbl_last_time.Clear();
-            foreach (var tmp in ret)
+            foreach (var tmp in hits)
             {
                 kbl_last_time.Add(tmp);
             }
