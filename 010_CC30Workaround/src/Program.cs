@@ -25,8 +25,8 @@ namespace CC30Workaround
         private const uint DIGCF_PROFILE = 0x00000008;
         private const uint DIGCF_DEVICEINTERFACE = 0x00000010;
         private const uint ERROR_INVALID_DATA = 0x0000000D;
-        private const uint ERROR_NO_MORE_ITEMS = 0b0000000100000011;
-        private const uint ERROR_ELEMENT_NOT_FOUND = 0b00000000000000000000010010010000;
+        private const uint ERROR_NO_MORE_ITEMS = 0x00000103;
+        private const uint ERROR_ELEMENT_NOT_FOUND = 0x00000490;
         private const UInt32 DIF_PROPERTYCHANGE = 0x00000012;
         private const int CR_SUCCESS = (0x00000000);
         private const Int32 DeviceFailed = 0;
