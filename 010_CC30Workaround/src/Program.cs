@@ -392,7 +392,6 @@ namespace CC30Workaround
             //Stores hardware present on device
             Guid g = Guid.Empty;
             IntPtr info = IntPtr.Zero;
-            bool bol = false;
             try
             {
                 //Enumerate all hardware devices
@@ -414,7 +413,6 @@ namespace CC30Workaround
                         devName = "";
                         if (devdata.classGuid == SystemGuid)
                         {
-                            string Device_ID = devdata.devInst.ToString();
                             devName = GetStringPropertyForDevice(info, devdata, (UInt32)SPDRP.SPDRP_HARDWAREID);
                             if (devName != null)
                             {
@@ -442,21 +440,19 @@ namespace CC30Workaround
                                         parameters.Scope = (uint)Scopes.ConfigSpecific;
                                         parameters.HwProfile = 0;
 
-                                        bol = SetupDiSetClassInstallParams(info, ref devdata, ref parameters, (uint)Marshal.SizeOf(parameters));
+                                        SetupDiSetClassInstallParams(info, ref devdata, ref parameters, (uint)Marshal.SizeOf(parameters));
                                         CheckError("SetupDiSetClassInstallParams", -1);
 
-                                        bol = SetupDiChangeState(info, ref devdata);
-                                        int err1 = Marshal.GetLastWin32Error();
+                                        SetupDiChangeState(info, ref devdata);
                                         CheckError("SetupDiChangeState", -1);
                                         Thread.Sleep(2000);
 
                                         parameters.StateChange = (uint)StateChangeAction.Enable;
 
-                                        bol = SetupDiSetClassInstallParams(info, ref devdata, ref parameters, (uint)Marshal.SizeOf(parameters));
+                                        SetupDiSetClassInstallParams(info, ref devdata, ref parameters, (uint)Marshal.SizeOf(parameters));
                                         CheckError("SetupDiSetClassInstallParams", -1);
 
-                                        bol = SetupDiChangeState(info, ref devdata);
-                                        int err2 = Marshal.GetLastWin32Error();
+                                        SetupDiChangeState(info, ref devdata);
                                         CheckError("SetupDiChangeState", -1);
                                     }
                                     return;
@@ -480,7 +476,6 @@ namespace CC30Workaround
         {
             Guid g = Guid.Empty;
             IntPtr info = IntPtr.Zero;
-            bool bol = false;
             try
             {
                 info = SetupDiGetClassDevsW(ref g, null, IntPtr.Zero, DIGCF_ALLCLASSES);
@@ -500,7 +495,6 @@ namespace CC30Workaround
                         devName = "";
                         if (devdata.classGuid == USB)
                         {
-                            string Device_ID = devdata.devInst.ToString();
                             devName = GetStringPropertyForDevice(info, devdata, (UInt32)SPDRP.SPDRP_HARDWAREID);
                             if (devName != null)
                             {
@@ -518,10 +512,9 @@ namespace CC30Workaround
                                     if ((statement & DN_HAS_PROBLEM) != 0)
                                     {
                                         DebugLog("Fix " + devName);
-                                        bool bol1 = SetupDiRemoveDevice(info, ref devdata);
+                                        SetupDiRemoveDevice(info, ref devdata);
                                         Thread.Sleep(2000);
-                                        bol = SetupDiChangeState(info, ref devdata);
-                                        int err1 = Marshal.GetLastWin32Error();
+                                        SetupDiChangeState(info, ref devdata);
                                         CheckError("SetupDiChangeState", -1);
                                     }
                                     return;
@@ -545,7 +538,6 @@ namespace CC30Workaround
         {
             Guid g = Guid.Empty;
             IntPtr info = IntPtr.Zero;
-            bool bol = false;
             try
             {
                 //Enumerate all hardware devices
@@ -566,7 +558,6 @@ namespace CC30Workaround
                         devName = "";
                         if (devdata.classGuid == USB)
                         {
-                            string Device_ID = devdata.devInst.ToString();
                             devName = GetStringPropertyForDevice(info, devdata, (UInt32)SPDRP.SPDRP_HARDWAREID);
                             if (devName != null)
                             {
@@ -604,7 +595,6 @@ namespace CC30Workaround
         {
             Guid g = Guid.Empty;
             IntPtr info = IntPtr.Zero;
-            bool bol = false;
             try
             {
                 //Enumerate all hardware devices
@@ -625,7 +615,6 @@ namespace CC30Workaround
                         devName = "";
                         if (devdata.classGuid == MTD || devdata.classGuid == SCSIAdapter)
                         {
-                            string Device_ID = devdata.devInst.ToString();
                             devName = GetStringPropertyForDevice(info, devdata, (UInt32)SPDRP.SPDRP_HARDWAREID);
                             if (devName != null)
                             {
@@ -665,7 +654,6 @@ namespace CC30Workaround
             //Stores hardware present on device
             Guid g = Guid.Empty;
             IntPtr info = IntPtr.Zero;
-            bool bol = false;
             try
             {
                 //Enumerate all hardware devices
@@ -686,7 +674,6 @@ namespace CC30Workaround
                         devName = "";
                         if (devdata.classGuid == Mouse)
                         {
-                            string Device_ID = devdata.devInst.ToString();
                             devName = GetStringPropertyForDevice(info, devdata, (UInt32)SPDRP.SPDRP_HARDWAREID);
                             if (devName != null)
                             {
