@@ -419,14 +419,14 @@ namespace CC30Workaround
                                 //VEN_10DE&DEV_10F9 :Mit Standard Audio
                                 if (devName.Contains("PCI\\VEN_10DE&DEV_1AEB") || devName.Contains("PCI\\VEN_10DE&DEV_10F9"))
                                 {
-                                    int statement = new int();
+                                    int status = new int();
                                     int problemnum = new int();
-                                    int returnnum = CM_Get_DevNode_Status(ref statement, ref problemnum, devdata.devInst, 0);
+                                    int returnnum = CM_Get_DevNode_Status(ref status, ref problemnum, devdata.devInst, 0);
                                     if (returnnum != 0)
                                     {
                                         continue;
                                     }
-                                    if ((statement & DN_HAS_PROBLEM) != 0)
+                                    if ((status & DN_HAS_PROBLEM) != 0)
                                     {
                                         DebugLog("Fix " + devName);
 
@@ -502,14 +502,14 @@ namespace CC30Workaround
                                 //VEN_10DE&DEV_1ADA : USB HOST CONTROLLER
                                 if (devName.Contains("PCI\\VEN_10DE&DEV_1AEC") || devName.Contains("PCI\\VEN_10DE&DEV_1ADA"))
                                 {
-                                    int statement = new int();
+                                    int status = new int();
                                     int problemnum = new int();
-                                    int returnnum = CM_Get_DevNode_Status(ref statement, ref problemnum, devdata.devInst, 0);
+                                    int returnnum = CM_Get_DevNode_Status(ref status, ref problemnum, devdata.devInst, 0);
                                     if (returnnum != 0)
                                     {
                                         continue;
                                     }
-                                    if ((statement & DN_HAS_PROBLEM) != 0)
+                                    if ((status & DN_HAS_PROBLEM) != 0)
                                     {
                                         DebugLog("Fix " + devName);
                                         SetupDiRemoveDevice(info, ref devdata);
@@ -564,9 +564,9 @@ namespace CC30Workaround
                                 //VEN_10DE&DEV_1ADB : USB
                                 if (devName.Contains("PCI\\VEN_10DE&DEV_1ADB"))
                                 {
-                                    int statement = new int();
+                                    int status = new int();
                                     int problemnum = new int();
-                                    int returnnum = CM_Get_DevNode_Status(ref statement, ref problemnum, devdata.devInst, 0);
+                                    int returnnum = CM_Get_DevNode_Status(ref status, ref problemnum, devdata.devInst, 0);
                                     if (returnnum != 0)
                                     {
                                         continue;
@@ -622,9 +622,9 @@ namespace CC30Workaround
                                 //VEN_10EC&DEV_522A :Realtek Cardreader
                                 if (devName.Contains("PCI\\VEN_1217&DEV_8621") || devName.Contains("PCI\\VEN_10EC&DEV_522A"))
                                 {
-                                    int statement = new int();
+                                    int status = new int();
                                     int problemnum = new int();
-                                    int returnnum = CM_Get_DevNode_Status(ref statement, ref problemnum, devdata.devInst, 0);
+                                    int returnnum = CM_Get_DevNode_Status(ref status, ref problemnum, devdata.devInst, 0);
                                     if (returnnum != 0)
                                     {
                                         continue;
@@ -682,9 +682,9 @@ namespace CC30Workaround
                                 //ACPI\VEN_FTE&DEV_1000 : Touch Pad on Ah75w(NF5xFPRJP
                                 if (devName.Contains("ACPI\\VEN_SYNA&DEV_1201") || devName.Contains("ACPI\\VEN_ETD&DEV_0465") || devName.Contains("ACPI\\VEN_FTE&DEV_1000"))
                                 {
-                                    int statement = new int();
+                                    int status = new int();
                                     int problemnum = new int();
-                                    int returnnum = CM_Get_DevNode_Status(ref statement, ref problemnum, devdata.devInst, 0);                                    
+                                    int returnnum = CM_Get_DevNode_Status(ref status, ref problemnum, devdata.devInst, 0);                                    
                                     returnnum = CM_Disable_DevNode(devdata.devInst, 0);
                                     Thread.Sleep(1000);
                                     returnnum = CM_Enable_DevNode(devdata.devInst, 0);
