@@ -311,19 +311,19 @@ namespace CC30Workaround
         {
             //HKEY_LOCAL_MACHINE\SYSTEM\CurrentControlSet\Control\Class\{4d36e972-e325-11ce-bfc1-08002be10318}
             string basePath = "SYSTEM\\CurrentControlSet\\Control\\Class\\{4d36e972-e325-11ce-bfc1-08002be10318}";
-            string parentPath = null;
+            string adapterPath = null;
             RegistryKey HKLM = Registry.LocalMachine;
-            RegistryKey SArch = HKLM.OpenSubKey(basePath, true);
-            RegistryKey ParentPath = null;
-            string[] parentKeys = SArch.GetSubKeyNames();
+            RegistryKey classKey = HKLM.OpenSubKey(basePath, true);
+            RegistryKey adapterKey = null;
+            string[] adapterNames = classKey.GetSubKeyNames();
 
-            foreach (string K in parentKeys)
+            foreach (string K in adapterNames)
             {
-                ParentPath = SArch.OpenSubKey(K);
-                if (ParentPath.GetValue("PowerSavingMode") != null)
+                adapterKey = classKey.OpenSubKey(K);
+                if (adapterKey.GetValue("PowerSavingMode") != null)
                 {
-                    parentPath = ParentPath.ToString();
-                    Registry.SetValue(parentPath, "PowerSavingMode", "0");
+                    adapterPath = adapterKey.ToString();
+                    Registry.SetValue(adapterPath, "PowerSavingMode", "0");
                     DebugLog("CC30workaround, Disable Realtek PCIe GBE Family Controller, PowerSavingMode=0");
                 }
             }
