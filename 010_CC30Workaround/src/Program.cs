@@ -332,13 +332,13 @@ namespace CC30Workaround
         private static void UncheckFingerPrintReaderSavePower()
         {
             string basePath = "SYSTEM\\CurrentControlSet\\Enum\\USB\\VID_04F3&PID_0C63\\5&2698d51a&0&5\\Device Parameters\\WDF";
-            RegistryKey HKLM = Registry.LocalMachine;
-            HKLM = HKLM.OpenSubKey(basePath, true);
-            if (HKLM != null)
+            RegistryKey key = Registry.LocalMachine;
+            key = key.OpenSubKey(basePath, true);
+            if (key != null)
             {
-                HKLM.SetValue("IdleInWorkingState", 0);
+                key.SetValue("IdleInWorkingState", 0);
                 DebugLog("CC30workaround, UncheckFingerPrintReaderSavePower, IdleInWorkingState=0");
-                HKLM.Close();
+                key.Close();
             }
         }
         private static void CheckError(string message, int lasterror = -1)
