@@ -19,9 +19,9 @@ namespace RemoveAPP
 
                 // invoke execution on the pipeline (collecting output)
                 Collection<string> PSOutput = PowerShellInstance.Invoke<string>();
-                foreach(string i in PSOutput)
+                foreach(string line in PSOutput)
                 {
-                    Console.WriteLine(i);
+                    Console.WriteLine(line);
                 }
     
             }
