@@ -51,9 +51,9 @@ namespace CPUOC_Background
         {            
             int nData = 0;
             DCHU.GetDCHU_Data(16, ref nData);
-            byte[] OCBAT2D16 = BitConverter.GetBytes(nData);
+            byte[] Data16 = BitConverter.GetBytes(nData);
             
-            if (( (OCBAT2D16[0] & DCHUString._DCHU_0x10_BIT6) == DCHUString._DCHU_0x10_BIT6) && (GetWmi122Bit23() == 1) )
+            if (( (Data16[0] & DCHUString._DCHU_0x10_BIT6) == DCHUString._DCHU_0x10_BIT6) && (GetWmi122Bit23() == 1) )
             {
                 IsSupportCPUOC = true;                
             }
@@ -108,14 +108,14 @@ namespace CPUOC_Background
         [MethodImpl(MethodImplOptions.Synchronized)]
         private void inlog_EntryWritten(object sender, EntryWrittenEventArgs e)
         {            
-            string tmpstr = e.Entry.Message.ToLower();
+            string message = e.Entry.Message.ToLower();
 
-            if(tmpstr.Contains("cpuoc_bg_"))
+            if(message.Contains("cpuoc_bg_"))
             {
                 //1.  Update Per Second Start, update cpuoc per second
-                if(tmpstr.Contains("104"))
+                if(message.Contains("104"))
                 {
-                    DebugLog.WriteDbgLog2Outlog("cpuoc_bg, inLog=" + tmpstr + ", Update Per Secnod Start");
+                    DebugLog.WriteDbgLog2Outlog("cpuoc_bg, inLog=" + message + ", Update Per Secnod Start");
                     byte[] bStart = BitConverter.GetBytes(1);
                     DCHU.WriteAppSettings(6, 0xfe, 0x1, bStart);
 
@@ -127,9 +127,9 @@ namespace CPUOC_Background
                     IsCPUOC_Open = true;
                 }
                 //2.  Update Per Second Stop, stop update cpuoc per second
-                else if(tmpstr.Contains("105"))
+                else if(message.Contains("105"))
                 {
-                    DebugLog.WriteDbgLog2Outlog("cpuoc_bg, inLog=" + tmpstr + ", Update Per Secnod Stop");
+                    DebugLog.WriteDbgLog2Outlog("cpuoc_bg, inLog=" + message + ", Update Per Secnod Stop");
                     byte[] bStop = BitConverter.GetBytes(0);
                     DCHU.WriteAppSettings(6, 0xfe, 0x1, bStop);
 
@@ -141,14 +141,14 @@ namespace CPUOC_Background
                     IsCPUOC_Open = false;
                 }
                 //3.  SetXTU From CPUOC App Event
-                else if(tmpstr.Contains("106"))
+                else if(message.Contains("106"))
                 {
-                    DebugLog.WriteDbgLog2Outlog("cpuoc_bg, inLog=" + tmpstr + ", SetXTU From CPUOC");
+                    DebugLog.WriteDbgLog2Outlog("cpuoc_bg, inLog=" + message + ", SetXTU From CPUOC");
 
                     if ((Read_CPU_Data_Timer != null) && (Read_CPU_Data_Timer.Enabled) && IsCPUOC_Open)
                     {
                         Read_CPU_Data_Timer.Stop();
-                        DebugLog.WriteDbgLog2Outlog("cpuoc_bg, inLog=" + tmpstr + ", SetXTU From CPUOC, Read_CPU_Data_Timer.Stop()");
+                        DebugLog.WriteDbgLog2Outlog("cpuoc_bg, inLog=" + message + ", SetXTU From CPUOC, Read_CPU_Data_Timer.Stop()");
                     }
 
                     Thread.Sleep(1000);
@@ -158,18 +158,18 @@ namespace CPUOC_Background
                     if ((Read_CPU_Data_Timer != null) && (!Read_CPU_Data_Timer.Enabled) && IsCPUOC_Open)
                     {
                         Read_CPU_Data_Timer.Start();
-                        DebugLog.WriteDbgLog2Outlog("cpuoc_bg, inLog=" + tmpstr + ", SetXTU From CPUOC, Read_CPU_Data_Timer.Start()");
+                        DebugLog.WriteDbgLog2Outlog("cpuoc_bg, inLog=" + message + ", SetXTU From CPUOC, Read_CPU_Data_Timer.Start()");
                     }
                 }
                 //4.  Reset XTU Info
-                else if(tmpstr.Contains("107"))
+                else if(message.Contains("107"))
                 {
-                    DebugLog.WriteDbgLog2Outlog("cpuoc_bg, inLog=" + tmpstr + ", ResetXTUInfo");
+                    DebugLog.WriteDbgLog2Outlog("cpuoc_bg, inLog=" + message + ", ResetXTUInfo");
 
                     if ((Read_CPU_Data_Timer != null) && (Read_CPU_Data_Timer.Enabled) && IsCPUOC_Open)
                     {
                         Read_CPU_Data_Timer.Stop();
-                        DebugLog.WriteDbgLog2Outlog("cpuoc_bg, inLog=" + tmpstr + ", ResetXTUInfo, Read_CPU_Data_Timer.Stop()");
+                        DebugLog.WriteDbgLog2Outlog("cpuoc_bg, inLog=" + message + ", ResetXTUInfo, Read_CPU_Data_Timer.Stop()");
                     }
 
                     Thread.Sleep(1000);
@@ -182,18 +182,18 @@ namespace CPUOC_Background
                     if ((Read_CPU_Data_Timer != null) && (!Read_CPU_Data_Timer.Enabled) && IsCPUOC_Open)
                     {
                         Read_CPU_Data_Timer.Start();
-                        DebugLog.WriteDbgLog2Outlog("cpuoc_bg, inLog=" + tmpstr + ", SetXTU From CPUOC, Read_CPU_Data_Timer.Start()");
+                        DebugLog.WriteDbgLog2Outlog("cpuoc_bg, inLog=" + message + ", SetXTU From CPUOC, Read_CPU_Data_Timer.Start()");
                     }
                 }
                 //5.  SetXTU From Fn+9 key set XTU
-                else if(tmpstr.Contains("108"))
+                else if(message.Contains("108"))
                 {
-                    DebugLog.WriteDbgLog2Outlog("cpuoc_bg, inLog=" + tmpstr + ", SetXTU From FnKey");
+                    DebugLog.WriteDbgLog2Outlog("cpuoc_bg, inLog=" + message + ", SetXTU From FnKey");
 
                     if ((Read_CPU_Data_Timer != null) && (Read_CPU_Data_Timer.Enabled) && IsCPUOC_Open)
                     {
                         Read_CPU_Data_Timer.Stop();
-                        DebugLog.WriteDbgLog2Outlog("cpuoc_bg, inLog=" + tmpstr + ", SetXTU From FnKey, Read_CPU_Data_Timer.Stop()");
+                        DebugLog.WriteDbgLog2Outlog("cpuoc_bg, inLog=" + message + ", SetXTU From FnKey, Read_CPU_Data_Timer.Stop()");
                     }
 
                     Thread.Sleep(1000);
@@ -203,18 +203,18 @@ namespace CPUOC_Background
                     if ((Read_CPU_Data_Timer != null) && (!Read_CPU_Data_Timer.Enabled) && IsCPUOC_Open)
                     {
                         Read_CPU_Data_Timer.Start();
-                        DebugLog.WriteDbgLog2Outlog("cpuoc_bg, inLog=" + tmpstr + ", SetXTU From CPUOC, Read_CPU_Data_Timer.Start()");
+                        DebugLog.WriteDbgLog2Outlog("cpuoc_bg, inLog=" + message + ", SetXTU From CPUOC, Read_CPU_Data_Timer.Start()");
                     }
                 }
                 //6.  OEM button load default
-                else if (tmpstr.Contains("10a"))
+                else if (message.Contains("10a"))
                 {
-                    DebugLog.WriteDbgLog2Outlog("cpuoc_bg, inLog=" + tmpstr + ", BIOS Load Default");
+                    DebugLog.WriteDbgLog2Outlog("cpuoc_bg, inLog=" + message + ", BIOS Load Default");
 
                     if ((Read_CPU_Data_Timer != null) && (Read_CPU_Data_Timer.Enabled) && IsCPUOC_Open)
                     {
                         Read_CPU_Data_Timer.Stop();
-                        DebugLog.WriteDbgLog2Outlog("cpuoc_bg, inLog=" + tmpstr + ", BIOS Load Default, Read_CPU_Data_Timer.Stop()");
+                        DebugLog.WriteDbgLog2Outlog("cpuoc_bg, inLog=" + message + ", BIOS Load Default, Read_CPU_Data_Timer.Stop()");
                     }
 
                     Thread.Sleep(1000);
@@ -224,18 +224,18 @@ namespace CPUOC_Background
                     if ((Read_CPU_Data_Timer != null) && (!Read_CPU_Data_Timer.Enabled) && IsCPUOC_Open)
                     {
                         Read_CPU_Data_Timer.Start();
-                        DebugLog.WriteDbgLog2Outlog("cpuoc_bg, inLog=" + tmpstr + ", SetXTU From CPUOC, Read_CPU_Data_Timer.Start()");
+                        DebugLog.WriteDbgLog2Outlog("cpuoc_bg, inLog=" + message + ", SetXTU From CPUOC, Read_CPU_Data_Timer.Start()");
                     }
                 }
                 //7.  Set update XTU_Default using eventlog
-                else if (tmpstr.Contains("10b"))
+                else if (message.Contains("10b"))
                 {
-                    DebugLog.WriteDbgLog2Outlog("cpuoc_bg, inLog=" + tmpstr + ", SetCPU_OC_Default_Offset");
+                    DebugLog.WriteDbgLog2Outlog("cpuoc_bg, inLog=" + message + ", SetCPU_OC_Default_Offset");
 
                     if ((Read_CPU_Data_Timer != null) && (Read_CPU_Data_Timer.Enabled) && IsCPUOC_Open)
                     {
                         Read_CPU_Data_Timer.Stop();
-                        DebugLog.WriteDbgLog2Outlog("cpuoc_bg, inLog=" + tmpstr + ", SetCPU_OC_Default_Offset, Read_CPU_Data_Timer.Stop()");
+                        DebugLog.WriteDbgLog2Outlog("cpuoc_bg, inLog=" + message + ", SetCPU_OC_Default_Offset, Read_CPU_Data_Timer.Stop()");
                     }
 
                     Thread.Sleep(1000);
@@ -245,12 +245,12 @@ namespace CPUOC_Background
                     if ((Read_CPU_Data_Timer != null) && (!Read_CPU_Data_Timer.Enabled) && IsCPUOC_Open)
                     {
                         Read_CPU_Data_Timer.Start();
-                        DebugLog.WriteDbgLog2Outlog("cpuoc_bg, inLog=" + tmpstr + ", SetXTU From CPUOC, Read_CPU_Data_Timer.Start()");
+                        DebugLog.WriteDbgLog2Outlog("cpuoc_bg, inLog=" + message + ", SetXTU From CPUOC, Read_CPU_Data_Timer.Start()");
                     }
                 }
                 else
                 {
-                    DebugLog.WriteDbgLog2Outlog("cpuoc_bg, inLog Error, log=" + tmpstr);
+                    DebugLog.WriteDbgLog2Outlog("cpuoc_bg, inLog Error, log=" + message);
                 }
             }
         }
@@ -267,21 +267,21 @@ namespace CPUOC_Background
             
             //read CPU information
             XTUInfo.Read_XTU_INFO();
-            byte[] aaa = BitConverter.GetBytes(XTUInfo.myCPUData.Current_freq_speed);
-            DCHU.WriteAppSettings(6, 0x9, 0x4, aaa);
+            byte[] reading = BitConverter.GetBytes(XTUInfo.myCPUData.Current_freq_speed);
+            DCHU.WriteAppSettings(6, 0x9, 0x4, reading);
 
             double current_voltage = Convert.ToDouble(XTUInfo.myCPUData.Current_voltage);
-            byte[] bbb = BitConverter.GetBytes(current_voltage);
-            DCHU.WriteAppSettings(6, 0xd, 0x8, bbb);
+            byte[] voltageReading = BitConverter.GetBytes(current_voltage);
+            DCHU.WriteAppSettings(6, 0xd, 0x8, voltageReading);
 
-            aaa = BitConverter.GetBytes(XTUInfo.myCPUData.Current_usage);
-            DCHU.WriteAppSettings(6, 0x15, 0x1, aaa);
+            reading = BitConverter.GetBytes(XTUInfo.myCPUData.Current_usage);
+            DCHU.WriteAppSettings(6, 0x15, 0x1, reading);
 
-            aaa = BitConverter.GetBytes(XTUInfo.myCPUData.Current_Temp);
-            DCHU.WriteAppSettings(6, 0x16, 0x1, aaa);
+            reading = BitConverter.GetBytes(XTUInfo.myCPUData.Current_Temp);
+            DCHU.WriteAppSettings(6, 0x16, 0x1, reading);
 
-            aaa = BitConverter.GetBytes(XTUInfo.myMemoryData.current_freq_speed);
-            DCHU.WriteAppSettings(6, 0x17, 0x4, aaa);            
+            reading = BitConverter.GetBytes(XTUInfo.myMemoryData.current_freq_speed);
+            DCHU.WriteAppSettings(6, 0x17, 0x4, reading);            
         }        
 
         
@@ -290,10 +290,10 @@ namespace CPUOC_Background
 
         private void GetCustomId()
         {
-            byte[] Data18 = new byte[256];
-            Data18 = DCHU.GetWMIPackage((int)DCHUString._SMI_CPUUnderVoltAPI_Wmi17);
+            byte[] Data17 = new byte[256];
+            Data17 = DCHU.GetWMIPackage((int)DCHUString._SMI_CPUUnderVoltAPI_Wmi17);
 
-            custom_id = Data18[2];
+            custom_id = Data17[2];
             DebugLog.WriteDbgLog2Outlog("CPUOC_BG, custom_id=" + custom_id.ToString());            
         }
 
@@ -686,9 +686,9 @@ namespace CPUOC_Background
             //read power mode
             int bufferlength = 0x1;
             byte[] _pBuffer = new byte[bufferlength];            
-            int _Density = 0x1;
-            int _info = 0x1;
-            int nRetVal = DCHU.ReadAppSettings(_info, _Density, bufferlength, ref _pBuffer[0]);
+            int _offset = 0x1;
+            int _page = 0x1;
+            int nRetVal = DCHU.ReadAppSettings(_page, _offset, bufferlength, ref _pBuffer[0]);
             nPowerMode = _pBuffer[0];
                         
             return nPowerMode;
