@@ -20,7 +20,7 @@ namespace CPUOC
         {
             string TargetFilePath = IniPath == null ? FileName : IniPath + "\\" + FileName;
             if (File.Exists(TargetFilePath))
-                Path = new FileInfo(TargetFilePath ?? EXE + ".ini").FullName.ToString();
+                Path = new FileInfo(TargetFilePath ?? EXE + ".ini").FullName;
             else
             {
                 DirectoryInfo DirInfo = new DirectoryInfo(IniPath ?? ".");
@@ -29,7 +29,7 @@ namespace CPUOC
                     Directory.CreateDirectory(IniPath);
                 }
                 File.Create(TargetFilePath).Dispose();
-                Path = new FileInfo(TargetFilePath ?? EXE + ".ini").FullName.ToString();
+                Path = new FileInfo(TargetFilePath ?? EXE + ".ini").FullName;
             }
         }
 

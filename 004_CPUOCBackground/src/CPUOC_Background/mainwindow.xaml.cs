@@ -290,8 +290,7 @@ namespace CPUOC_Background
 
         private void GetCustomId()
         {
-            byte[] Data17 = new byte[256];
-            Data17 = DCHU.GetWMIPackage((int)DCHUString._SMI_CPUUnderVoltAPI_Wmi17);
+            byte[] Data17 = DCHU.GetWMIPackage(DCHUString._SMI_CPUUnderVoltAPI_Wmi17);
 
             custom_id = Data17[2];
             DebugLog.WriteDbgLog2Outlog("CPUOC_BG, custom_id=" + custom_id.ToString());            
@@ -300,7 +299,7 @@ namespace CPUOC_Background
         private void CheckUnderVoltingController()
         {
             int nValue = 0;            
-            DCHU.GetDCHU_Data((int)DCHUString._DCHU_0x60_Reg, ref nValue);
+            DCHU.GetDCHU_Data(DCHUString._DCHU_0x60_Reg, ref nValue);
             if ((nValue & DCHUString._DCHU_0x60_BIT6) == DCHUString._DCHU_0x60_BIT6)
             {
                 IsControlCenterControlCPUUnderVolting = false;                
@@ -633,7 +632,7 @@ namespace CPUOC_Background
         {
             Thread.Sleep(100);
 
-            decimal CheckValue = XTU.TuningControls.Find(x => (long)x.Id == ID).ProposedValue;
+            decimal CheckValue = XTU.TuningControls.Find(x => x.Id == ID).ProposedValue;
             int i = 1;
 
             while (CheckValue != setValue)
@@ -642,7 +641,7 @@ namespace CPUOC_Background
                     return;
 
                 XTUInfo.Write_XTU((UInt32)ID, setValue);
-                CheckValue = XTU.TuningControls.Find(x => (long)x.Id == ID).ProposedValue;
+                CheckValue = XTU.TuningControls.Find(x => x.Id == ID).ProposedValue;
                 i = i + 1;
 
                 Thread.Sleep(300);
@@ -688,7 +687,7 @@ namespace CPUOC_Background
             byte[] _pBuffer = new byte[bufferlength];            
             int _offset = 0x1;
             int _page = 0x1;
-            int nRetVal = DCHU.ReadAppSettings(_page, _offset, bufferlength, ref _pBuffer[0]);
+            DCHU.ReadAppSettings(_page, _offset, bufferlength, ref _pBuffer[0]);
             nPowerMode = _pBuffer[0];
                         
             return nPowerMode;

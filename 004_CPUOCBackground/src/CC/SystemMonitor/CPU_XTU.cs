@@ -198,8 +198,8 @@ namespace CC.SystemMonitor
             if (TuningControls.Find(x => x.Id == 29) != null)
             {
                 Multiplier = System.Convert.ToInt16(TuningControls.Find(x => x.Id == 29).GetMaxPossibleValue());
-                Multiplier = (Decimal)System.Convert.ToInt16(TuningControls.Find(x => x.Id == 29).DefaultValue);
-                CurrentMultiplier = (Decimal)System.Convert.ToInt16(TuningControls.Find(x => x.Id == 29).ActiveValue);
+                Multiplier = System.Convert.ToInt16(TuningControls.Find(x => x.Id == 29).DefaultValue);
+                CurrentMultiplier = System.Convert.ToInt16(TuningControls.Find(x => x.Id == 29).ActiveValue);
             }
 
             if (TuningControls.Find(x => x.Id == 0) != null)
@@ -361,7 +361,7 @@ namespace CC.SystemMonitor
                     buf[0xD6 + 0] = Convert.ToByte(val & 0xFF);
                     buf[0xD6 + 1] = Convert.ToByte((val >> 8) & 0xFF);
 
-                    val = (int)CPUOC_Background.DCHU.GetCPUVoltageOffset();
+                    val = CPUOC_Background.DCHU.GetCPUVoltageOffset();
                     if (!(val < 0))
                     {
                         buf[0xDA] = 0;
@@ -382,7 +382,7 @@ namespace CC.SystemMonitor
                     buf[0xD6 + 0] = 0;        // 不需寫入
                     buf[0xD6 + 1] = 0;        // 不需寫入
 
-                    val = (int)CPUOC_Background.DCHU.GetCPUVoltageOffset();
+                    val = CPUOC_Background.DCHU.GetCPUVoltageOffset();
                     if (!(val < 0))
                     {
                         buf[0xDA] = 0;
@@ -416,7 +416,7 @@ namespace CC.SystemMonitor
                 var searcher = new ManagementObjectSearcher("root\\CIMV2", "SELECT * FROM Win32_PhysicalMemory");
                 foreach (ManagementObject share in searcher.Get())
                 {
-                    if ((ushort)share["FormFactor"] == (ushort)12)
+                    if ((ushort)share["FormFactor"] == 12)
                     {
                         ulong Capacity = (ulong)share["Capacity"];
                         Capacity /= 1048576;
@@ -434,7 +434,7 @@ namespace CC.SystemMonitor
             {
             }
             MyGarneliaMemory.Capacity = value;
-            myMemoryData.size = System.Math.Round(value / 1024.0, 2).ToString("#0.##"); ;    // GB
+            myMemoryData.size = System.Math.Round(value / 1024.0, 2).ToString("#0.##");    // GB
         }
 
         public void Get_First_INFO()
@@ -450,8 +450,8 @@ namespace CC.SystemMonitor
             if (TuningControls.Find(x => x.Id == 29) != null)
             {
                 Multiplier = System.Convert.ToInt16(TuningControls.Find(x => x.Id == 29).GetMaxPossibleValue());
-                Multiplier = (Decimal)System.Convert.ToInt16(TuningControls.Find(x => x.Id == 29).DefaultValue);
-                CurrentMultiplier = (Decimal)System.Convert.ToInt16(TuningControls.Find(x => x.Id == 29).ActiveValue);
+                Multiplier = System.Convert.ToInt16(TuningControls.Find(x => x.Id == 29).DefaultValue);
+                CurrentMultiplier = System.Convert.ToInt16(TuningControls.Find(x => x.Id == 29).ActiveValue);
             }
 
             if (TuningControls.Find(x => x.Id == 0) != null)
@@ -493,11 +493,10 @@ namespace CC.SystemMonitor
             CPUOC_Background.DCHU.GetDCHU_Data(12, ref xBuffer[0]);
 
 
-            myCPUData.Current_Temp = CalCPUTemp("0", (int)xBuffer[18]);
+            myCPUData.Current_Temp = CalCPUTemp("0", xBuffer[18]);
 
             var mCPUUsage = Convert.ToInt32(cpuCounter.NextValue());
             string uPercent = mCPUUsage.ToString();
-            string TempV = uPercent;
             myCPUData.Current_usage = System.Convert.ToInt16(uPercent);
 
             val = System.Convert.ToDecimal(monitor.GetMonitorValue(17));     // DDR clock (speed)
@@ -518,9 +517,7 @@ namespace CC.SystemMonitor
         {
             rebootRequired = TuningControls.Find(x => x.Id == ID).RequiresReboot;
 
-            bool isSetOK = SetTuning.Tune(ID, value, rebootRequired);
-
-            return isSetOK;
+            return SetTuning.Tune(ID, value, rebootRequired);
         }
 
         public bool Write_XTU(uint ID, decimal value)
@@ -530,9 +527,7 @@ namespace CC.SystemMonitor
 
             rebootRequired = TuningControls.Find(x => x.Id == ID).RequiresReboot;
 
-            bool isSetOK = SetTuning.Tune(ID, value, rebootRequired);
-
-            return isSetOK;
+            return SetTuning.Tune(ID, value, rebootRequired);
         }
 
         private int CalCPUTemp(string CPUTDP, int set_remote)
@@ -598,9 +593,7 @@ namespace CC.SystemMonitor
             else
                 calc_val = val;
 
-            int calTemp = (int)Math.Round(calc_val, 0);
-
-            return calTemp;
+            return (int)Math.Round(calc_val, 0);
         }
     }
 }
