@@ -391,7 +391,7 @@ namespace CPUOC_Background
 
                 if (vr_auto == 1)
                 {
-                    SetPLValue = Convert.ToDecimal("79228162514264337593543950335");
+                    SetPLValue = decimal.MaxValue;
                     SetXTUReturnValue = XTUInfo.Write_XTU((uint)XTU_tuning_control_id.cpu_vr_voltage_limit, SetPLValue, out bRestartRequired);
                     outlog += "CPUOC_BG, SetXTU CPU VR Current AUTO, SetXTUReturnValue=" + SetXTUReturnValue.ToString() + ", bRestartRequired=" + bRestartRequired.ToString() + "\r\n";
 
@@ -769,7 +769,7 @@ namespace CPUOC_Background
 
                 if (vr_auto == 1)
                 {
-                    SetPLValue = Convert.ToDecimal("79228162514264337593543950335");
+                    SetPLValue = decimal.MaxValue;
                     SetXTUReturnValue = XTUInfo.Write_XTU((uint)XTU_tuning_control_id.cpu_vr_voltage_limit, SetPLValue, out bRestartRequired);
                     outlog += "CPUOC_BG, SetXTUFromInsydeBuffer_Performance CPU VR Current AUTO, SetXTUReturnValue=" + SetXTUReturnValue.ToString() + ", bRestartRequired=" + bRestartRequired.ToString() + "\r\n";
 
@@ -1370,7 +1370,7 @@ namespace CPUOC_Background
             //read ratio offset
             int bufferlength = 0x1;
             byte[] _pBuffer = new byte[bufferlength];            
-            DCHU.ReadAppSettings(0x6, 0xfc, 0x1, ref _pBuffer[0]);
+            DCHU.ReadAppSettings(0x6, 0xfc, bufferlength, ref _pBuffer[0]);
             int OCOffset = _pBuffer[0];
 
             

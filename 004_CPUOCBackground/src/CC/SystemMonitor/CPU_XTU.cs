@@ -8,6 +8,7 @@ using Intel.Overclocking.SDK.Services;
 using Intel.Overclocking.SDK.Tuning;
 using CPU_DRAM_OC.Model;
 using Intel.Overclocking.SDK.Logger;
+using CPUOC_Launcher;
 
 namespace CC.SystemMonitor
 {
@@ -202,10 +203,10 @@ namespace CC.SystemMonitor
                 CurrentMultiplier = System.Convert.ToInt16(TuningControls.Find(x => x.Id == 29).ActiveValue);
             }
 
-            if (TuningControls.Find(x => x.Id == 0) != null)
-                PL1 = TuningControls.Find(x => x.Id == 0).ActiveValue;              // Power limit 1
-            if (TuningControls.Find(x => x.Id == 1) != null)
-                PL2 = TuningControls.Find(x => x.Id == 1).ActiveValue;              // Power limit 2
+            if (TuningControls.Find(x => x.Id == (uint)XTU_tuning_control_id.power_limit_1) != null)
+                PL1 = TuningControls.Find(x => x.Id == (uint)XTU_tuning_control_id.power_limit_1).ActiveValue;              // Power limit 1
+            if (TuningControls.Find(x => x.Id == (uint)XTU_tuning_control_id.power_limit_2) != null)
+                PL2 = TuningControls.Find(x => x.Id == (uint)XTU_tuning_control_id.power_limit_2).ActiveValue;              // Power limit 2
 
             myCPUData.Turbo_min = Convert.ToInt32(Math.Round(PL2 * PL1, 0));
             cmdString += "CPUOC_BG, Loaded_xtu, myCPUData.Turbo_min=" + myCPUData.Turbo_min.ToString() + "\r\n";
@@ -454,10 +455,10 @@ namespace CC.SystemMonitor
                 CurrentMultiplier = System.Convert.ToInt16(TuningControls.Find(x => x.Id == 29).ActiveValue);
             }
 
-            if (TuningControls.Find(x => x.Id == 0) != null)
-                PL1 = TuningControls.Find(x => x.Id == 0).ActiveValue;              // Power limit 1
-            if (TuningControls.Find(x => x.Id == 1) != null)
-                PL2 = TuningControls.Find(x => x.Id == 1).ActiveValue;              // Power limit 2
+            if (TuningControls.Find(x => x.Id == (uint)XTU_tuning_control_id.power_limit_1) != null)
+                PL1 = TuningControls.Find(x => x.Id == (uint)XTU_tuning_control_id.power_limit_1).ActiveValue;              // Power limit 1
+            if (TuningControls.Find(x => x.Id == (uint)XTU_tuning_control_id.power_limit_2) != null)
+                PL2 = TuningControls.Find(x => x.Id == (uint)XTU_tuning_control_id.power_limit_2).ActiveValue;              // Power limit 2
 
             myCPUData.Turbo_min = Convert.ToInt32(Math.Round(PL2 * PL1, 0));
             cmdString += "CPUOC, Get_First_INFO, myCPUData.Turbo_min=" + myCPUData.Turbo_min.ToString() + "\r\n";
