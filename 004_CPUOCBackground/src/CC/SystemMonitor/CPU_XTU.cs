@@ -229,8 +229,8 @@ namespace CC.SystemMonitor
         public void Read_package_WMI18()
         {
             string cmdString = "";
-            uint X;
-            X = 0;
+            uint raw;
+            raw = 0;
             try
             {
                 {
@@ -240,22 +240,22 @@ namespace CC.SystemMonitor
                     byte[] buffer = new byte[256];
                     status = CPUOC_Background.DCHU.GetDCHU_Data_Buffer(18, ref buffer[0]);
                     myMemoryData.version = (ushort)((buffer[1] << 8) + buffer[0]);
-                    X = (uint)((buffer[11] << 24) + (buffer[10] << 16) + (buffer[9] << 8) + (buffer[8] << 0));
-                    if (X > 1000000)
-                        myCPUData.PL1_Default = System.Convert.ToInt32(X / 1000000);
-                    else if (X > 1000)
-                        myCPUData.PL1_Default = System.Convert.ToInt32(X / 1000);
+                    raw = (uint)((buffer[11] << 24) + (buffer[10] << 16) + (buffer[9] << 8) + (buffer[8] << 0));
+                    if (raw > 1000000)
+                        myCPUData.PL1_Default = System.Convert.ToInt32(raw / 1000000);
+                    else if (raw > 1000)
+                        myCPUData.PL1_Default = System.Convert.ToInt32(raw / 1000);
                     else
-                        myCPUData.PL1_Default = System.Convert.ToInt32(X);
-                    cmdString += "CPUOC_BG, Read_package_WMI18, PL1 temp=" + X.ToString() + ", myCPUData.PL1_Default=" + myCPUData.PL1_Default.ToString() + "\r\n";
-                    X = (uint)((buffer[15] << 24) + (buffer[14] << 16) + (buffer[13] << 8) + (buffer[12] << 0));
-                    if (X > 1000000)
-                        myCPUData.PL2_Default = System.Convert.ToInt32(X / 1000000);
-                    else if (X > 1000)
-                        myCPUData.PL2_Default = System.Convert.ToInt32(X / 1000);
+                        myCPUData.PL1_Default = System.Convert.ToInt32(raw);
+                    cmdString += "CPUOC_BG, Read_package_WMI18, PL1 temp=" + raw.ToString() + ", myCPUData.PL1_Default=" + myCPUData.PL1_Default.ToString() + "\r\n";
+                    raw = (uint)((buffer[15] << 24) + (buffer[14] << 16) + (buffer[13] << 8) + (buffer[12] << 0));
+                    if (raw > 1000000)
+                        myCPUData.PL2_Default = System.Convert.ToInt32(raw / 1000000);
+                    else if (raw > 1000)
+                        myCPUData.PL2_Default = System.Convert.ToInt32(raw / 1000);
                     else
-                        myCPUData.PL2_Default = System.Convert.ToInt32(X);
-                    cmdString += "CPUOC_BG, Read_package_WMI18, PL2 temp=" + X.ToString() + ", myCPUData.PL2_Default=" + myCPUData.PL2_Default.ToString() + "\r\n";
+                        myCPUData.PL2_Default = System.Convert.ToInt32(raw);
+                    cmdString += "CPUOC_BG, Read_package_WMI18, PL2 temp=" + raw.ToString() + ", myCPUData.PL2_Default=" + myCPUData.PL2_Default.ToString() + "\r\n";
                     myMemoryData.Voltage_Uint = (ushort)((buffer[17] << 8) + buffer[16]);
                     myMemoryData.Memory_Current_Voltage = (ushort)((buffer[19] << 8) + buffer[18]);
                     myMemoryData.Memory_Default_Voltage = (ushort)((buffer[21] << 8) + buffer[20]);
@@ -291,25 +291,25 @@ namespace CC.SystemMonitor
                             myMemoryData.Memory_XMP_Profile[i].tRTP = (ushort)((buffer[index + 17] << 8) + buffer[index + 16]);
                             myMemoryData.Memory_XMP_Profile[i].tWR = (ushort)((buffer[index + 19] << 8) + buffer[index + 18]);
                             myMemoryData.Memory_XMP_Profile[i].tWTR = (ushort)((buffer[index + 21] << 8) + buffer[index + 20]);
-                            X = (ushort)((buffer[index + 23] << 8) + buffer[index + 22]);
-                            if (X == 0)
-                                X = 1200;
-                            myMemoryData.Memory_XMP_Profile[i].tVoltage = X;
+                            raw = (ushort)((buffer[index + 23] << 8) + buffer[index + 22]);
+                            if (raw == 0)
+                                raw = 1200;
+                            myMemoryData.Memory_XMP_Profile[i].tVoltage = raw;
                         }
                     }
 
-                    X = (uint)((buffer[0xB0 + 1] << 8) + buffer[0xB0 + 0]);
-                    myCPUData.default_voltage_offset = (int)X * (-1);
-                    cmdString += "CPUOC_BG, Read_package_WMI18, CPU Volt Offset Default temp=" + X.ToString() + ", myCPUData.voltage_offset=" + myCPUData.default_voltage_offset.ToString() + "\r\n";
-                    X = (uint)((buffer[0xB4 + 1] << 8) + buffer[0xB4 + 0]);
-                    myCPUData.default_voltage_GT_offset = (int)X * (-1);
-                    cmdString += "CPUOC_BG, Read_package_WMI18, GT Volt Offset Default temp=" + X.ToString() + ", myCPUData.voltage_GT_offset=" + myCPUData.default_voltage_GT_offset.ToString() + "\r\n";
-                    X = (uint)((buffer[0xDB + 1] << 8) + buffer[0xDB + 0]);
-                    myCPUData.PLTime_Default = X;
-                    cmdString += "CPUOC_BG, Read_package_WMI18, PL Time temp=" + X.ToString() + ", myCPUData.PLTime_Default=" + myCPUData.PLTime_Default.ToString() + "\r\n";
-                    X = (uint)((buffer[0xDD + 3] << 24) + (buffer[0xDD + 2] << 16) + (buffer[0xDD + 1] << 8) + (buffer[0xDD + 0] << 0));
-                    myCPUData.VR_Default = X;
-                    cmdString += "CPUOC_BG, Read_package_WMI18, VR temp=" + X.ToString() + ", myCPUData.VR_Default=" + myCPUData.VR_Default.ToString() + "\r\n";
+                    raw = (uint)((buffer[0xB0 + 1] << 8) + buffer[0xB0 + 0]);
+                    myCPUData.default_voltage_offset = (int)raw * (-1);
+                    cmdString += "CPUOC_BG, Read_package_WMI18, CPU Volt Offset Default temp=" + raw.ToString() + ", myCPUData.voltage_offset=" + myCPUData.default_voltage_offset.ToString() + "\r\n";
+                    raw = (uint)((buffer[0xB4 + 1] << 8) + buffer[0xB4 + 0]);
+                    myCPUData.default_voltage_GT_offset = (int)raw * (-1);
+                    cmdString += "CPUOC_BG, Read_package_WMI18, GT Volt Offset Default temp=" + raw.ToString() + ", myCPUData.voltage_GT_offset=" + myCPUData.default_voltage_GT_offset.ToString() + "\r\n";
+                    raw = (uint)((buffer[0xDB + 1] << 8) + buffer[0xDB + 0]);
+                    myCPUData.PLTime_Default = raw;
+                    cmdString += "CPUOC_BG, Read_package_WMI18, PL Time temp=" + raw.ToString() + ", myCPUData.PLTime_Default=" + myCPUData.PLTime_Default.ToString() + "\r\n";
+                    raw = (uint)((buffer[0xDD + 3] << 24) + (buffer[0xDD + 2] << 16) + (buffer[0xDD + 1] << 8) + (buffer[0xDD + 0] << 0));
+                    myCPUData.VR_Default = raw;
+                    cmdString += "CPUOC_BG, Read_package_WMI18, VR temp=" + raw.ToString() + ", myCPUData.VR_Default=" + myCPUData.VR_Default.ToString() + "\r\n";
                     CPUOC_Background.DebugLog.WriteDbgLog2Inlog(cmdString);
                 }
             }
