@@ -104,7 +104,7 @@ namespace ControlCenter30
             Byte[] buffer = new Byte[length];
             try
             {
-                int ret = ReadAppSettings(page, offset, length, ref buffer[0]);
+                ReadAppSettings(page, offset, length, ref buffer[0]);
             }
             catch
             {
